@@ -1,0 +1,27 @@
+namespace Game.Songs.Children {
+  using UnityEngine;
+
+  using UI.Utils;
+
+  using Songs;
+
+  using UI;
+  using UI.Slices;
+
+  using Utilities;
+  using Gameplay;
+
+  using MimeDex.Extensions;
+  using MimeDex.EventSystem;
+  using Utilities.Zallelia;
+
+  public static class GridSpawner {
+    public static RectTransform Spawn(GameObject prefab, YarnGrid grid, Transform parent, Vector2 position) {
+      var returned = Object.Instantiate(prefab, parent).GetComponent<RectTransform>();
+      returned.anchoredPosition = position;
+      // Prefabs without a SetupGrid receiver are allowed.
+      returned.SendMessage("SetupGrid", grid, SendMessageOptions.DontRequireReceiver);
+      return returned;
+    }
+  }
+}
