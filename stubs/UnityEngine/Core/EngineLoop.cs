@@ -52,6 +52,7 @@ namespace UnityEngine
             }
             OnInputEvents();
             Broadcast("Update");
+            UpdateEngineComponents();
             RunInvokes();
             RunCoroutines(Phase.Update);
             Broadcast("LateUpdate");
@@ -151,6 +152,25 @@ namespace UnityEngine
                 if (method != null)
                 {
                     Call(mb, method, null);
+                }
+            }
+        }
+
+        /// <summary>Engine components (animators, audio and video players) advance their time after the scripts' Update.</summary>
+        static void UpdateEngineComponents()
+        {
+            foreach (var go in objects.ToArray())
+            {
+                if (go.destroyed || !go.activeInHierarchy)
+                {
+                    continue;
+                }
+                foreach (var c in go.components.ToArray())
+                {
+                    if (c is Behaviour b && !(c is MonoBehaviour) && b.enabled && b.awakened && !b.destroyed)
+                    {
+                        b.EngineUpdate();
+                    }
                 }
             }
         }
@@ -528,6 +548,11 @@ namespace UnityEngine
         }
 
         internal virtual void OnEngineDestroy()
+        {
+        }
+
+        /// <summary>Called each frame, after Update, on enabled engine behaviours.</summary>
+        internal virtual void EngineUpdate()
         {
         }
     }
