@@ -1,0 +1,230 @@
+// Stand-in for Addressables' operation handles (an asset loading library, not rebuilt): an operation does its work at the end
+// of the next frame (not synchronously), then completes its task, its status and its Completed listeners.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace UnityEngine.ResourceManagement.AsyncOperations
+{
+    /// <summary>How an operation ended.</summary>
+    public enum AsyncOperationStatus
+    {
+        None,
+        Succeeded,
+        Failed
+    }
+
+    /// <summary>An operation whose work runs at the end of the frame after its start.</summary>
+    internal abstract class ResourceOperation
+    {
+        readonly List<(Delegate key, Action call)> listeners = new List<(Delegate, Action)>();
+        int startFrame;
+
+        internal object key;
+
+        internal bool released;
+
+        internal AsyncOperationStatus Status { get; private set; }
+
+        internal Exception Error { get; private set; }
+
+        internal bool IsDone => Status != AsyncOperationStatus.None;
+
+        internal abstract object ResultObject { get; }
+
+        internal abstract Task BaseTask { get; }
+
+        internal void Start()
+        {
+            startFrame = Time.frameCount;
+            EngineLoop.AtEndOfFrame(Tick);
+        }
+
+        void Tick()
+        {
+            if (Time.frameCount > startFrame)
+            {
+                Complete();
+            }
+            else
+            {
+                EngineLoop.AtEndOfFrame(Tick);
+            }
+        }
+
+        /// <summary>Does the work now, unless already done.</summary>
+        internal void Complete()
+        {
+            if (IsDone)
+            {
+                return;
+            }
+            try
+            {
+                Status = Run() ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
+            }
+            catch (Exception e)
+            {
+                Error = e;
+                Status = AsyncOperationStatus.Failed;
+            }
+            if (Status == AsyncOperationStatus.Failed)
+            {
+                Error = Error ?? new InvalidOperationException("No asset found for the key " + key);
+                Debug.LogError(Error.Message);
+            }
+            Finish();
+            foreach (var listener in listeners.ToArray())
+            {
+                listener.call();
+            }
+            listeners.Clear();
+        }
+
+        internal void Listen(Delegate key, Action call)
+        {
+            if (IsDone)
+            {
+                call();
+            }
+            else
+            {
+                listeners.Add((key, call));
+            }
+        }
+
+        internal void Unlisten(Delegate key) => listeners.RemoveAll(l => l.key.Equals(key));
+
+        protected abstract bool Run();
+
+        protected abstract void Finish();
+    }
+
+    internal sealed class ResourceOperation<T> : ResourceOperation
+    {
+        readonly Func<T> work;
+        readonly TaskCompletionSource<T> source = new TaskCompletionSource<T>();
+
+        internal ResourceOperation(Func<T> work)
+        {
+            this.work = work;
+        }
+
+        internal T Result { get; private set; }
+
+        internal Task<T> Task => source.Task;
+
+        internal override object ResultObject => Result;
+
+        internal override Task BaseTask => source.Task;
+
+        protected override bool Run()
+        {
+            Result = work();
+            return Result is Object o ? o != null : Result != null;
+        }
+
+        protected override void Finish() => source.TrySetResult(Result);
+    }
+
+    /// <summary>A handle on an operation; yield it in a coroutine to wait for it.</summary>
+    public struct AsyncOperationHandle : IEnumerator
+    {
+        internal readonly ResourceOperation op;
+
+        internal AsyncOperationHandle(ResourceOperation op)
+        {
+            this.op = op;
+        }
+
+        public object Result => op.ResultObject;
+
+        public AsyncOperationStatus Status => op?.Status ?? AsyncOperationStatus.None;
+
+        public bool IsDone => op != null && op.IsDone;
+
+        public float PercentComplete => IsDone ? 1f : 0f;
+
+        public Exception OperationException => op?.Error;
+
+        public Task Task => op.BaseTask;
+
+        public event Action<AsyncOperationHandle> Completed
+        {
+            add
+            {
+                var self = this;
+                op.Listen(value, () => value(self));
+            }
+            remove => op.Unlisten(value);
+        }
+
+        public bool IsValid() => op != null && !op.released;
+
+        public object WaitForCompletion()
+        {
+            op.Complete();
+            return Result;
+        }
+
+        object IEnumerator.Current => null;
+
+        bool IEnumerator.MoveNext() => op != null && !op.IsDone;
+
+        void IEnumerator.Reset()
+        {
+        }
+    }
+
+    /// <summary>A handle on an operation giving a TObject; yield it in a coroutine to wait for it.</summary>
+    public struct AsyncOperationHandle<TObject> : IEnumerator
+    {
+        internal readonly ResourceOperation<TObject> op;
+
+        internal AsyncOperationHandle(ResourceOperation<TObject> op)
+        {
+            this.op = op;
+        }
+
+        public TObject Result => op.Result;
+
+        public AsyncOperationStatus Status => op?.Status ?? AsyncOperationStatus.None;
+
+        public bool IsDone => op != null && op.IsDone;
+
+        public float PercentComplete => IsDone ? 1f : 0f;
+
+        public Exception OperationException => op?.Error;
+
+        public Task<TObject> Task => op.Task;
+
+        public event Action<AsyncOperationHandle<TObject>> Completed
+        {
+            add
+            {
+                var self = this;
+                op.Listen(value, () => value(self));
+            }
+            remove => op.Unlisten(value);
+        }
+
+        public bool IsValid() => op != null && !op.released;
+
+        public TObject WaitForCompletion()
+        {
+            op.Complete();
+            return Result;
+        }
+
+        public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> handle) => new AsyncOperationHandle(handle.op);
+
+        object IEnumerator.Current => null;
+
+        bool IEnumerator.MoveNext() => op != null && !op.IsDone;
+
+        void IEnumerator.Reset()
+        {
+        }
+    }
+}
