@@ -67,6 +67,8 @@ namespace UnityEngine
 
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => owner.GetComponentsInChildren(includeInactive, results);
 
+        public void GetComponentsInChildren<T>(List<T> results) => owner.GetComponentsInChildren(false, results);
+
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
 
         public T GetComponentInParent<T>(bool includeInactive) => owner.GetComponentInParent<T>(includeInactive);
