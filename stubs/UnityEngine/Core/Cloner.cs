@@ -186,10 +186,6 @@ namespace UnityEngine
             {
                 return false;
             }
-            if (type.IsValueType && type.Assembly == EngineAssembly)
-            {
-                return true;
-            }
             if (value is ISerializationCallbackReceiver before)
             {
                 before.OnBeforeSerialize();
