@@ -1,5 +1,4 @@
 using UnityEngine;
-using Params = Game.SharedData.Params;
 using Game.Audio;
 using MimeDex.Extensions;
 

@@ -2,7 +2,7 @@ using System.Xml;
 using UnityEngine;
 using MimeDex.Extensions;
 using Game.UI;
-using GameEventBus;
+using static GameEventBus;
 using static VectorExtensions;
 using static CoreExtensions;
 

@@ -5,7 +5,7 @@ using TMPro;
 using UnityEngine.UI;
 using DG.Tweening;
 using MimeDex.EventSystem;
-using MimeDex.EventSystem.InventoryDatabase;
+using static MimeDex.EventSystem.InventoryDatabase;
 using MimeDex.EventSystem.Inputs;
 using MimeDex.Extensions;
 using Game.Audio;

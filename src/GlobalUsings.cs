@@ -1,0 +1,3 @@
+// Framework namespaces some files use without importing them.
+global using MimeDex.EventSystem;
+global using MimeDex.Extensions;

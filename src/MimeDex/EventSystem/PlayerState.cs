@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+using MimeDex.Extensions;
+
+namespace MimeDex.EventSystem
+{
+    /// <summary>The player's saved state: how many of each item the player holds.</summary>
+    public class PlayerState : Global<PlayerState>
+    {
+        /// <summary>The values saved with a game.</summary>
+        [Serializable]
+        public class PlayerData
+        {
+            public Dictionary<int, int> items = new Dictionary<int, int>();
+
+            public PlayerData Clone() => new PlayerData { items = new Dictionary<int, int>(items) };
+        }
+
+        PlayerData data = new PlayerData();
+
+        /// <summary>While set, the player cannot be moved by the controls.</summary>
+        public bool Locked { get; set; }
+
+        public int GetItem(int id) => GameStateHandler.Read(data.items, id);
+
+        public void SetItem(int id, int amount) => data.items[id] = amount;
+
+        public PlayerData GetData() => data;
+
+        /// <summary>Takes the player data of a loaded game.</summary>
+        public void SetData(PlayerData value) => data = value ?? new PlayerData();
+
+        public void Reset() => data = new PlayerData();
+    }
+}

@@ -1,0 +1,104 @@
+using UnityEngine;
+
+namespace MimeDex.Extensions
+{
+    /// <summary>A component with one live instance for the whole game: found or created on first use, kept across scene loads.</summary>
+    public class Global<T> : MonoBehaviour where T : MonoBehaviour
+    {
+        static T instance;
+
+        public static bool IsAwake => instance != null;
+
+        public static T Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = FindObjectOfType<T>();
+                }
+                if (instance == null)
+                {
+                    var go = new GameObject(typeof(T).Name);
+                    DontDestroyOnLoad(go);
+                    instance = go.AddComponent<T>();
+                }
+                return instance;
+            }
+        }
+
+        public virtual void Awake()
+        {
+            instance = this as T;
+            DontDestroyOnLoad(gameObject);
+        }
+    }
+
+    /// <summary>
+    /// A component with one live instance for the whole game, made from the Resources prefab named by its [Prefab] attribute when
+    /// there is one. Subclasses keep their own Awake, so the instance is registered here when it is found or made.
+    /// </summary>
+    public class GlobalBehaviour<T> : MonoBehaviour where T : MonoBehaviour
+    {
+        static T instance;
+
+        public static bool IsAwake => instance != null;
+
+        public static T Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = FindObjectOfType<T>();
+                }
+                if (instance == null)
+                {
+                    var attribute = (PrefabAttribute)System.Attribute.GetCustomAttribute(typeof(T), typeof(PrefabAttribute));
+                    var prefab = attribute == null ? null : Resources.Load<GameObject>(attribute.Name ?? typeof(T).Name);
+                    var go = prefab != null ? Instantiate(prefab) : new GameObject(typeof(T).Name);
+                    DontDestroyOnLoad(go);
+                    instance = go.GetComponent<T>();
+                    if (instance == null)
+                    {
+                        instance = go.AddComponent<T>();
+                    }
+                }
+                return instance;
+            }
+        }
+    }
+
+    /// <summary>A component with one instance in the current scene; Instance is null when the scene has none.</summary>
+    public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
+    {
+        static T instance;
+
+        public static T Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = FindObjectOfType<T>();
+                }
+                return instance;
+            }
+        }
+
+        protected virtual void Awake()
+        {
+            instance = this as T;
+        }
+    }
+
+    /// <summary>A scene singleton that is kept across scene loads once awake.</summary>
+    public class PersistentSingleton<T> : Singleton<T> where T : MonoBehaviour
+    {
+        protected override void Awake()
+        {
+            base.Awake();
+            DontDestroyOnLoad(gameObject);
+        }
+    }
+}
