@@ -6,7 +6,6 @@ using Game;
 using Game.Utilities;
 using DG.Tweening;
 using Spine.Unity;
-using Spine.Unity.Playables;
 using Game.UI;
 using Game.Effects.Text;
 using UnityEngine.Playables;

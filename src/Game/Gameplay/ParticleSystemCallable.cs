@@ -4,7 +4,6 @@ using MimeDex.EventSystem;
 using MimeDex.Extensions;
 using DG.Tweening;
 using Spine;
-using Animation = UnityEngine.Animation;
 using Spine.Unity;
 
 namespace Game.Gameplay

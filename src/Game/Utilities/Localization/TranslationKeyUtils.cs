@@ -5,7 +5,6 @@ using JalvoTec.SaveStorage;
 using Game.Utilities;
 using CoreUtils;
 using JetBrains.Annotations;
-using RuntimeInspectorNamespace;
 using Debug = UnityEngine.Debug;
 
 namespace Game.Utilities.Localization

@@ -1,5 +1,3 @@
-using RapidGUI;
-using SimpleJSON;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
