@@ -170,3 +170,14 @@ namespace UnityEngine
         HideAndDontSave = 61
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>Thrown when a destroyed object is used.</summary>
+    public class MissingReferenceException : System.Exception
+    {
+        public MissingReferenceException(string message) : base(message)
+        {
+        }
+    }
+}
