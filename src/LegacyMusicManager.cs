@@ -7,9 +7,10 @@ using System;
 using System.Linq;
 using UnityEngine.SceneManagement;
 using Game.Utilities;
+using Game;
 
 [Prefab]
-[RequireComponent(typeof(AudioClip))]
+[RequireComponent(typeof(AudioSource))]
 public class LegacyMusicManager : GlobalBehaviour<LegacyMusicManager>
 {
 	[System.Serializable]
@@ -62,7 +63,7 @@ public class LegacyMusicManager : GlobalBehaviour<LegacyMusicManager>
 		DontDestroyOnLoad(gameObject);
 		player = GetComponent<AudioSource>();
 		SetupVolume(MusicVolumeMixer, "MusicVolume");
-		SetupVolume(MusicVolumeMixer, "SFXVolume");
+		SetupVolume(SFXVolumeMixer, "SFXVolume");
 		CheckMapMusic();
 		// OnDestroy removes this handler, so a destroyed copy is not called on later scene
 		// changes.

@@ -17,7 +17,7 @@ namespace Game.Gameplay
         public IEnumerator Execute(IDictionary<string,Object> parameters = null)
         {
             // The blur starts together with the fade-in and ends before the fade-out.
-            GlobalBehaviour<BackgroundBlurEffect>.Instance.StartBlur(1f);
+            StartCoroutine(GlobalBehaviour<BackgroundBlurEffect>.Instance.StartBlur(1f));
             openSound.Play();
             yield return CanvasGroup.DOFade(1, 1).WaitForCompletion();
             // Each letter waits for a press, then plays its Disappear animation before the next.
@@ -26,7 +26,7 @@ namespace Game.Gameplay
                 yield return StartCoroutine(IControl.WaitForInput());
                 yield return StartCoroutine(letter.PlayAndWait("Disappear"));
             }
-            GlobalBehaviour<BackgroundBlurEffect>.Instance.EndBlur(1);
+            StartCoroutine(GlobalBehaviour<BackgroundBlurEffect>.Instance.EndBlur(1));
 
             yield return CanvasGroup.DOFade(0, 1).WaitForCompletion();
 
