@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>Small helpers on strings, numbers, collections and components used all over the game.</summary>
@@ -61,4 +62,26 @@ public static class CoreExtensions
     public static T Sample<T>(this IList<T> items) => items[UnityEngine.Random.Range(0, items.Count)];
 
     public static bool In<T>(this T value, params T[] options) => options.Contains(value);
+
+    /// <summary>Copies the serialized fields that other's own type declares (not the engine base's) onto this component of the same type.</summary>
+    public static T GetCopyOf<T>(this Component component, T other) where T : Component
+    {
+        for (var type = other.GetType(); type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType)
+        {
+            foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if ((field.Attributes & (FieldAttributes.InitOnly | FieldAttributes.NotSerialized)) == 0)
+                {
+                    field.SetValue(component, field.GetValue(other));
+                }
+            }
+        }
+        return component as T;
+    }
+
+    /// <summary>Moves the left edge to the given distance from its anchor.</summary>
+    public static void SetLeft(this RectTransform rect, float left) => rect.offsetMin = new Vector2(left, rect.offsetMin.y);
+
+    /// <summary>Moves the right edge to the given distance inside its anchor.</summary>
+    public static void SetRight(this RectTransform rect, float right) => rect.offsetMax = new Vector2(-right, rect.offsetMax.y);
 }

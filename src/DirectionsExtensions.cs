@@ -1,4 +1,5 @@
 using UnityEngine;
+using Game.Utilities;
 
 public static class DirectionsExtensions {
 

@@ -7,6 +7,7 @@ using System;
 using System.Linq;
 using UnityEngine.SceneManagement;
 using Game.Utilities;
+using Game;
 
 [Prefab]
 [RequireComponent(typeof(AudioClip))]

@@ -1,6 +1,7 @@
 using MimeDex.EventSystem;
 using MimeDex.Extensions;
 using Game.UI;
+using Game;
 using System;
 using UnityEngine;
 

@@ -3,6 +3,7 @@ namespace Game
 	using DG.Tweening;
 	using MimeDex.Extensions;
 	using Game.Effects.Text;
+	using Game.UI;
 	using System.Collections;
 	using TMPro;
 	using UnityEngine;

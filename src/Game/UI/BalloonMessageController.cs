@@ -9,7 +9,6 @@ using MimeDex.EventSystem;
 using System.Collections.Generic;
 using System.Linq;
 using I2.Loc;
-using Game.Setup;
 using Coffee.UIExtensions;
 using Game.Audio;
 

@@ -175,7 +175,7 @@ namespace Game.UI
     /// </summary>
     private float GetWidowScore()
     {
-      if (!textComponent.HasWhitespaces())
+      if (!TextMeshExtensions.HasWhitespaces())
       {
         //If there are no whitespaces, is single word, big _and_ displayed on the unique line, does not consider a widow
         return 1f;

@@ -30,6 +30,7 @@ namespace Game.UI
     {
         Circle,
         Rect,
+        Rectangle = Rect,
     }
 
     /// <summary>

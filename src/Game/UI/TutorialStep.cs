@@ -172,7 +172,7 @@ namespace Game.UI {
 			switch (Type){
 
 				case TutorialTypes.Box:
-					return Singleton<Game.UI.Dialog.DialogPopup>.Instance.ShowRoutine(Translation);						
+					return Singleton<Game.UI.Dialog.DialogPopup>.Instance.ShowRoutine(Translation, null);						
 	
 				case TutorialTypes.BlackText:
 					// Black text shows no arrow tab (scale 0) and never pauses the game.

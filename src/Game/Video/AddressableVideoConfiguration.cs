@@ -71,7 +71,7 @@ namespace Game.Video
             [SerializeField]
             protected float duration;
 
-			[TermsEditor(termPrefix: "$Cutscene")]
+			[TermsEditor(filter: "$Cutscene")]
             [SerializeField]
             protected LocalizedString text;
 

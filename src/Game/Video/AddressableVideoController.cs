@@ -10,7 +10,6 @@ using I2.Loc;
 using MimeDex.Extensions;
 using Game.UI;
 using Game.Audio;
-using Game.Extensions;
 using Game.Utilities;
 
 namespace Game.Video

@@ -2,6 +2,7 @@ using System.Xml;
 using UnityEngine;
 using MimeDex.Extensions;
 using Game.UI;
+using Game;
 using static VectorExtensions;
 using static CoreExtensions;
 

@@ -16,7 +16,29 @@ namespace MimeDex.Extensions
         }
     }
 
-    /// <summary>Starting and stopping coroutines that keep their state.</summary>
+    /// <summary>A coroutine that keeps the last value of type T its routine yields.</summary>
+    public class Coroutine<T>
+    {
+        public T Value { get; private set; }
+        public Coroutine coroutine;
+
+        internal IEnumerator Run(IEnumerator routine)
+        {
+            while (routine.MoveNext())
+            {
+                if (routine.Current is T value)
+                {
+                    Value = value;
+                }
+                else
+                {
+                    yield return routine.Current;
+                }
+            }
+        }
+    }
+
+    /// <summary>Starting and stopping coroutines that keep their state or their result.</summary>
     public static class StatefulCoroutineExtensions
     {
         public static StatefulCoroutine StartStatefulCoroutine(this MonoBehaviour owner, IEnumerator routine)
@@ -24,6 +46,13 @@ namespace MimeDex.Extensions
             var state = new StatefulCoroutine();
             state.coroutine = owner.StartCoroutine(state.Run(routine));
             return state;
+        }
+
+        public static Coroutine<T> StartCoroutine<T>(this MonoBehaviour owner, IEnumerator routine)
+        {
+            var typed = new Coroutine<T>();
+            typed.coroutine = owner.StartCoroutine(typed.Run(routine));
+            return typed;
         }
 
         /// <summary>Stops the coroutine; with complete it then counts as complete.</summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MimeDex.EventSystem.SceneManagement;
 using InControl;
 using Game.Utilities.StateX;
 using MimeDex.EventSystem;

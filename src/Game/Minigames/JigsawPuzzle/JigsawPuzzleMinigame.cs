@@ -7,6 +7,7 @@ namespace Game.Minigames.JigsawPuzzle
     public enum JigsawPuzzleStates
     {
         Opening,
+        None = Opening,
         Ready,
         Tutorial,
         Gameplay,

@@ -1,6 +1,5 @@
 using System.Collections;
 using DG.Tweening;
-using Game.Source.Effects.PostProcessing.Scripts;
 using Game.Utilities;
 using Game.Utilities.StateX;
 using UniRx;

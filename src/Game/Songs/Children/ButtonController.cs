@@ -3,6 +3,7 @@ using MimeDex.EventSystem;
 using Unity.CustomSerialization;
 using UnityEngine;
 using UnityEngine.UI;
+using MovementOrientation = Game.Songs.Children.ButtonOrientation;
 
 namespace Game.Songs.Children
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
 using MimeDex.Extensions;
-using Game.Utilities.SpineControllers;
 using Game.Utilities.View;
 using UnityEngine;
 using UnityEngine.Events;

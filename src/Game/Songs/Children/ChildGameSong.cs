@@ -17,6 +17,7 @@ namespace Game.Songs.Children
     public enum Statuses
     {
         Preparing,
+        Initialized = Preparing,
         Tutorial,
         Started,
         Completed,

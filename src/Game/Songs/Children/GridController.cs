@@ -13,7 +13,6 @@ namespace Game.Songs.Children {
   using Gameplay;
 
   using UI;
-  using UI.Slices;
 
   using Utilities;
   using Utilities.StateX;

@@ -6,6 +6,7 @@ namespace Game.Songs.Children {
   using UI;
   using Utilities.StateX;
 
+#if false // a second copy of Statuses (ChildGameSong.cs holds the one built)
   /// <summary>
   /// Preparing is the state after Dispose; Completed, Failed and Skip end the puzzle loop in
   /// GridController.
@@ -18,6 +19,7 @@ namespace Game.Songs.Children {
     Failed,
     Skip
   }
+#endif
 
   public class GridService: BaseService {
     public Statuses Status;

@@ -6,14 +6,12 @@ namespace Game.Songs.Children {
   using Songs;
 
   using UI;
-  using UI.Slices;
 
   using Utilities;
   using Gameplay;
 
   using MimeDex.Extensions;
   using MimeDex.EventSystem;
-  using Utilities.Zallelia;
 
   public static class GridSpawner {
     public static RectTransform Spawn(GameObject prefab, YarnGrid grid, Transform parent, Vector2 position) {

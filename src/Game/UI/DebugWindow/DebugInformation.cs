@@ -2,7 +2,6 @@ using UnityEngine;
 using TMPro;
 using MimeDex.EventSystem;
 using MimeDex.EventSystem.Inputs;
-using MimeDex.EventSystem.MapSystem;
 using MimeDex.Extensions;
 using Game.Utilities.StateX;
 

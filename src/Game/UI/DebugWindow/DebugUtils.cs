@@ -1,13 +1,9 @@
 using UnityEngine;
 using MimeDex.Extensions;
-using MimeDex.EventSystem.MapSystem;
 using MimeDex.SaveStorage;
 using UniRx;
-using Game.Scripting;
 using static SaveSyncManager;
 using Game.Audio;
-using Game.Constants;
-using Game.Assets;
 using Game.Abilities;
 using Game.Utilities.StateX;
 

@@ -10,7 +10,6 @@ using MimeDex.EventSystem.Inputs;
 using MimeDex.Extensions;
 using Game.Audio;
 
-using static Game.Constants.SoundFX;
 
 namespace Game.UI.Dialog
 {

@@ -1,5 +1,4 @@
 using Game.Effects.Text;
-using Game.Effects.Text.MonoBehaviours;
 using System;
 using System.Collections;
 using System.Collections.Generic;

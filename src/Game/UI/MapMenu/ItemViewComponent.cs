@@ -3,7 +3,6 @@ using MimeDex.EventSystem;
 using MimeDex.Extensions;
 using Game.Utilities;
 using Game.Utilities.View;
-using LP;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

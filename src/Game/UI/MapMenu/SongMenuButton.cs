@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using MimeDex.EventSystem;
-using LP;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

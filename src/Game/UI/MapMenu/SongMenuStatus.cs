@@ -7,6 +7,7 @@ namespace Game.UI.MapMenu
     {
         Base,
         Active,
+        Selected = Active,
         Inactive,
         Hover,
     }

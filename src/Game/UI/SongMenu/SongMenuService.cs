@@ -11,9 +11,9 @@ namespace Game.UI.SongMenu
         /// Set on every status change and cleared only by Ready, so one transition must finish
         /// before the next is accepted.
         /// </summary>
-        public ReactiveProperty<bool> IsTransitioning { get; private set; } = Obs(false);
+        public ReactiveProperty<bool> IsTransitioning { get; private set; } = false.Obs();
 
-        public ReactiveProperty<SongMenuStatus> Status { get; private set; } = Obs(SongMenuStatus.Closed);
+        public ReactiveProperty<SongMenuStatus> Status { get; private set; } = SongMenuStatus.Closed.Obs();
 
         public bool IsOpen
         {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JalvoTec.SaveStorage;
 using Game.Utilities;
-using CoreUtils;
 using JetBrains.Annotations;
 using Debug = UnityEngine.Debug;
 

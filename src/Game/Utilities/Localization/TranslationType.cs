@@ -1,7 +1,5 @@
 using System;
 using System.Xml;
-using CoreUtils;
-using Core.Trigger;
 using JetBrains.Annotations;
 using static Game.Utilities.Localization.TranslationType;
 

@@ -158,6 +158,7 @@ namespace Game.Songs.Mother.Minigame
     public enum RefreshTypes
     {
         OnUpdate,
+        Always = OnUpdate,
         OnStart,
         OnChange,
     }

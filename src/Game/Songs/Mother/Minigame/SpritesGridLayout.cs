@@ -87,7 +87,7 @@ namespace Game.Songs.Mother.Minigame
             var width = Padding.Horizontal;
             var height = Padding.Vertical;
 
-            if (Placement == global::Placements.Horizontal)
+            if (Placement == Placements.Horizontal)
             {
                 width += itemWidth * ItemsPerRow;
                 // Only the last full row is counted: ItemsPerRow 3 with 3 children gives 1 row,
@@ -104,8 +104,8 @@ namespace Game.Songs.Mother.Minigame
             {
                 // Horizontal placement fills rows left to right, so child 4 at 3 per row lands at
                 // x 1, y 1.
-                int x = (Placement == global::Placements.Horizontal) ? i % ItemsPerRow : i / ItemsPerRow;   // 0, 1, 2 ... Grid.Width - 1
-                int y = (Placement == global::Placements.Vertical) ? i % ItemsPerRow : i / ItemsPerRow;     // 0, 1, 2 ... Grid.Height - 1
+                int x = (Placement == Placements.Horizontal) ? i % ItemsPerRow : i / ItemsPerRow;   // 0, 1, 2 ... Grid.Width - 1
+                int y = (Placement == Placements.Vertical) ? i % ItemsPerRow : i / ItemsPerRow;     // 0, 1, 2 ... Grid.Height - 1
 
                 // Odd and even rows or columns get their own shift, which allows staggered
                 // layouts; DivMod is used so the parity test keeps working for negative values.
