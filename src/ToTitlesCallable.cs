@@ -1,6 +1,5 @@
 using Game.Audio;
 using MimeDex.Extensions;
-using MimeDex.UI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MimeDex.Extensions;
+using Unity.CustomSerialization;
 
 namespace MimeDex.EventSystem
 {
@@ -70,10 +71,10 @@ namespace MimeDex.EventSystem
         [Serializable]
         public class MapData
         {
-            public Dictionary<int, int> variables = new Dictionary<int, int>();
-            public Dictionary<int, int> switches = new Dictionary<int, int>();
-            public Dictionary<int, int> collectibles = new Dictionary<int, int>();
-            public Dictionary<int, int> notes = new Dictionary<int, int>();
+            public SerializableDictionary<int, int> variables = new SerializableDictionary<int, int>();
+            public SerializableDictionary<int, int> switches = new SerializableDictionary<int, int>();
+            public SerializableDictionary<int, int> collectibles = new SerializableDictionary<int, int>();
+            public SerializableDictionary<int, int> notes = new SerializableDictionary<int, int>();
         }
 
         /// <summary>Raised with (new state, old state) on every set of State, also when the value is unchanged.</summary>

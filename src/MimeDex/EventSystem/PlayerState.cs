@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MimeDex.Extensions;
+using Unity.CustomSerialization;
 
 namespace MimeDex.EventSystem
 {
@@ -11,9 +12,9 @@ namespace MimeDex.EventSystem
         [Serializable]
         public class PlayerData
         {
-            public Dictionary<int, int> items = new Dictionary<int, int>();
+            public SerializableDictionary<int, int> items = new SerializableDictionary<int, int>();
 
-            public PlayerData Clone() => new PlayerData { items = new Dictionary<int, int>(items) };
+            public PlayerData Clone() => new PlayerData { items = new SerializableDictionary<int, int>(items) };
         }
 
         PlayerData data = new PlayerData();

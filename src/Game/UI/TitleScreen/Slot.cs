@@ -5,8 +5,6 @@ using MimeDex.Extensions;
 using MimeDex.IControl;
 using Game.Gameplay;
 using Game.UI.Utils;
-using Game.Utilities.Components;
-using Game.Utilities.Extensions;
 using Game.Utilities.View;
 using I2.Loc;
 using InControl;

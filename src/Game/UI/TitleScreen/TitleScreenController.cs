@@ -7,7 +7,6 @@ using Game.Effects.Cinemachine;
 using Game.Effects.Text;
 using Game.Effects.Text.MonoBehaviours;
 using Game.UI.Utils;
-using Game.Utilities.Components;
 using Game.Utilities.View;
 using InControl;
 using System.Collections;
