@@ -1,5 +1,6 @@
 using MimeDex.EventSystem;
 using MimeDex.Extensions;
+using Game;
 using Game.UI;
 using System;
 using UnityEngine;
@@ -35,9 +36,7 @@ public class XmlInterpreterEvents : IStartupEvent
 		eventPrepareSubscription = GameEventBus.Subscribe(GameEventBus.EventNames.PrepareInterpreterEvent);
 		eventPrepareSubscription.On(OnEventPrepare);
 
-		// Subscribes to the prepare event, the same one as above, so OnEventStart runs on prepare
-		// too.
-		eventStartSubscription = GameEventBus.Subscribe(GameEventBus.EventNames.PrepareInterpreterEvent);
+		eventStartSubscription = GameEventBus.Subscribe(GameEventBus.EventNames.EventNameStart);
 		eventStartSubscription.On(OnEventStart);
 
 		eventAdjustOrientationSubscription = GameEventBus.Subscribe(GameEventBus.EventNames.AdjustInterpreterEventOrientation);

@@ -1,6 +1,4 @@
 using MimeDex.Extensions;
-using Game.Characters;
-using Game.Effects.CameraEffects;
 using Game.UI;
 using System.Xml;
 using UnityEngine;

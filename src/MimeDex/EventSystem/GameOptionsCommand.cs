@@ -1,7 +1,7 @@
 using System.Xml;
 using MimeDex.Extensions;
 using Game.Audio;
-using Game.Characters;
+using Game;
 using Game.Utilities;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml;
 using MimeDex.Extensions;
 using Game.Audio;
-using Game.Characters;
 using UnityEngine;
 
 namespace MimeDex.EventSystem

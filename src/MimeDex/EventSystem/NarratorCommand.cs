@@ -1,6 +1,7 @@
 using System.Xml;
 using UnityEngine;
 using MimeDex.Extensions;
+using Game;
 using Game.UI;
 using static VectorExtensions;
 using static CoreExtensions;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Xml;
 using UnityEngine;
 using MimeDex.Extensions;
-using Game.Extensions;
 
 namespace MimeDex.EventSystem
 {
