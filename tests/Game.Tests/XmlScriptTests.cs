@@ -52,7 +52,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NodesAreSkippedByTheirConditionOrDisabledAndQuestRunsItsChildren()
+        public void NodesAreSkippedByTheirConditionOrDisabledAndQuestRunsItsFirstChild()
         {
             var mapEvent = MapEvent(
                 "<page><eval if='S[1]==1'>V[11]=1</eval><eval disabled=''>V[12]=1</eval><eval if='S[1]==0'>V[13]=1</eval>" +
@@ -61,7 +61,7 @@ namespace Game.Tests
             mapEvent.Run();
             Frames(2);
 
-            Assert.True(Holds("V[11]==0 && V[12]==0 && V[13]==1 && V[14]==1 && V[15]==1"));
+            Assert.True(Holds("V[11]==0 && V[12]==0 && V[13]==1 && V[14]==1 && V[15]==0"));
         }
 
         [Fact]

@@ -161,12 +161,12 @@ namespace MimeDex.EventSystem
             onEnd?.Invoke();
         }
 
-        /// <summary>Runs the node and its following siblings.</summary>
-        public Coroutine Evaluate(XmlNode node) => StartCoroutine(RunNodes(node));
+        /// <summary>Runs the one node a command hands over (the chosen branch's or the quest's first child).</summary>
+        public Coroutine Evaluate(XmlNode node) => StartCoroutine(RunNodes(node, true));
 
-        IEnumerator RunNodes(XmlNode node)
+        IEnumerator RunNodes(XmlNode node, bool single = false)
         {
-            for (; node != null; node = node.NextSibling)
+            for (; node != null; node = single ? null : node.NextSibling)
             {
                 var condition = node.Attributes?["if"];
                 if (node.NodeType != XmlNodeType.Element || node.Attributes["disabled"] != null || (condition != null && !ConditionParser.ParseExpression(condition.Value)))
