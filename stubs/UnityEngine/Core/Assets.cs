@@ -37,6 +37,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Cloner.InitSerializedDefaults(so, 0);
             Awaken(so);
             return so;
         }

@@ -121,6 +121,46 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Gives a new script's serialized fields what Unity's serializer gives them: empty strings, arrays and lists,
+        /// and a new instance of each serializable class.</summary>
+        internal static void InitSerializedDefaults(object obj, int depth)
+        {
+            for (var type = obj.GetType(); type != null && type != typeof(object) && type.Assembly != EngineAssembly; type = type.BaseType)
+            {
+                foreach (var f in type.GetFields(Fields))
+                {
+                    if (f.IsInitOnly || f.IsLiteral || !IsSerialized(f) || f.GetValue(obj) != null)
+                    {
+                        continue;
+                    }
+                    var t = f.FieldType;
+                    object value = null;
+                    if (t == typeof(string))
+                    {
+                        value = "";
+                    }
+                    else if (t.IsArray)
+                    {
+                        value = Array.CreateInstance(t.GetElementType(), 0);
+                    }
+                    else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        value = Activator.CreateInstance(t);
+                    }
+                    else if (depth < 7 && t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
+                        && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    {
+                        value = Activator.CreateInstance(t, true);
+                        InitSerializedDefaults(value, depth + 1);
+                    }
+                    if (value != null)
+                    {
+                        f.SetValue(obj, value);
+                    }
+                }
+            }
+        }
+
         static bool IsSerialized(FieldInfo f)
         {
             if (f.IsStatic)

@@ -94,6 +94,7 @@ namespace UnityEngine
         internal Component AttachNew(Type type)
         {
             var c = (Component)Activator.CreateInstance(type, true);
+            Cloner.InitSerializedDefaults(c, 0);
             c.Attach(this);
             if (c is Transform t)
             {
