@@ -3,7 +3,6 @@ using Game;
 using Game.Actors;
 using Game.Audio;
 using Game.Interaction;
-using Game.Managers;
 using Game.Player;
 using Game.UI;
 using Game.Utilities;
@@ -110,9 +109,7 @@ public class BDDRunner : Global<BDDRunner>
         yield return null;
 
         _button[button] = true;
-        // The down flag is never cleared, so GetButtonDown keeps returning true for a button once
-        // it has been pressed.
-        _buttonDown[button] = true;
+        _buttonDown[button] = false;
         yield return new WaitForSeconds(time);
 
         _button[button] = false;

@@ -1,3 +1,4 @@
+using Game.Utilities;
 using UnityEngine;
 
 public static class DirectionsExtensions {

@@ -12,7 +12,7 @@ public class DropdownCloseController : MonoBehaviour, IPointerClickHandler, ISub
 
 	public void OnPointerClick(PointerEventData eventData)
 	{
-		if (IControl.IControl.Mode == IControl.IControl.Modes.Mouse)
+		if (IControl.Mode == IControl.Modes.Mouse)
 		{
 			// Clicks on the header alternate, so every second click hides the list.
 			isOpen = !isOpen;
@@ -27,13 +27,13 @@ public class DropdownCloseController : MonoBehaviour, IPointerClickHandler, ISub
 
 	public void OnSubmit(BaseEventData eventData)
 	{
-		if (IControl.IControl.Mode == IControl.IControl.Modes.Buttons)
+		if (IControl.Mode == IControl.Modes.Buttons)
 			isOpen = true;
 	}
 
     public void OnSelect(BaseEventData eventData)
     {
-		if (IControl.IControl.Mode == IControl.IControl.Modes.Buttons)
+		if (IControl.Mode == IControl.Modes.Buttons)
 				isOpen = false;
     }
 
@@ -47,13 +47,13 @@ public class DropdownCloseController : MonoBehaviour, IPointerClickHandler, ISub
 		if (!isOpen) return;
 
 		// While open, any mouse press or cancel closes the list.
-		if (IControl.IControl.GetMouseButtonDown(0))
+		if (IControl.GetMouseButtonDown(0))
 		{
 			dropdown.Hide();
 			isOpen = false;
 		}
 
-		if (IControl.IControl.Actions.Cancel.WasPressed)
+		if (IControl.Actions.Cancel.WasPressed)
 		{
 			dropdown.Hide();
 			isOpen = false;

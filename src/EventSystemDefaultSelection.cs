@@ -29,7 +29,7 @@ public class EventSystemDefaultSelection : MonoBehaviour
 	{
         // In mouse mode the selection is cleared, except input fields, which must stay selected to
         // receive typing.
-        if (DisableSelectionWithMouse && IControl.IControl.Mode == IControl.IControl.Modes.Mouse && eventSystem.currentSelectedGameObject != null)
+        if (DisableSelectionWithMouse && IControl.Mode == IControl.Modes.Mouse && eventSystem.currentSelectedGameObject != null)
             if (eventSystem.currentSelectedGameObject.GetComponent<InputField>() == null)
                 eventSystem.SetSelectedGameObject(null);
 
@@ -38,7 +38,7 @@ public class EventSystemDefaultSelection : MonoBehaviour
 			EventSystemSelectionUtils.HandleUnselected(target);
 
 		// Cancel moves focus to, or clicks, SelectOnCancel.
-		if (SelectOnCancel != null && IControl.IControl.Actions.Cancel.WasPressed)
+		if (SelectOnCancel != null && IControl.Actions.Cancel.WasPressed)
 		{
 			eventSystem.SelectOrClickGameObject(SelectOnCancel);
 		}

@@ -24,7 +24,7 @@ public static class EventSystemSelectionUtils
 	/// it selected.
 	/// </summary>
 	public static bool HandleUnselected(GameObject defaultSelection) {
-		if (IControl.IControl.Mode == IControl.IControl.Modes.Mouse)
+		if (IControl.Mode == IControl.Modes.Mouse)
 			return false;
 
 		if (EventSystem.current == null)
@@ -41,7 +41,7 @@ public static class EventSystemSelectionUtils
 	}
 
 	public static bool Evaluate(EventSystem eventSystem, GameObject target) {
-		if (IControl.IControl.Mode == IControl.IControl.Modes.Mouse)
+		if (IControl.Mode == IControl.Modes.Mouse)
 			return false;
 
 		// Mutes UI sounds for this programmatic change.

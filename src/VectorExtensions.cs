@@ -41,4 +41,8 @@ public static class VectorExtensions
 
     /// <summary>The vector written in the text.</summary>
     public static Vector2 FromString(this Vector2 vector, string text) => text.AsVector2();
+
+    /// <summary>Left or Right by the sign of x; Undefined for a vertical vector.</summary>
+    public static Directions ToDirection2(this Vector2 vector)
+        => vector.x < 0 ? Directions.Left : vector.x > 0 ? Directions.Right : Directions.Undefined;
 }

@@ -39,9 +39,8 @@ namespace Game.Utilities {
 
             get {
 
-                // Builds a flag set from the input mode; a mode that is neither Desktop nor Mobile
-                // gives no flags, so all are disabled.
-                return ( IControl.Mode == IControl.Modes.Desktop ? GameConfigurations.Desktop : 0 ) | ( IControl.Mode == IControl.Modes.Mobile ? GameConfigurations.Mobile : 0 );
+                // Builds a flag set from the input mode: Mouse or Joypad.
+                return ( IControl.Mode == IControl.Modes.Mouse ? GameConfigurations.Mouse : 0 ) | ( IControl.Mode == IControl.Modes.Joypad ? GameConfigurations.Joypad : 0 );
             }
         }
 
