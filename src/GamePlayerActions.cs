@@ -1,6 +1,5 @@
 using System.Linq;
 using InControl;
-using MimeDex.IControl;
 using UnityEngine;
 
 /// <summary>The joypad's (and keyboard's) actions of the game, with the virtual cursor and its attraction points.</summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Game.Interaction;
 using InControl;
-using MimeDex.IControl;
 using UnityEngine;
 
 /// <summary>

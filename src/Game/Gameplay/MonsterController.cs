@@ -6,7 +6,6 @@ using UnityEngine;
 using MimeDex.EventSystem;
 using MimeDex.Extensions;
 using DG.Tweening.Core;
-using MimeDex.IControl;
 using System;
 
 namespace Game.Gameplay

@@ -74,7 +74,7 @@ namespace MimeDex.EventSystem
         {
             if (value == GAMESTATES.Game)
             {
-                if (SongAttractionPointDisabled || global::IControl.Mode == Modes.FreePlay)
+                if (SongAttractionPointDisabled || IControl.Mode == Modes.FreePlay)
                 {
                     return;
                 }
@@ -110,7 +110,7 @@ namespace MimeDex.EventSystem
         /// <summary>
         /// The UI only blocks interaction in free play mode.
         /// </summary>
-        public bool IsOverUI => global::IControl.Mode == Modes.FreePlay && CursorUtils.IsOverUI;
+        public bool IsOverUI => IControl.Mode == Modes.FreePlay && CursorUtils.IsOverUI;
 
         public bool HasInteractiveActivation() => Parent.HasInteractiveActivation();
 
@@ -229,7 +229,7 @@ namespace MimeDex.EventSystem
         {
             UpdateMouseEvents();
 
-            if (IsCursorAvailable && global::IControl.GetPrimaryButtonDown())
+            if (IsCursorAvailable && IControl.GetPrimaryButtonDown())
             {
                 CheckMouseClick();
             }
@@ -245,7 +245,7 @@ namespace MimeDex.EventSystem
         /// <summary>
         /// The mouse counts in free play. Otherwise a visible joypad cursor is required.
         /// </summary>
-        private bool IsCursorAvailable => global::IControl.Mode == Modes.FreePlay || Global<JoypadStateManager>.Instance.IsCursorVisible;
+        private bool IsCursorAvailable => IControl.Mode == Modes.FreePlay || Global<JoypadStateManager>.Instance.IsCursorVisible;
 
         #endregion Mouse interaction
 

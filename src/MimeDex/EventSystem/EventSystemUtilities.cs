@@ -16,7 +16,7 @@ namespace MimeDex.EventSystem
                 var system = UnityEngine.EventSystems.EventSystem.current;
                 if (system != null)
                 {
-                    system.RaycastAll(new PointerEventData(system) { position = global::IControl.cursorPosition }, results);
+                    system.RaycastAll(new PointerEventData(system) { position = IControl.cursorPosition }, results);
                 }
                 return results;
             }

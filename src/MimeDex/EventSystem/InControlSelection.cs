@@ -55,7 +55,7 @@ namespace MimeDex.EventSystem
 
         private void Update()
         {
-            var actions = global::IControl.Actions;
+            var actions = IControl.Actions;
             var from = Current.Value;
             if (from == null)
             {

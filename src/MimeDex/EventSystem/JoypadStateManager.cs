@@ -72,12 +72,12 @@ namespace MimeDex.EventSystem
 
         public void Init()
         {
-            global::IControl.OnInputChanged -= OnInputChanged;
-            global::IControl.OnInputChanged += OnInputChanged;
+            IControl.OnInputChanged -= OnInputChanged;
+            IControl.OnInputChanged += OnInputChanged;
             State = JoypadStates.Free;
         }
 
-        void OnDestroy() => global::IControl.OnInputChanged -= OnInputChanged;
+        void OnDestroy() => IControl.OnInputChanged -= OnInputChanged;
 
         void OnInputChanged()
         {

@@ -2,7 +2,6 @@ using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using MimeDex.EventSystem;
 using MimeDex.Extensions;
-using MimeDex.IControl;
 using Game.Gameplay;
 using Game.UI.Utils;
 using Game.Utilities.View;

@@ -1,6 +1,5 @@
 using MimeDex.EventSystem;
 using MimeDex.Extensions;
-using MimeDex.IControl;
 using Game.UI.Utils;
 using InControl;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Game.Utilities.View;
-using MimeDex.IControl;
 using TMPro;
 using UnityEngine;
 

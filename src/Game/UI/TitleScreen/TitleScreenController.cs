@@ -1,7 +1,6 @@
 using DG.Tweening;
 using MimeDex.EventSystem;
 using MimeDex.Extensions;
-using MimeDex.IControl;
 using Game.Audio;
 using Game.Effects.Cinemachine;
 using Game.Effects.Text;
