@@ -31,4 +31,10 @@ namespace Game.Utilities {
             return new Vector2 (Screen.width, Screen.height);
         }
     }
+
+    /// <summary>The screen shapes the layouts are made for.</summary>
+    public static class DefaultAspectRatios {
+
+        public const float ASPECT_RATIO_16_9 = 16f / 9f;
+    }
 }

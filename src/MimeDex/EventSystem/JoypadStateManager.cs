@@ -18,7 +18,6 @@ namespace MimeDex.EventSystem
         None = Free,
         MOUSE_AND_KEYBOARD = Free,
         MINIGAME = Free,
-        Handheld = Free,
         Menu = Free,
         ItemsSelection = Free,
 
@@ -39,6 +38,7 @@ namespace MimeDex.EventSystem
         /// <summary>The held item is combined with another one, picked with the left stick.</summary>
         Items,
         TransformLeftStick = Items,
+        Handheld = Items,
 
         /// <summary>The joypad's marks on the map are hidden.</summary>
         HIDDEN

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using I2.Loc;
 using UnityEngine;
 
@@ -8,6 +9,12 @@ namespace MimeDex.EventSystem
     public interface ITranslatable
     {
         T GetComponent<T>();
+    }
+
+    /// <summary>An asset that names the translation terms it uses.</summary>
+    public interface IUsingTranslations
+    {
+        IEnumerable<string> GetLocalizedKeys();
     }
 
     /// <summary>Translation shortcuts of translatable objects.</summary>

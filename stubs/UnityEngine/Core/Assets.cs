@@ -69,6 +69,14 @@ namespace UnityEngine
 
         public static Object Load(string path, Type type)
         {
+            if (typeof(GameObject).IsAssignableFrom(type) || type == typeof(Object))
+            {
+                var prefab = Prefabs.Load(Path.Combine(Folder, path + ".prefab"));
+                if (prefab != null)
+                {
+                    return prefab;
+                }
+            }
             if (typeof(TextAsset).IsAssignableFrom(type) || type == typeof(Object))
             {
                 foreach (var ext in TextExtensions)

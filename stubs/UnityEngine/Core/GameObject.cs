@@ -35,13 +35,20 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Used by the cloner: an empty object that gets its components from the original.</summary>
-        internal GameObject(string name, bool empty)
+        /// <summary>An empty object: one the cloner fills from its original, or (not in the world) part of a prefab asset.</summary>
+        internal GameObject(string name, bool empty, bool asset = false)
         {
             this.name = name;
+            isAsset = asset;
             sceneOfRoot = SceneManager.GetActiveScene();
-            EngineLoop.Register(this);
+            if (!asset)
+            {
+                EngineLoop.Register(this);
+            }
         }
+
+        /// <summary>Part of a prefab asset: never awake, never found, only instantiated.</summary>
+        internal bool isAsset;
 
         public Transform transform { get; internal set; }
 
@@ -53,7 +60,7 @@ namespace UnityEngine
 
         public bool activeSelf => active;
 
-        public bool activeInHierarchy => active && !destroyed && (transform == null || transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => active && !destroyed && !isAsset && (transform == null || transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public bool isStatic { get; set; }
 

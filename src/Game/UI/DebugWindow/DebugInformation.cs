@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using MimeDex.EventSystem;
-using MimeDex.EventSystem.Inputs;
 using MimeDex.Extensions;
 using Game.Utilities.StateX;
 

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using MimeDex.EventSystem;
 using static MimeDex.EventSystem.InventoryDatabase;
-using MimeDex.EventSystem.Inputs;
 using MimeDex.Extensions;
 using Game.Audio;
 

@@ -66,7 +66,7 @@ namespace Game.UI.MapMenu
             Glow.sprite = Item.IconGlow;
             // Counts of 0 or 1 show no text; 3 shows "x3".
             Amount.text = GetProp<int>("Amount") > 1 ? "x{0}".FormatWith(GetProp<int>("Amount")) : string.Empty;
-            Label.text = Translation("{0}/Name".FormatWith(Item.Name));
+            Label.text = this.Translation("{0}/Name".FormatWith(Item.Name));
             LabelContainer.gameObject.SetActive(false);
         }
 
@@ -166,7 +166,7 @@ namespace Game.UI.MapMenu
 
         private void UpdateTranslation(string language)
         {
-            Label.text = Translation("{0}/Name".FormatWith(Item.Name));
+            Label.text = this.Translation("{0}/Name".FormatWith(Item.Name));
         }
 
         void OnLayoutChangeX(float x)

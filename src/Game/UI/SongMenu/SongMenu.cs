@@ -7,7 +7,6 @@ using UniRx;
 using Game.Audio;
 using MimeDex.Extensions;
 using MimeDex.EventSystem;
-using MimeDex.EventSystem.Inputs;
 using Game.Utilities;
 using Game.Utilities.StateX;
 using static SaveSyncManager;

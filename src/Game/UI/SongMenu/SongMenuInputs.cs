@@ -1,4 +1,3 @@
-using MimeDex.EventSystem.Inputs;
 using UnityEngine;
 using Game.Abilities;
 using Game.Utilities.StateX;
