@@ -77,6 +77,14 @@ namespace UnityEngine
                     return prefab;
                 }
             }
+            var image = Path.Combine(Folder, path + ".png");
+            if ((type == typeof(Sprite) || type == typeof(Texture2D)) && File.Exists(image))
+            {
+                // Art is not shipped: a blank placeholder of the image's size stands for it.
+                var header = File.ReadAllBytes(image);
+                var texture = new Texture2D(BigEndian(header, 16), BigEndian(header, 20)) { name = Path.GetFileName(path) };
+                return type == typeof(Texture2D) ? texture : (Object)Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+            }
             if (typeof(TextAsset).IsAssignableFrom(type) || type == typeof(Object))
             {
                 foreach (var ext in TextExtensions)
@@ -90,6 +98,8 @@ namespace UnityEngine
             }
             return null;
         }
+
+        static int BigEndian(byte[] b, int at) => b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3];
 
         public static T[] LoadAll<T>(string path) where T : Object
         {
