@@ -1,4 +1,3 @@
-using Game.Utilities;
 using UnityEngine;
 using Game.Utilities;
 

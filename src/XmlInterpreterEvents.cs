@@ -1,6 +1,5 @@
 using MimeDex.EventSystem;
 using MimeDex.Extensions;
-using Game;
 using Game.UI;
 using Game;
 using System;

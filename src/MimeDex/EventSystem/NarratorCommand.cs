@@ -1,7 +1,6 @@
 using System.Xml;
 using UnityEngine;
 using MimeDex.Extensions;
-using Game;
 using Game.UI;
 using Game;
 using static VectorExtensions;
