@@ -109,9 +109,17 @@ namespace UnityEngine.AddressableAssets
             m_AssetGUID = guid;
         }
 
-        /// <summary>The stand-in's: a reference to the given object (what the inspector would set), under the given key or a new one.</summary>
+        /// <summary>
+        /// The stand-in's: a reference to the given object (what the inspector would set), under the given key or a new one. A game
+        /// object built inactive (so none of it woke) becomes the prefab asset: out of the world, instantiated active.
+        /// </summary>
         public AssetReference(Object asset, string key = null) : this(key ?? Guid.NewGuid().ToString("N"))
         {
+            if (asset is GameObject prefab && !prefab.activeSelf)
+            {
+                prefab.isAsset = true;
+                prefab.SetActiveRaw(true);
+            }
             m_EditorAsset = asset;
             Addressables.Register(m_AssetGUID, asset);
         }
