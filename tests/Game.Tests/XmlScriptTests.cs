@@ -11,7 +11,7 @@ namespace Game.Tests
     /// <summary>Map events run from their XML scripts: the active page, its commands and the run's lifecycle.</summary>
     public class XmlScriptTests : EngineTest
     {
-        static MapEvent MapEvent(string pages, params (string name, Object value)[] bindings)
+        internal static MapEvent MapEvent(string pages, params (string name, Object value)[] bindings)
         {
             var mapEvent = new GameObject("event").AddComponent<MapEvent>();
             Set(mapEvent, "script", new TextAsset("<event>" + pages + "</event>"));
