@@ -80,6 +80,7 @@ namespace Game.UI.TitleScreen {
 			Global<PlayerState>.Instance.Reset();
 			Global<GameStateHandler>.Instance.Reset();
 			TeleportManager.Reset();
+			SaveGame.NewGameScene = NewGameScene;
 
 			IsAnimating = true;
 			CurrentState = MenuState.Default;
