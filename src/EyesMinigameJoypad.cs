@@ -94,9 +94,9 @@ public class EyesMinigameJoypad : MonoBehaviour
 
     void LateUpdate()
     {
-        // Centres the grid on the cursor's parent. With integer division and Width 5, x 0 sits at
-        // -2 cells and x 4 at +2.
-        var target = new Vector2((cursorPosition.x-service.Grid.Width/2),(cursorPosition.y-service.Grid.Height/2))*gridSize;
+        // Centres the grid on the cursor's parent. With Width 5, x 0 sits at -2 cells and x 4 at +2;
+        // with Width 4, at -1.5 and +1.5.
+        var target = new Vector2(cursorPosition.x-(service.Grid.Width-1)/2f,cursorPosition.y-(service.Grid.Height-1)/2f)*gridSize;
         cursor.transform.localPosition = Vector2.MoveTowards(cursor.transform.localPosition, target, Time.deltaTime * cursorSpeed);
     }
 

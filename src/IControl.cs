@@ -160,6 +160,7 @@ public static class IControl
             handler = new BaseIControlAdapter();
             actions = new GamePlayerActions();
             mode = Modes.Mouse;
+            frame = -1;
             lastMouse = Input.mousePosition;
             updater = new GameObject("IControl");
             UnityEngine.Object.DontDestroyOnLoad(updater);

@@ -21,7 +21,7 @@ namespace Game.Fantablitz
             CurrentCard = new ReactiveProperty<Card>();
             CurrentCard.AddTo(this).NotifyUpdateTo(this);
             RandomCards.AddTo(this).NotifyUpdateTo(this);
-            // Init always draws, so an empty Cards array fails here.
+            Status.Value = Statuses.Playing;
             this.DrawCard();
         }
         public override void Dispose()
@@ -34,8 +34,13 @@ namespace Game.Fantablitz
 
         public void DrawCard()
         {
-            // Throws once the shuffled deck is empty; the drawn card is removed so it never
+            // The game ends when the shuffled deck is empty; the drawn card is removed so it never
             // repeats.
+            if (RandomCards.Count == 0)
+            {
+                Status.Value = Statuses.Ended;
+                return;
+            }
             CurrentCard.Value = RandomCards[0];
             RandomCards.RemoveAt(0);
 

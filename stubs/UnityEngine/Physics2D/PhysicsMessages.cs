@@ -1,5 +1,6 @@
 // Stand-in for the messages Unity's 2D physics sends (engine, not rebuilt): OnTriggerEnter2D/Stay2D/Exit2D after each fixed step
-// for overlapping pairs where one collider is a trigger and one has a Rigidbody2D, and OnMouseDown to the collider under the mouse.
+// for overlapping pairs where one collider is a trigger and one has a Rigidbody2D, OnParticleCollision for the particles that hit a
+// collider in the step, and OnMouseDown to the collider under the mouse.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -37,6 +38,10 @@ namespace UnityEngine
             foreach (var pair in before.Where(p => !now.ContainsKey(p.Key)))
             {
                 SendPair(pair.Value, "OnTriggerExit2D");
+            }
+            foreach (var particles in Object.FindObjectsOfType<ParticleSystem>())
+            {
+                particles.Collide(Time.fixedDeltaTime);
             }
         }
 

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine's ParticleSystem and its parts (engine, not rebuilt): nothing is simulated; it keeps its modules' settings,
-// whether it plays (from Play, or on awake, until Stop), and the particles emitted or set on it.
+// Stand-in for UnityEngine's ParticleSystem and its parts (engine, not rebuilt): it keeps its modules' settings, whether it plays (from
+// Play, or on awake, until Stop), and the particles set on it; while playing, the particles it emits fly straight along its x axis to
+// the first collider there, at once (the only simulation).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,6 +23,8 @@ namespace UnityEngine
         [SerializeField] EmissionModule m_Emission = new EmissionModule();
         [SerializeField] ShapeModule m_Shape = new ShapeModule();
         [NonSerialized] List<Particle> particles = new List<Particle>();
+        [NonSerialized] readonly Dictionary<GameObject, int> hits = new Dictionary<GameObject, int>();
+        [NonSerialized] float unemitted;
 
         public MainModule main => m_Main;
 
@@ -66,6 +69,24 @@ namespace UnityEngine
         }
 
         public void SetParticles(Particle[] items, int size) => particles = items.Take(size).ToList();
+
+        /// <summary>One physics step: the particles emitted in it hit the first collider along the x axis, which is told so, as the system is.</summary>
+        internal void Collide(float deltaTime)
+        {
+            hits.Clear();
+            unemitted += isPlaying ? m_Emission.rateOverTime.constant * deltaTime : 0f;
+            int count = (int)unemitted;
+            unemitted -= count;
+            var hit = count > 0 ? Physics2D.Raycast(transform.position, transform.right) : default;
+            if (hit)
+            {
+                hits[hit.collider.gameObject] = count;
+                hit.collider.gameObject.SendMessage("OnParticleCollision", gameObject, SendMessageOptions.DontRequireReceiver);
+                SendMessage("OnParticleCollision", hit.collider.gameObject, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
+        internal int HitsOn(GameObject go) => hits.TryGetValue(go, out var count) ? count : 0;
 
         public int GetTriggerParticles(ParticleSystemTriggerEventType type, List<Particle> result)
         {
@@ -137,13 +158,14 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Reads the collisions of a particle system (none here: no particles move).</summary>
+    /// <summary>Reads the collisions of a particle system with an object in the last physics step.</summary>
     public static class ParticlePhysicsExtensions
     {
         public static int GetCollisionEvents(this ParticleSystem ps, GameObject go, List<ParticleCollisionEvent> collisionEvents)
         {
             collisionEvents.Clear();
-            return 0;
+            collisionEvents.AddRange(Enumerable.Repeat(new ParticleCollisionEvent(), ps.HitsOn(go)));
+            return collisionEvents.Count;
         }
     }
 }

@@ -290,9 +290,9 @@ namespace Game.Songs.Mother.Minigame
         /// </summary>
         private IEnumerator AnimateFlipTiles(GridGearController[] gridGears, float angle, Sprite[] spritesPool, float speedMultiplier = 1f)
         {
-            // Sum of column and row indices, from the largest down to 0; a 3x3 grid gives waves 8
+            // Sum of column and row indices, from the largest down to 0; a 3x3 grid gives waves 4
             // to 0.
-            int max = (service.Grid.Width * service.Grid.Height) - 1;
+            int max = service.Grid.Width + service.Grid.Height - 2;
             while (max >= 0)
             {
                 for (int i = 0; i <= max && i < service.Grid.Width; i++)

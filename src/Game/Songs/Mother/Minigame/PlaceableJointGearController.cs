@@ -189,7 +189,7 @@ namespace Game.Songs.Mother.Minigame {
       // downward. The parent offset is subtracted.
       Vector3 position = new Vector3(
         (fullWidth * -0.5f + x + 0.5f) * service.CellSize - parentPosition.x,
-        (fullWidth * 0.5f - y - 0.5f) * service.CellSize - parentPosition.y
+        ((service.Grid.Height * 2 - 1) * 0.5f - y - 0.5f) * service.CellSize - parentPosition.y
       );
 
       ClearDragTween();
