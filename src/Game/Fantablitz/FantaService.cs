@@ -22,6 +22,7 @@ namespace Game.Fantablitz
             CurrentCard.AddTo(this).NotifyUpdateTo(this);
             RandomCards.AddTo(this).NotifyUpdateTo(this);
             Status.Value = Statuses.Playing;
+            // Init always draws, so an empty Cards array ends the game at once.
             this.DrawCard();
         }
         public override void Dispose()
