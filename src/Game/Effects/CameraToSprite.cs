@@ -57,8 +57,8 @@ namespace Game.Effects
 				while (!request.done) {
 					yield return new WaitForEndOfFrame();
 				}					
-				// Pixels go into the texture but are not applied on this path.
 				texture2d.SetPixels32(request.GetData<Color32>().ToArray());
+				texture2d.Apply();
 
 			}
 		}

@@ -36,6 +36,7 @@ namespace Game.Effects
             shaderOptions = GetComponent<IShaderOptionsHelper>();
         }
 
+        [EventCallable]
         IEnumerator PlayShaderAnimation(string animationName)
         {
             // Picks the first entry with that name; duplicate names after it are never used.

@@ -155,8 +155,8 @@ namespace Game.Video
 			
 			SkipButton.interactable = false;
 			
-			// Assumes a voice-over has started; currentVoiceOver is set only by HandleVoiceOvers.
-			currentVoiceOver.Stop();
+			// currentVoiceOver is set only by HandleVoiceOvers, so it is null until a voice-over starts.
+			currentVoiceOver?.Stop();
 
 			Player.GetTargetAudioSource(0)?.DOFade(0, 0.5f);
 

@@ -244,6 +244,6 @@ namespace UnityEngine
     /// <summary>What the machine supports.</summary>
     public static class SystemInfo
     {
-        public static bool supportsAsyncGPUReadback => false;
+        public static bool supportsAsyncGPUReadback => true;
     }
 }

@@ -119,7 +119,11 @@ namespace UnityEngine
 
         public void SetVectorArray(string name, Vector4[] values) => Set(name, values.ToArray());
 
+        public Vector4[] GetVectorArray(string name) => Get<Vector4[]>(name, null)?.ToArray();
+
         public void SetTexture(string name, Texture value) => Set(name, value);
+
+        public Texture GetTexture(string name) => Get<Texture>(name, null);
 
         /// <summary>Sets the offset part of the texture's scale-and-offset property (name_ST).</summary>
         public void SetTextureOffset(string name, Vector2 value)
@@ -150,5 +154,11 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value) => values[name] = value;
 
         public void SetTexture(string name, Texture value) => values[name] = value;
+
+        public float GetFloat(string name) => values.TryGetValue(name, out var v) && v is float f ? f : 0f;
+
+        public Vector4 GetVector(string name) => values.TryGetValue(name, out var v) && v is Vector4 f ? f : Vector4.zero;
+
+        public Texture GetTexture(string name) => values.TryGetValue(name, out var v) ? v as Texture : null;
     }
 }

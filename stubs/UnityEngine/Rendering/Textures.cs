@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's textures, render textures, Sprite, Graphics and GPU readback (engine, not rebuilt): nothing is drawn;
-// a texture made by code keeps its pixels (transparent until set), a render texture only its size.
+// a texture made by code keeps its pixels (transparent until set) and counts its uploads, a render texture only its size.
 using System;
 using Unity.Collections;
 
@@ -30,6 +30,9 @@ namespace UnityEngine
             get => m_Height;
             set => m_Height = value;
         }
+
+        /// <summary>Counts the uploads of the texture's pixels (Apply).</summary>
+        public uint updateCount { get; protected set; }
     }
 
     public partial class Texture2D
@@ -63,6 +66,7 @@ namespace UnityEngine
 
         public void Apply()
         {
+            updateCount++;
         }
 
         /// <summary>Copies from the active render texture, which holds no pixels here: the area becomes transparent.</summary>
@@ -178,23 +182,25 @@ namespace UnityEngine.Rendering
         Cube = 4
     }
 
-    /// <summary>Reads a texture back from the GPU; here the request is done at once, with transparent pixels.</summary>
+    /// <summary>Reads a texture back from the GPU; here the request is done on the next frame, with transparent pixels.</summary>
     public static class AsyncGPUReadback
     {
-        public static AsyncGPUReadbackRequest Request(Texture src) => new AsyncGPUReadbackRequest(src.width * src.height);
+        public static AsyncGPUReadbackRequest Request(Texture src) => new AsyncGPUReadbackRequest(src.width * src.height, Time.frameCount);
     }
 
-    /// <summary>A finished read-back of a texture's pixels.</summary>
+    /// <summary>A read-back of a texture's pixels.</summary>
     public struct AsyncGPUReadbackRequest
     {
         readonly int count;
+        readonly int frame;
 
-        internal AsyncGPUReadbackRequest(int count)
+        internal AsyncGPUReadbackRequest(int count, int frame)
         {
             this.count = count;
+            this.frame = frame;
         }
 
-        public bool done => true;
+        public bool done => Time.frameCount > frame;
 
         public bool hasError => false;
 
