@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MimeDex.EventSystem;
 using TMPro;
 using UnityEngine;
@@ -13,6 +14,11 @@ public class UITranslator : MonoBehaviour
     /// Start.
     /// </summary>
     string lastLanguage = null;
+
+    /// <summary>Each dropdown option's key: its text when first seen, before any translation.</summary>
+    readonly Dictionary<object, string> optionKeys = new Dictionary<object, string>();
+
+    string OptionKey(object option, string text) => optionKeys.TryGetValue(option, out var key) ? key : optionKeys[option] = text;
 
     void Start()
     {
@@ -81,9 +87,8 @@ public class UITranslator : MonoBehaviour
         {
             foreach (var o in dd.options)
             {
-                // Dropdown options are keyed by their current text, so a translated text must not
-                // itself be a key.
-                o.text = Translate(o.text);
+                // Dropdown options are keyed by the text they had before the first translation.
+                o.text = Translate(OptionKey(o, o.text));
             }
         }
 
@@ -91,7 +96,7 @@ public class UITranslator : MonoBehaviour
         {
             foreach (var o in dd.options)
             {
-                o.text = Translate(o.text);
+                o.text = Translate(OptionKey(o, o.text));
             }
         }
     }

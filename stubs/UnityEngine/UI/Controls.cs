@@ -112,16 +112,16 @@ namespace UnityEngine.UI
 
         void Set(int input, bool sendCallback)
         {
-            int v = m_Options.Count == 0 ? 0 : Mathf.Clamp(input, 0, m_Options.Count - 1);
-            if (v == m_Value)
+            // As Unity: the request (before clamping) is compared, so -1 always refreshes the caption.
+            if (input == m_Value || m_Options.Count == 0)
             {
                 return;
             }
-            m_Value = v;
+            m_Value = Mathf.Clamp(input, 0, m_Options.Count - 1);
             RefreshShownValue();
             if (sendCallback)
             {
-                m_OnValueChanged.Invoke(v);
+                m_OnValueChanged.Invoke(m_Value);
             }
         }
 

@@ -3,29 +3,27 @@ using UnityEngine;
 namespace Game.Effects.Cinemachine
 {
     /// <summary>
-    /// A slow idle sway of this object around where it stood when enabled; disabling puts it back.
+    /// A slow idle sway added on top of wherever this object is (moves made meanwhile are kept); disabling takes it off.
     /// </summary>
     public class Wiggle : MonoBehaviour
     {
         [SerializeField] protected Vector2 amplitude = new Vector2(0.1f, 0.05f);
         [SerializeField] protected float frequency = 0.3f;
 
-        private Vector3 origin;
-
-        void OnEnable()
-        {
-            origin = transform.localPosition;
-        }
+        private Vector3 offset;
 
         void OnDisable()
         {
-            transform.localPosition = origin;
+            transform.localPosition -= offset;
+            offset = Vector3.zero;
         }
 
         void Update()
         {
             float phase = Time.time * frequency * 2f * Mathf.PI;
-            transform.localPosition = origin + new Vector3(Mathf.Sin(phase) * amplitude.x, Mathf.Sin(phase * 1.7f) * amplitude.y);
+            var next = new Vector3(Mathf.Sin(phase) * amplitude.x, Mathf.Sin(phase * 1.7f) * amplitude.y);
+            transform.localPosition += next - offset;
+            offset = next;
         }
     }
 }

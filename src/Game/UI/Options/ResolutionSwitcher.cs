@@ -36,9 +36,9 @@ namespace Game.UI.Options
 				dropdown.AddOption($"{resolution.width}x{resolution.height}");
 			}
 
-			// Assigning a different value first makes the next assignment count as a change even
-			// when optionIndex is 1.
-			dropdown.value = 1;
+			// Assigning -1 first (never a held value) refreshes the label even when the dropdown
+			// already holds optionIndex.
+			dropdown.value = -1;
 			dropdown.value = optionIndex;
 
 			Debug.Log(

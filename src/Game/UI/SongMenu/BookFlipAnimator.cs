@@ -160,7 +160,7 @@ namespace Game.UI.SongMenu
             yield return currentAnimation.WaitForCompletion();
             state = StateMachine.Open;
             // The angles read here become the resting angles used by hover and by Close.
-            destinationAngles = transform.localEulerAngles;
+            destinationAngles = Flippable.localEulerAngles;
         }
         public IEnumerator Close()
         {
