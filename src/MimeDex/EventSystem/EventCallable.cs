@@ -39,16 +39,16 @@ namespace MimeDex.EventSystem
     {
         /// <summary>
         /// The routine of the named method on the first component of target that has it, given the argument when it takes one;
-        /// null (and an error logged) when no component has it.
+        /// null (and an error logged) when no component has it. anyMethod also takes methods without [EventCallable] (an inspector call).
         /// </summary>
-        public static IEnumerator Call(GameObject target, string method, string argument)
+        public static IEnumerator Call(GameObject target, string method, string argument, bool anyMethod = false)
         {
             foreach (var component in target.GetComponents<MonoBehaviour>())
             {
                 for (var type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
                 {
                     var found = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(m => m.Name == method && m.IsDefined(typeof(EventCallableAttribute), true));
+                        .FirstOrDefault(m => m.Name == method && (anyMethod || m.IsDefined(typeof(EventCallableAttribute), true)));
                     if (found != null)
                     {
                         var args = found.GetParameters().Length == 1 ? new object[] { argument } : null;

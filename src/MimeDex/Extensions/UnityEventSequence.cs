@@ -6,7 +6,7 @@ using UnityEngine.Events;
 
 namespace MimeDex.Extensions
 {
-    /// <summary>An inspector list of steps run in order as a coroutine: each waits its delay, raises its event, then runs and waits for an [EventCallable] method of its target.</summary>
+    /// <summary>An inspector list of steps run in order as a coroutine: each waits its delay, raises its event, then calls a method of its target by name and waits for it when it is a routine.</summary>
     [Serializable]
     public class UnityEventSequence
     {
@@ -34,7 +34,7 @@ namespace MimeDex.Extensions
                 step.Event?.Invoke();
                 if (step.Target != null && !string.IsNullOrEmpty(step.Method))
                 {
-                    var routine = EventCallableInvoker.Call(step.Target, step.Method, step.Argument);
+                    var routine = EventCallableInvoker.Call(step.Target, step.Method, step.Argument, true);
                     if (routine != null)
                     {
                         yield return routine;

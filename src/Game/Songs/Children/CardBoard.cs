@@ -73,12 +73,6 @@ namespace Game.Songs.Children
 					StartCoroutine(ReturnCardsFromBoard(index));
 					break;
 				case "animated":
-					// A combo starts when a board move finishes with exactly two cards. The active
-					// check keeps a running combo from starting another.
-					if (Board.Count == 2 && Data.Get<bool>("active"))
-					{
-						StartCoroutine(RunCombosRoutine());
-					}
 					break;
 			}
 		}
@@ -115,6 +109,8 @@ namespace Game.Songs.Children
 
 			yield return StartCoroutine(WaitAnimation());
 			Data["active"] = true;
+			// A combo starts once the second card has landed on the board.
+			if (Board.Count == 2) StartCoroutine(RunCombosRoutine());
 		}
 
 		IEnumerator RunCombosRoutine()
@@ -169,8 +165,10 @@ namespace Game.Songs.Children
 			void onEvent(int i, string key, object value) { boardAnimated |= key == "animated"; }
 
 			BoardCardsRef.OnEvent += onEvent;
-			yield return new WaitUntil(() => boardAnimated = true);
+			CardListRef.OnEvent += onEvent;
+			yield return new WaitUntil(() => boardAnimated == true);
 			BoardCardsRef.OnEvent -= onEvent;
+			CardListRef.OnEvent -= onEvent;
 		}
 
 	}

@@ -399,6 +399,7 @@ namespace Game.Songs.Children {
         // requirement met.
         if(Grid.IsComplete(StepList) && newStep.Direction == MovementDirection.Up) {
           Status = Statuses.Completed;
+          Update();
         } else {
           OnFailure.Execute(newStep);
           return false;
