@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Cubic Bezier curves joined end to end, in this object's local space: 3n+1 points, curve k
-/// running from point 3k to point 3k+3.
+/// Cubic Bezier curves joined end to end, in world space (an object placed on its own spline
+/// moves along it): 3n+1 points, curve k running from point 3k to point 3k+3.
 /// </summary>
 public class BezierSpline : MonoBehaviour
 {
@@ -32,6 +32,6 @@ public class BezierSpline : MonoBehaviour
             t -= i;
             i *= 3;
         }
-        return transform.TransformPoint(Bezier.GetPoint(points[i], points[i + 1], points[i + 2], points[i + 3], t));
+        return Bezier.GetPoint(points[i], points[i + 1], points[i + 2], points[i + 3], t);
     }
 }

@@ -81,6 +81,10 @@ namespace DG.Tweening
 
         public static bool IsComplete(this Tween t) => t.active && t.isComplete;
 
+        /// <summary>The share of the tween done, 0 to 1 (over all loops when asked).</summary>
+        public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
+            => !t.active ? 0f : t.duration <= 0 ? 1f : includeLoops && t.loops > 0 ? t.fullPosition / (t.duration * t.loops) : t.position / t.duration;
+
         public static int CompletedLoops(this Tween t) => t.active ? t.completedLoops : 0;
 
         /// <summary>Goes back to the start (with its delay) and plays forward.</summary>

@@ -156,7 +156,7 @@ namespace Game.Gameplay
 		{
 			// The effect fires once the tween reaches EffectPercent, for example 0.7 of the way.
 			// It also fires if the tween ends or is killed earlier.
-			await WaitPathOrSomething(path, () => tween.IsActive() && tween.fullPosition < point.EffectPercent);
+			await WaitPathOrSomething(path, () => tween.IsActive() && tween.ElapsedPercentage() < point.EffectPercent);
 
 			if (!string.IsNullOrEmpty(point.Effect))
 			{

@@ -188,13 +188,12 @@ namespace Game.Gameplay
             {
                 previousPath.Position = position;
                 previousPath.TranslateMix = Mathf.MoveTowards(previousPath.TranslateMix, 0, speed * pathSpeed);
-                // RotateMix steps from TranslateMix, so both mixes end up moving together.
-                previousPath.RotateMix = Mathf.MoveTowards(previousPath.TranslateMix, 0, speed * pathSpeed);
+                previousPath.RotateMix = Mathf.MoveTowards(previousPath.RotateMix, 0, speed * pathSpeed);
             }
             pathOverride.Position = position;
             // The override blends toward full influence at pathSpeed per second.
             pathOverride.TranslateMix = Mathf.MoveTowards(pathOverride.TranslateMix, 1, speed * pathSpeed);
-            pathOverride.RotateMix = Mathf.MoveTowards(pathOverride.TranslateMix, 1, speed * pathSpeed);
+            pathOverride.RotateMix = Mathf.MoveTowards(pathOverride.RotateMix, 1, speed * pathSpeed);
         }
     }
 }

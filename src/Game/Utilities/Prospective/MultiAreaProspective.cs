@@ -36,14 +36,13 @@ namespace Game.Utilities.Prospective
 
             foreach (Area area in areas)
             {
-                // The containment test uses a position relative to this object, but the scale
-                // formula below uses the item's world y against the rect.
+                // The areas' rects are relative to this object, for the test and the scale alike.
                 if (area.Rect.Contains(item.position - transform.position))
                 {
                     float elementHeight = area.Size.y;
                     // Example: rect y from 0 to 4, MaxSize 1.2, MinSize 0.6, item y 1 gives (1.2 -
                     // 0.25 * 0.6) * baseSize = 1.05 * baseSize.
-                    scale = (area.MaxSize - (item.position.y - area.Rect.yMin) / elementHeight * (area.MaxSize - area.MinSize)) * baseSize;
+                    scale = (area.MaxSize - (item.position.y - transform.position.y - area.Rect.yMin) / elementHeight * (area.MaxSize - area.MinSize)) * baseSize;
                     break;
                 }
             }
