@@ -1,3 +1,4 @@
+using System.Collections;
 using MimeDex.EventSystem;
 using MimeDex.Extensions;
 using UnityEngine;
@@ -13,8 +14,9 @@ public static class TeleportManager
     public static bool HasParam(string key) => parameters.Has(key);
 
     /// <summary>
-    /// The game is in TRANSITION while the map loads; once it has loaded, before its objects start, the player (tagged "Player")
-    /// is put at the "spawnPosition" parameter when there is one and the game takes the given state.
+    /// The game is in TRANSITION while the map loads and while its objects start (a spawn point acts then); once it has loaded,
+    /// the player (tagged "Player") is put at the "spawnPosition" parameter when there is one, and a frame later the game
+    /// takes the given state.
     /// </summary>
     public static AsyncOperation Teleport(string map, Params values, GAMESTATES state = GAMESTATES.LOADING)
     {
@@ -30,13 +32,24 @@ public static class TeleportManager
                 var spawn = Param<Vector2>("spawnPosition");
                 player.transform.position = new Vector3(spawn.x, spawn.y, player.transform.position.z);
             }
-            handler.State = state;
+            handler.StartCoroutine(TakeState(handler, state));
         };
         return operation;
     }
 
-    /// <summary>Loads the map with no parameters; the game is LOADING there until the scene lets it play.</summary>
-    public static YieldInstruction LightTeleport(string map) => Teleport(map, null);
+    static IEnumerator TakeState(GameStateHandler handler, GAMESTATES state)
+    {
+        yield return null;
+        handler.State = state;
+    }
+
+    /// <summary>A plain load with no parameters: the game is LOADING there until the scene lets it play.</summary>
+    public static YieldInstruction LightTeleport(string map)
+    {
+        parameters = new Params();
+        Global<GameStateHandler>.Instance.State = GAMESTATES.LOADING;
+        return SceneManager.LoadSceneAsync(map);
+    }
 
     public static void Reset() => parameters = new Params();
 }

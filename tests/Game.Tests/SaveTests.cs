@@ -143,7 +143,14 @@ namespace Game.Tests
                 new GameObject("Autosave").AddComponent<SaveOnEnteringMap>();
             });
             SaveService.CurrentFile = "slot2.xml";
-            TeleportManager.Teleport("Forest_3", justLoaded ? Params.Put("justLoaded", true) : null);
+            if (justLoaded)
+            {
+                TeleportManager.Teleport("Forest_3", Params.Put("justLoaded", true));
+            }
+            else
+            {
+                TeleportManager.LightTeleport("Forest_3");
+            }
             EngineLoop.StepFor(1.5f);
 
             Assert.Equal(!justLoaded, SaveGame.Exists("slot2.xml"));

@@ -121,7 +121,7 @@ namespace Game.Tests
             SceneManager.sceneLoaded += build;
             try
             {
-                TeleportManager.Teleport("Barn", Params.Put("spawnPoint", "door"), GAMESTATES.TRANSITION);
+                TeleportManager.Teleport("Barn", Params.Put("spawnPoint", "door"));
                 Frames(3);
             }
             finally
