@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>The achievements' notification icons.</summary>
 public static class AchievementsBuilder
 {
-    /// <summary>An icon by the name of the notice it goes with.</summary>
+    /// <summary>A notice icon and its name.</summary>
     [Serializable]
     public class IconNames
     {

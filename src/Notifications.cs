@@ -72,7 +72,7 @@ public class Notifications : MonoBehaviour, ITranslatable
 
 	IEnumerator ShowNotification() {
 		textComponent.text = this.Translation(currentNotification.Text);
-		imageComponent.sprite = IconsDictionary[currentNotification.Text];
+		imageComponent.sprite = Icons[currentNotification.Icon].sprite;
 		yield return StartCoroutine(MoveTo(Vector2.zero, 1.0f));
 		yield return new WaitForSeconds(3.0f);
 		yield return StartCoroutine(MoveTo(new Vector2(0, 101), 1.0f));

@@ -141,6 +141,7 @@ namespace Game.UI
         var waitForInput = this.StartStatefulCoroutine(IControl.WaitForInput());
 
         yield return StartCoroutine(StatefulCoroutineUtils.WaitFirstComplete(waitForInput, balloonShow));
+        this.StopStatefulCoroutine(balloonShow, false);
         OnCancelLettering.Invoke();
         isLetteringRunning = false;
       }

@@ -16,7 +16,7 @@ namespace MimeDex.EventSystem
     /// the pages for a held item or song after it. Flags are presence attributes of the page: auto (starts by itself), contact
     /// (starts when the player touches it), parallel (the game is not held while it runs), distance (no walk to it first).
     /// Each element runs through the ICommand of its name, or is &lt;eval&gt;assignment&lt;/eval&gt; or
-    /// &lt;call target="binding" method="M"&gt;argument&lt;/call&gt; of an [EventCallable] method; an if condition or a disabled
+    /// &lt;call target="binding" method="M"&gt;argument&lt;/call&gt; of an [EventCallable] method (waited for unless async); an if condition or a disabled
     /// attribute skips it.
     /// </summary>
     public class XMLInterpreter : MonoBehaviour, ICommandEvaluator, ITranslatable, CharacterInterface
@@ -197,7 +197,8 @@ namespace MimeDex.EventSystem
             {
                 var target = node.Attributes["target"] != null ? GetBinding<GameObject>(node.Attributes["target"].Value) : gameObject;
                 var routine = target != null ? EventCallableInvoker.Call(target, node.Attributes["method"].Value, node.InnerText) : null;
-                return routine != null ? StartCoroutine(routine) : null;
+                var running = routine != null ? StartCoroutine(routine) : null;
+                return node.Attributes["async"] != null ? null : running;
             }
             Debug.LogErrorFormat(this, "Unknown command {0} in {1}", node.Name, name);
             return null;

@@ -174,7 +174,7 @@ namespace Game.UI.Effects
 
         void SetBackgroundColor(Color color, Color shadowColor)
         {
-            foreach (Image image in balloon.GetComponentsInChildren<Image>()) {
+            foreach (Image image in balloon.GetComponentsInChildren<Image>(true)) {
                 // Any Image whose object name contains "Shadow" gets the shadow colour; all other
                 // Images in the balloon get the fill colour.
                 if (image.gameObject.name.Contains("Shadow"))

@@ -333,7 +333,7 @@ namespace Game.UI.MapMenu
                 ConditionParser.Parse("V[2]=0").Evaluate();
             }
             // Cursor layer 1 shows the item icon; UnselectItem clears that same layer.
-            GlobalBehaviour<CursorHelper>.Instance.SetCursor(new OnScreenCursor(Item.Icon, new Vector2(0.5f, -0.5f)), 1);
+            GlobalBehaviour<CursorHelper>.Instance.SetCursor(new OnScreenCursor(Item.Icon, new Vector2(0.5f, -0.5f), true), 1);
             if (updateGameState)
             {
                 // Passing through SILENT_UNPAUSE before GAMEPLAY leaves the menu without the
@@ -343,7 +343,7 @@ namespace Game.UI.MapMenu
             }
             if (!silent)
             {
-                GameEventBus.DispatchEvent(GameEventBus.EventNames.UseItemSelected, Params.Put("id", Global<GameStateHandler>.Instance.GetItem()));
+                GameEventBus.DispatchEvent(GameEventBus.EventNames.SelectItem, Params.Put("id", Global<GameStateHandler>.Instance.GetItem()));
             }
         }
 
@@ -358,7 +358,7 @@ namespace Game.UI.MapMenu
             }
             if (!silent)
             {
-                GameEventBus.DispatchEvent(GameEventBus.EventNames.UseItemSelected, Params.Put("id", Global<GameStateHandler>.Instance.GetItem()));
+                GameEventBus.DispatchEvent(GameEventBus.EventNames.UnselectItem, Params.Put("id", ID));
             }
         }
 

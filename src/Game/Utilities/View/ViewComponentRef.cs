@@ -50,7 +50,7 @@ namespace Game.Utilities.View
 
             // Create a list of methods for this component, that has binding receivers
             watchMethods = Component.GetType()
-                .GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+                .GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
                 .Where(method => method.GetCustomAttribute<WatchAttribute>() != null)
                 .ToDictionary(method => method.GetCustomAttribute<WatchAttribute>().Name, method => method);
             Component.OnEvent += DispatchEvent;
