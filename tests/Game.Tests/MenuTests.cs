@@ -14,7 +14,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The title menu, the pause menu, the tutorials and the debug window.</summary>
-    public class MenuTests : UiTest
+    public class MenuTests : MenuTest
     {
         static void MakeCover()
         {
@@ -357,7 +357,7 @@ namespace Game.Tests
     }
 
     /// <summary>Base of the UI tests: a log of what the scene's sequences did, and scene parts they share.</summary>
-    public abstract class UiTest : EngineTest
+    public abstract class MenuTest : EngineTest
     {
         protected readonly List<string> log = new List<string>();
 

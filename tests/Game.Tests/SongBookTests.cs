@@ -12,7 +12,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The song book: opening it, turning to a song's page, the unlocked-note showcase, the collectibles and their lightbox.</summary>
-    public class SongBookTests : UiTest
+    public class SongBookTests : MenuTest
     {
         SongMenu menu;
         SongMenuInteractions pages;
