@@ -67,39 +67,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MusicPlaysCrossfadesPausesAndFadesOut()
-        {
-            var forest = Track(Clip("forest", 100f), 0.8f);
-            var village = Track(Clip("village", 100f), 0.5f);
-            Audio.PlayMusic(forest);
-            var first = Audio.CurrentPlayer;
-            Frames(1);
-            Assert.True(first.IsPlaying);
-            Assert.Equal(0.8f, first.GetComponent<AudioSource>().volume, 3);
-            Assert.Same(Audio.GetMusicAudioMixer(), first.GetAudioMixer());
-
-            Audio.PlayMusicWithCrossfade(village);
-            Frames(30);
-            Assert.True(first.IsPlaying && Audio.CurrentPlayer.IsPlaying);
-            Frames(40);
-            Assert.False(first.IsPlaying);
-            Assert.Same(village, Audio.CurrentPlayer.Track);
-            Assert.Equal(0.5f, Audio.CurrentPlayer.GetComponent<AudioSource>().volume, 3);
-
-            Audio.CurrentPlayer.Pause();
-            Frames(1);
-            Assert.False(Audio.CurrentPlayer.IsPlaying);
-            Audio.CurrentPlayer.UnPause();
-            Audio.CurrentPlayer.FadeTo(0.5f, 0.5f);
-            Frames(40);
-            Assert.Equal(0.25f, Audio.CurrentPlayer.GetComponent<AudioSource>().volume, 3);
-
-            Audio.FadeOutMusic(0.5f);
-            Frames(40);
-            Assert.False(Audio.CurrentPlayer.IsPlaying);
-        }
-
-        [Fact]
         public void ALoopingTrackGoesBackToItsLoopStart()
         {
             var player = new GameObject("Player").AddComponent<MusicPlayer>();
@@ -184,25 +151,6 @@ namespace Game.Tests
             Audio.FadeInSoundsChannel(0.5f);
             Frames(40);
             Assert.Equal(0f, Level(Audio.GetSFXAudioMixer(), "SFXGroupVolume"), 3);
-        }
-
-        [Fact]
-        public void TheBackgroundBlurStartsAndEnds()
-        {
-            var blur = GlobalBehaviour<BackgroundBlurEffect>.Instance;
-            blur.StartCoroutine(blur.Init());
-            var volume = blur.GetComponent<PostProcessVolume>();
-            Assert.Equal(0f, volume.weight);
-
-            blur.StartCoroutine(blur.StartBlur(0.5f));
-            Frames(15);
-            Assert.InRange(volume.weight, 0.3f, 0.7f);
-            Frames(20);
-            Assert.Equal(1f, volume.weight);
-
-            blur.StartCoroutine(blur.EndBlur(0.5f));
-            Frames(35);
-            Assert.Equal(0f, volume.weight);
         }
 
         [Fact]

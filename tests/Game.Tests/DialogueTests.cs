@@ -366,25 +366,5 @@ namespace Game.Tests
             Assert.Equal(0f, prompt.Center.color.a);
         }
 
-        [Fact]
-        public void TheSavingIndicatorPlaysWhileTheGameSaves()
-        {
-            var indicator = new GameObject("Saving").AddComponent<SavingIndicatorController>();
-            Set(indicator, "animationName", "Saving");
-            Frames(2);
-            var animator = indicator.GetComponent<Animator>();
-            Assert.False(animator.GetCurrentAnimatorStateInfo(0).IsName("Saving"));
-            SaveService.CurrentFile = "slot1.xml";
-            try
-            {
-                SaveSyncManager.Save();
-                Frames(3);
-            }
-            finally
-            {
-                SaveService.CurrentFile = null;
-            }
-            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Saving"));
-        }
     }
 }

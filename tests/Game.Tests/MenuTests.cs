@@ -235,6 +235,10 @@ namespace Game.Tests
             Assert.True(GameStateHandler.Is(GAMESTATES.PAUSED));
             Assert.Equal(324f, Blocker(tutorial, "Top").y, 2);
             Assert.Equal(1236f, Blocker(tutorial, "Left").x, 2);
+            var spotlight = Get<Game.Effects.UISpotlightController>(tutorial, "SpotlightController").GetComponent<Image>().material;
+            var circle = spotlight.GetVectorArray("_Params")[0];
+            Assert.Equal(0.2f * 16f / 9f, circle.x, 3);
+            Assert.Equal((0.1f, -1f, 1), (circle.y, circle.w, spotlight.GetInt("_ParamsLength")));
 
             EngineLoop.SetMouseButton(0, true);
             Frames(1);

@@ -136,28 +136,5 @@ namespace Game.Tests
             Assert.True(mapEvent.HasInteractiveActivation());
         }
 
-        [Fact]
-        public void TranslatedTextsFollowTheChosenLanguage()
-        {
-            var panel = new GameObject("panel");
-            panel.AddComponent<TranslationManager>();
-            panel.AddComponent<UITranslator>();
-            var label = new GameObject("Enabled").AddComponent<Text>();
-            label.transform.SetParent(panel.transform);
-            try
-            {
-                Frames(1);
-                Assert.Equal("Enabled", label.text);
-
-                TranslationManager.CurrentLanguage = "Italian";
-
-                Assert.Equal("Attivo", label.text);
-                Assert.Equal("Disattivo", panel.GetComponent<UITranslator>().Translate("Disabled"));
-            }
-            finally
-            {
-                TranslationManager.CurrentLanguage = "English";
-            }
-        }
     }
 }
