@@ -29,19 +29,6 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Transform parent = null, bool instantiateInWorldSpace = false)
             => Instantiate(key, prefab => Object.Instantiate(prefab, parent, instantiateInWorldSpace));
 
-        public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Vector3 position, Quaternion rotation, Transform parent = null)
-            => Instantiate(key, prefab => Object.Instantiate(prefab, position, rotation, parent));
-
-        public static void Release(AsyncOperationHandle handle)
-        {
-            if (handle.op != null)
-            {
-                handle.op.released = true;
-            }
-        }
-
-        public static void Release<TObject>(AsyncOperationHandle<TObject> handle) => Release((AsyncOperationHandle)handle);
-
         /// <summary>Destroys an instance made by InstantiateAsync; false for any other object.</summary>
         public static bool ReleaseInstance(GameObject instance)
         {
@@ -126,21 +113,10 @@ namespace UnityEngine.AddressableAssets
 
         public virtual object RuntimeKey => m_AssetGUID;
 
-        public virtual string AssetGUID => m_AssetGUID;
-
         /// <summary>The object the reference stands for (set by the inspector, here by the constructor).</summary>
         public Object editorAsset => m_EditorAsset;
 
-        public AsyncOperationHandle OperationHandle => handle;
-
-        /// <summary>The loaded asset, once LoadAssetAsync has completed.</summary>
-        public virtual Object Asset => handle.IsValid() && handle.IsDone ? handle.Result as Object : null;
-
-        public bool IsDone => handle.IsDone;
-
         public bool IsValid() => handle.IsValid();
-
-        public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
 
         /// <summary>Loads the asset; a reference already loaded gives its current handle.</summary>
         public virtual AsyncOperationHandle<TObject> LoadAssetAsync<TObject>()
@@ -156,17 +132,6 @@ namespace UnityEngine.AddressableAssets
 
         public virtual AsyncOperationHandle<GameObject> InstantiateAsync(Transform parent = null, bool instantiateInWorldSpace = false)
             => Addressables.InstantiateAsync(this, parent, instantiateInWorldSpace);
-
-        public virtual AsyncOperationHandle<GameObject> InstantiateAsync(Vector3 position, Quaternion rotation, Transform parent = null)
-            => Addressables.InstantiateAsync(this, position, rotation, parent);
-
-        public virtual void ReleaseAsset()
-        {
-            Addressables.Release(handle);
-            handle = default;
-        }
-
-        public virtual void ReleaseInstance(GameObject obj) => Addressables.ReleaseInstance(obj);
 
         public override string ToString() => "[" + m_AssetGUID + "]";
     }

@@ -1,8 +1,7 @@
 // Stand-in for Addressables' operation handles (an asset loading library, not rebuilt): an operation does its work at the end
-// of the next frame (not synchronously), then completes its task, its status and its Completed listeners.
+// of the next frame (not synchronously), then completes its task and its status.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
@@ -18,7 +17,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     /// <summary>An operation whose work runs at the end of the frame after its start.</summary>
     internal abstract class ResourceOperation
     {
-        readonly List<(Delegate key, Action call)> listeners = new List<(Delegate, Action)>();
         int startFrame;
 
         internal object key;
@@ -30,10 +28,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal Exception Error { get; private set; }
 
         internal bool IsDone => Status != AsyncOperationStatus.None;
-
-        internal abstract object ResultObject { get; }
-
-        internal abstract Task BaseTask { get; }
 
         internal void Start()
         {
@@ -75,26 +69,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
                 Debug.LogError(Error.Message);
             }
             Finish();
-            foreach (var listener in listeners.ToArray())
-            {
-                listener.call();
-            }
-            listeners.Clear();
         }
-
-        internal void Listen(Delegate key, Action call)
-        {
-            if (IsDone)
-            {
-                call();
-            }
-            else
-            {
-                listeners.Add((key, call));
-            }
-        }
-
-        internal void Unlisten(Delegate key) => listeners.RemoveAll(l => l.key.Equals(key));
 
         protected abstract bool Run();
 
@@ -115,10 +90,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         internal Task<T> Task => source.Task;
 
-        internal override object ResultObject => Result;
-
-        internal override Task BaseTask => source.Task;
-
         protected override bool Run()
         {
             Result = work();
@@ -138,35 +109,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             this.op = op;
         }
 
-        public object Result => op.ResultObject;
-
-        public AsyncOperationStatus Status => op?.Status ?? AsyncOperationStatus.None;
-
-        public bool IsDone => op != null && op.IsDone;
-
-        public float PercentComplete => IsDone ? 1f : 0f;
-
-        public Exception OperationException => op?.Error;
-
-        public Task Task => op.BaseTask;
-
-        public event Action<AsyncOperationHandle> Completed
-        {
-            add
-            {
-                var self = this;
-                op.Listen(value, () => value(self));
-            }
-            remove => op.Unlisten(value);
-        }
-
         public bool IsValid() => op != null && !op.released;
-
-        public object WaitForCompletion()
-        {
-            op.Complete();
-            return Result;
-        }
 
         object IEnumerator.Current => null;
 
@@ -191,31 +134,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public AsyncOperationStatus Status => op?.Status ?? AsyncOperationStatus.None;
 
-        public bool IsDone => op != null && op.IsDone;
-
-        public float PercentComplete => IsDone ? 1f : 0f;
-
-        public Exception OperationException => op?.Error;
-
         public Task<TObject> Task => op.Task;
-
-        public event Action<AsyncOperationHandle<TObject>> Completed
-        {
-            add
-            {
-                var self = this;
-                op.Listen(value, () => value(self));
-            }
-            remove => op.Unlisten(value);
-        }
-
-        public bool IsValid() => op != null && !op.released;
-
-        public TObject WaitForCompletion()
-        {
-            op.Complete();
-            return Result;
-        }
 
         public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> handle) => new AsyncOperationHandle(handle.op);
 

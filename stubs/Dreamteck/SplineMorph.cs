@@ -12,7 +12,6 @@ namespace Dreamteck.Splines
         [Serializable]
         public class Channel
         {
-            public string name;
             public float percent;
         }
 
@@ -21,7 +20,5 @@ namespace Dreamteck.Splines
         public int GetChannelCount() => channels.Count;
 
         public void SetWeight(int index, float weight) => channels[index].percent = Mathf.Clamp01(weight);
-
-        public float GetWeight(int index) => channels[index].percent;
     }
 }

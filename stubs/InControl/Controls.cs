@@ -20,15 +20,11 @@ namespace InControl
 
         public float LastValue => ValueAt(Time.frameCount - 1);
 
-        public float RawValue => Value;
-
         public bool IsPressed => Value != 0f;
 
         public bool WasPressed => IsPressed && LastValue == 0f;
 
         public bool WasReleased => !IsPressed && LastValue != 0f;
-
-        public bool HasChanged => Value != LastValue;
 
         /// <summary>True on the frames where a held control repeats (after 0.8 s, then every 0.1 s).</summary>
         public bool WasRepeated
@@ -87,8 +83,6 @@ namespace InControl
     /// <summary>A control of a device.</summary>
     public class InputControl : OneAxisInputControl
     {
-        public static readonly InputControl Null = new InputControl(null, InputControlType.None);
-
         public InputControl(InputDevice device, InputControlType target)
         {
             Device = device;
@@ -98,8 +92,6 @@ namespace InControl
         public InputDevice Device { get; }
 
         public InputControlType Target { get; }
-
-        public string Handle => Target.ToString();
 
         public bool IsButton => Target >= InputControlType.LeftStickButton;
 
@@ -139,17 +131,11 @@ namespace InControl
 
         public Vector2 Value => new Vector2(X, Y);
 
-        public Vector2 Vector => Value;
-
         public Vector2 LastValue => new Vector2(Right.LastValue - Left.LastValue, Up.LastValue - Down.LastValue);
 
         public bool IsPressed => Value != Vector2.zero;
 
         public bool WasPressed => IsPressed && LastValue == Vector2.zero;
-
-        public bool WasReleased => !IsPressed && LastValue != Vector2.zero;
-
-        public bool HasChanged => Value != LastValue;
 
         /// <summary>The stand-in's setter: sets the four directions from a vector, from the next frame on.</summary>
         public void SetValue(Vector2 value)

@@ -1,4 +1,4 @@
-// Stand-in for InControl's enums (an input device library, not rebuilt): controls, keys, mouse inputs, binding and device kinds.
+// Stand-in for InControl's enums (an input device library, not rebuilt): controls, keys and binding kinds.
 namespace InControl
 {
     /// <summary>A control of a device; the directions come first, the buttons from LeftStickButton on, the command buttons from Back on.</summary>
@@ -128,21 +128,6 @@ namespace InControl
         PadEnter
     }
 
-    /// <summary>A mouse button, direction or wheel.</summary>
-    public enum Mouse
-    {
-        None,
-        LeftButton,
-        RightButton,
-        MiddleButton,
-        NegativeX,
-        PositiveX,
-        NegativeY,
-        PositiveY,
-        PositiveScrollWheel,
-        NegativeScrollWheel
-    }
-
     /// <summary>The kind of a binding.</summary>
     public enum BindingSourceType
     {
@@ -150,25 +135,5 @@ namespace InControl
         DeviceBindingSource,
         KeyBindingSource,
         MouseBindingSource
-    }
-
-    /// <summary>The kind of a device.</summary>
-    public enum InputDeviceClass
-    {
-        Unknown,
-        Controller,
-        Keyboard,
-        Mouse
-    }
-
-    /// <summary>The make of a controller.</summary>
-    public enum InputDeviceStyle
-    {
-        Unknown,
-        Xbox360,
-        XboxOne,
-        PlayStation4,
-        NintendoSwitch,
-        Steam
     }
 }

@@ -20,8 +20,6 @@ namespace InControl
 
         public static event Action<InputDevice> OnDeviceAttached;
 
-        public static event Action<InputDevice> OnDeviceDetached;
-
         public static event Action<InputDevice> OnActiveDeviceChanged;
 
         /// <summary>Set up on first use.</summary>
@@ -72,22 +70,6 @@ namespace InControl
             }
         }
 
-        public static void DetachDevice(InputDevice device)
-        {
-            Check();
-            if (!devices.Remove(device))
-            {
-                return;
-            }
-            device.IsAttached = false;
-            OnDeviceDetached?.Invoke(device);
-            if (active == device)
-            {
-                active = null;
-                SetActiveDevice(devices.LastOrDefault());
-            }
-        }
-
         internal static void SetActiveDevice(InputDevice device)
         {
             if (device != null && device != active)
@@ -129,15 +111,7 @@ namespace InControl
 
         public string Name { get; protected set; }
 
-        public string Meta { get; set; }
-
-        public InputDeviceClass DeviceClass { get; set; } = InputDeviceClass.Controller;
-
-        public InputDeviceStyle DeviceStyle { get; set; }
-
         public bool IsAttached { get; internal set; }
-
-        public bool IsActive => InputManager.ActiveDevice == this;
 
         public TwoAxisInputControl LeftStick { get; }
 
@@ -151,28 +125,11 @@ namespace InControl
 
         public InputControl Action3 => GetControl(InputControlType.Action3);
 
-        public InputControl Action4 => GetControl(InputControlType.Action4);
-
-        public InputControl LeftBumper => GetControl(InputControlType.LeftBumper);
-
         public InputControl RightBumper => GetControl(InputControlType.RightBumper);
-
-        public InputControl LeftTrigger => GetControl(InputControlType.LeftTrigger);
 
         public InputControl RightTrigger => GetControl(InputControlType.RightTrigger);
 
-        public InputControl Command => GetControl(InputControlType.Command);
-
-        /// <summary>The first button held down, or InputControl.Null.</summary>
-        public InputControl AnyButton => controls.Values.FirstOrDefault(c => c.IsButton && c.IsPressed) ?? InputControl.Null;
-
-        public bool AnyButtonIsPressed => AnyButton.IsPressed;
-
         public bool AnyButtonWasPressed => controls.Values.Any(c => c.IsButton && c.WasPressed);
-
-        public bool CommandIsPressed => controls.Values.Any(c => c.Target >= InputControlType.Back && c.IsPressed);
-
-        public bool CommandWasPressed => controls.Values.Any(c => c.Target >= InputControlType.Back && c.WasPressed);
 
         public InputControl GetControl(InputControlType type)
         {

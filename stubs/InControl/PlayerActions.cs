@@ -1,6 +1,6 @@
 // Stand-in for InControl's player actions (an input device library, not rebuilt): an action's state is set by the host or a
-// test (SetValue/SetPressed, the stand-in's setters) or comes from the device controls it is bound to; key and mouse bindings
-// are kept but do not read the keyboard or the mouse.
+// test (SetValue/SetPressed, the stand-in's setters) or comes from the device controls it is bound to; key bindings
+// are kept but do not read the keyboard.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -23,10 +23,6 @@ namespace InControl
 
         public InputDevice ActiveDevice => Device ?? InputManager.ActiveDevice;
 
-        public BindingSourceType LastInputType { get; internal set; }
-
-        public BindingListenOptions ListenOptions { get; set; } = new BindingListenOptions();
-
         internal void Add(PlayerAction action) => actions.Add(action);
 
         protected PlayerAction CreatePlayerAction(string name) => new PlayerAction(name, this);
@@ -36,11 +32,6 @@ namespace InControl
 
         protected PlayerTwoAxisAction CreateTwoAxisPlayerAction(PlayerAction negativeXAction, PlayerAction positiveXAction, PlayerAction negativeYAction, PlayerAction positiveYAction)
             => new PlayerTwoAxisAction(negativeXAction, positiveXAction, negativeYAction, positiveYAction);
-
-        /// <summary>Puts every action back to its default bindings.</summary>
-        public void Reset() => actions.ForEach(a => a.ResetBindings());
-
-        public void Destroy() => Enabled = false;
     }
 
     /// <summary>A named action with its bindings.</summary>
@@ -60,15 +51,9 @@ namespace InControl
 
         public PlayerActionSet Owner { get; }
 
-        public ReadOnlyCollection<BindingSource> Bindings => bindings.AsReadOnly();
-
-        public BindingSourceType LastInputType { get; private set; }
-
         public void AddDefaultBinding(params Key[] keys) => AddDefaultBinding(new KeyBindingSource(keys));
 
         public void AddDefaultBinding(InputControlType control) => AddDefaultBinding(new DeviceBindingSource(control));
-
-        public void AddDefaultBinding(Mouse control) => AddDefaultBinding(new MouseBindingSource(control));
 
         public void AddDefaultBinding(BindingSource binding)
         {
@@ -84,21 +69,6 @@ namespace InControl
             }
             bindings.Add(binding);
             return true;
-        }
-
-        public void ClearBindings() => bindings.Clear();
-
-        public void ResetBindings()
-        {
-            bindings.Clear();
-            bindings.AddRange(defaults);
-        }
-
-        /// <summary>The stand-in's setter, also telling which kind of input gave the value.</summary>
-        public void SetValue(float value, BindingSourceType source)
-        {
-            SetValue(value);
-            LastInputType = Owner.LastInputType = source;
         }
 
         /// <summary>The value set on the action, or that of a bound control of the set's device when larger.</summary>
@@ -150,26 +120,10 @@ namespace InControl
         }
     }
 
-    /// <summary>What the set allows when the player picks a new binding.</summary>
-    public class BindingListenOptions
-    {
-        public bool IncludeControllers { get; set; } = true;
-
-        public bool IncludeKeys { get; set; } = true;
-
-        public bool IncludeMouseButtons { get; set; }
-
-        public int MaxAllowedBindings { get; set; }
-
-        public bool UnsetDuplicateBindingsOnSet { get; set; }
-    }
-
     /// <summary>Something an action can be bound to.</summary>
     public abstract class BindingSource : IEquatable<BindingSource>
     {
         public abstract string Name { get; }
-
-        public abstract string DeviceName { get; }
 
         public abstract BindingSourceType BindingSourceType { get; }
 
@@ -192,8 +146,6 @@ namespace InControl
 
         public override string Name => string.Join(" ", Control);
 
-        public override string DeviceName => "Keyboard";
-
         public override BindingSourceType BindingSourceType => BindingSourceType.KeyBindingSource;
     }
 
@@ -209,25 +161,6 @@ namespace InControl
 
         public override string Name => Control.ToString();
 
-        public override string DeviceName => "Controller";
-
         public override BindingSourceType BindingSourceType => BindingSourceType.DeviceBindingSource;
-    }
-
-    /// <summary>A mouse button, direction or wheel.</summary>
-    public class MouseBindingSource : BindingSource
-    {
-        public MouseBindingSource(Mouse control)
-        {
-            Control = control;
-        }
-
-        public Mouse Control { get; }
-
-        public override string Name => Control.ToString();
-
-        public override string DeviceName => "Mouse";
-
-        public override BindingSourceType BindingSourceType => BindingSourceType.MouseBindingSource;
     }
 }

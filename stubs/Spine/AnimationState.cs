@@ -27,8 +27,6 @@ namespace Spine
 
         internal bool completed;
 
-        public bool IsComplete => TrackTime >= Animation.Duration;
-
         public event TrackEntryDelegate Start, Complete, End;
 
         internal void Raise(int kind) => (kind == 0 ? Start : kind == 1 ? Complete : End)?.Invoke(this);
@@ -56,8 +54,6 @@ namespace Spine
             (kind == 0 ? Start : kind == 1 ? Complete : End)?.Invoke(entry);
         }
 
-        Animation Named(string animationName) => Data.FindAnimation(animationName) ?? throw new ArgumentException("Animation not found: " + animationName, nameof(animationName));
-
         static TrackEntry NewEntry(int trackIndex, Animation animation, bool loop)
         {
             if (animation == null)
@@ -82,18 +78,6 @@ namespace Spine
             }
         }
 
-        public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop) => SetAnimation(trackIndex, Named(animationName), loop);
-
-        public TrackEntry SetAnimation(int trackIndex, Animation animation, bool loop)
-        {
-            var entry = NewEntry(trackIndex, animation, loop);
-            ClearTrack(trackIndex);
-            SetCurrent(trackIndex, entry);
-            return entry;
-        }
-
-        public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay) => AddAnimation(trackIndex, Named(animationName), loop, delay);
-
         /// <summary>Queues after the track's last entry; a delay of zero or less starts it when that entry ends.</summary>
         public TrackEntry AddAnimation(int trackIndex, Animation animation, bool loop, float delay)
         {
@@ -117,24 +101,6 @@ namespace Spine
             }
             entry.Delay = delay;
             return entry;
-        }
-
-        public void ClearTrack(int trackIndex)
-        {
-            var current = GetCurrent(trackIndex);
-            if (current != null)
-            {
-                tracks[trackIndex] = null;
-                Raise(current, 2);
-            }
-        }
-
-        public void ClearTracks()
-        {
-            for (int i = 0; i < tracks.Count; i++)
-            {
-                ClearTrack(i);
-            }
         }
 
         /// <summary>Advances every track by delta seconds (times the state's and each entry's time scale).</summary>

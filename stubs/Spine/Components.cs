@@ -59,6 +59,18 @@ namespace Spine.Unity
         }
 
         public virtual void Awake() => Initialize(false);
+
+        /// <summary>A frame of a skeleton component: the state (if any) advances, the callbacks run, the bones are posed.</summary>
+        internal static void Advance(ISkeletonAnimation animated, Skeleton skeleton, AnimationState state, float delta, UpdateBonesDelegate updateLocal)
+        {
+            if (skeleton == null)
+            {
+                return;
+            }
+            state?.Update(delta);
+            updateLocal?.Invoke(animated);
+            skeleton.UpdateWorldTransform();
+        }
     }
 
     /// <summary>A skeleton posed by an Animator.</summary>
@@ -67,15 +79,7 @@ namespace Spine.Unity
     {
         public event UpdateBonesDelegate UpdateLocal;
 
-        public void Update()
-        {
-            if (skeleton == null)
-            {
-                return;
-            }
-            UpdateLocal?.Invoke(this);
-            skeleton.UpdateWorldTransform();
-        }
+        public void Update() => Advance(this, skeleton, null, 0f, UpdateLocal);
     }
 
     /// <summary>A skeleton played by an AnimationState.</summary>
@@ -86,15 +90,6 @@ namespace Spine.Unity
 
         public event UpdateBonesDelegate UpdateLocal;
 
-        public AnimationState AnimationState
-        {
-            get
-            {
-                Initialize(false);
-                return state;
-            }
-        }
-
         public override void Initialize(bool overwrite)
         {
             base.Initialize(overwrite);
@@ -104,16 +99,7 @@ namespace Spine.Unity
             }
         }
 
-        public virtual void Update()
-        {
-            if (skeleton == null)
-            {
-                return;
-            }
-            state.Update(Time.deltaTime * timeScale);
-            UpdateLocal?.Invoke(this);
-            skeleton.UpdateWorldTransform();
-        }
+        public virtual void Update() => SkeletonRenderer.Advance(this, skeleton, state, Time.deltaTime * timeScale, UpdateLocal);
     }
 
     /// <summary>A skeleton shown in a UI canvas, played by an AnimationState.</summary>
@@ -162,16 +148,7 @@ namespace Spine.Unity
             Initialize(false);
         }
 
-        public virtual void Update()
-        {
-            if (skeleton == null)
-            {
-                return;
-            }
-            state.Update(Time.deltaTime * timeScale);
-            UpdateLocal?.Invoke(this);
-            skeleton.UpdateWorldTransform();
-        }
+        public virtual void Update() => SkeletonRenderer.Advance(this, skeleton, state, Time.deltaTime * timeScale, UpdateLocal);
     }
 
     /// <summary>Bone helpers between Spine and Unity space.</summary>

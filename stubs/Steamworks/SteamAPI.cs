@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET (a sign-in and storage service, not rebuilt): Steam reports running; stats and achievements are
+// Stand-in for Steamworks.NET (a sign-in and storage service, not rebuilt): Steam reports running; achievements are
 // kept in memory for the session, remote files in persistentDataPath/steam_remote; the callbacks that the code registers are
 // raised when SteamAPI.RunCallbacks runs.
 using System;
@@ -12,16 +12,6 @@ namespace Steamworks
     public static class SteamAPI
     {
         static readonly List<Action> queue = new List<Action>();
-
-        public static bool Init()
-        {
-            SteamManager.Ensure();
-            return true;
-        }
-
-        public static bool IsSteamRunning() => true;
-
-        public static bool RestartAppIfNecessary(AppId_t unOwnAppID) => false;
 
         /// <summary>Raises the queued callbacks.</summary>
         public static void RunCallbacks()
@@ -81,32 +71,8 @@ namespace Steamworks
     /// <summary>Stats and achievements, kept for the session.</summary>
     public static class SteamUserStats
     {
-        static readonly Dictionary<string, int> intStats = new Dictionary<string, int>();
-        static readonly Dictionary<string, float> floatStats = new Dictionary<string, float>();
         static readonly HashSet<string> achieved = new HashSet<string>();
         static readonly List<string> unstored = new List<string>();
-
-        public static bool RequestCurrentStats()
-        {
-            SteamAPI.Queue(new UserStatsReceived_t { m_nGameID = (ulong)SteamUtils.GameID, m_eResult = EResult.k_EResultOK, m_steamIDUser = SteamUser.GetSteamID() });
-            return true;
-        }
-
-        public static bool GetStat(string pchName, out int pData) => intStats.TryGetValue(pchName, out pData);
-
-        public static bool GetStat(string pchName, out float pData) => floatStats.TryGetValue(pchName, out pData);
-
-        public static bool SetStat(string pchName, int nData)
-        {
-            intStats[pchName] = nData;
-            return true;
-        }
-
-        public static bool SetStat(string pchName, float fData)
-        {
-            floatStats[pchName] = fData;
-            return true;
-        }
 
         public static bool GetAchievement(string pchName, out bool pbAchieved)
         {
@@ -127,13 +93,6 @@ namespace Steamworks
             return true;
         }
 
-        public static bool ClearAchievement(string pchName)
-        {
-            achieved.Remove(pchName);
-            unstored.Remove(pchName);
-            return !string.IsNullOrEmpty(pchName);
-        }
-
         /// <summary>Sends the changes: a UserStatsStored_t, and a UserAchievementStored_t per achievement unlocked since the last call.</summary>
         public static bool StoreStats()
         {
@@ -149,8 +108,6 @@ namespace Steamworks
 
         public static bool ResetAllStats(bool bAchievementsToo)
         {
-            intStats.Clear();
-            floatStats.Clear();
             if (bAchievementsToo)
             {
                 achieved.Clear();
@@ -212,8 +169,6 @@ namespace Steamworks
         /// <summary>The stand-in's record of the last overlay page asked for.</summary>
         public static string LastOverlay { get; private set; }
 
-        public static void ActivateGameOverlay(string pchDialog) => Show(pchDialog);
-
         public static void ActivateGameOverlayToWebPage(string pchURL, EActivateGameOverlayToWebPageMode eMode = EActivateGameOverlayToWebPageMode.k_EActivateGameOverlayToWebPageMode_Default)
             => Show(pchURL);
 
@@ -224,12 +179,6 @@ namespace Steamworks
             LastOverlay = page;
             Debug.Log("Steam overlay: " + page);
         }
-    }
-
-    /// <summary>The signed-in user.</summary>
-    public static class SteamUser
-    {
-        public static CSteamID GetSteamID() => new CSteamID(76561197960265729UL);
     }
 
     /// <summary>The running app.</summary>
@@ -250,10 +199,6 @@ namespace Steamworks
             m_AppId = value;
         }
 
-        public static explicit operator uint(AppId_t that) => that.m_AppId;
-
-        public static explicit operator AppId_t(uint value) => new AppId_t(value);
-
         public override string ToString() => m_AppId.ToString();
     }
 
@@ -261,11 +206,6 @@ namespace Steamworks
     public struct CGameID
     {
         public ulong m_GameID;
-
-        public CGameID(ulong GameID)
-        {
-            m_GameID = GameID;
-        }
 
         public CGameID(AppId_t nAppID)
         {
@@ -277,25 +217,11 @@ namespace Steamworks
         public override string ToString() => m_GameID.ToString();
     }
 
-    /// <summary>A user's id.</summary>
-    public struct CSteamID
-    {
-        public ulong m_SteamID;
-
-        public CSteamID(ulong id)
-        {
-            m_SteamID = id;
-        }
-
-        public override string ToString() => m_SteamID.ToString();
-    }
-
-    /// <summary>The stats asked for with RequestCurrentStats have come.</summary>
+    /// <summary>The user's stats have come.</summary>
     public struct UserStatsReceived_t
     {
         public ulong m_nGameID;
         public EResult m_eResult;
-        public CSteamID m_steamIDUser;
     }
 
     /// <summary>StoreStats has ended.</summary>
@@ -309,7 +235,6 @@ namespace Steamworks
     public struct UserAchievementStored_t
     {
         public ulong m_nGameID;
-        public bool m_bGroupAchievement;
         public string m_rgchAchievementName;
         public uint m_nCurProgress;
         public uint m_nMaxProgress;

@@ -37,25 +37,6 @@ namespace TMPro
         Linked = 6
     }
 
-    /// <summary>Font style flags.</summary>
-    [Flags]
-    public enum FontStyles
-    {
-        Normal = 0,
-        Bold = 1,
-        Italic = 2,
-        Underline = 4,
-        LowerCase = 8,
-        UpperCase = 16,
-        SmallCaps = 32,
-        Strikethrough = 64
-    }
-
-    /// <summary>A font (no glyphs are loaded).</summary>
-    public class TMP_FontAsset : ScriptableObject
-    {
-    }
-
     /// <summary>One laid-out character: its quad's place in the mesh and its corners in local space.</summary>
     public struct TMP_CharacterInfo
     {
@@ -85,13 +66,10 @@ namespace TMPro
     public struct TMP_LinkInfo
     {
         internal string id;
-        internal string linkText;
         public int linkTextfirstCharacterIndex;
         public int linkTextLength;
 
         public string GetLinkID() => id;
-
-        public string GetLinkText() => linkText;
     }
 
     /// <summary>The vertex data of one material: four vertices per character.</summary>
@@ -147,8 +125,6 @@ namespace TMPro
 
         [SerializeField] protected string m_text = "";
         [SerializeField] protected float m_fontSize = 36f;
-        [SerializeField] protected TMP_FontAsset m_fontAsset;
-        [SerializeField] protected FontStyles m_fontStyle;
         [SerializeField] protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
         [SerializeField] protected bool m_enableWordWrapping = true;
         [SerializeField] protected TextOverflowModes m_overflowMode;
@@ -181,28 +157,10 @@ namespace TMPro
             set => Change(ref m_fontSize, value);
         }
 
-        public TMP_FontAsset font
-        {
-            get => m_fontAsset;
-            set => Change(ref m_fontAsset, value);
-        }
-
-        public FontStyles fontStyle
-        {
-            get => m_fontStyle;
-            set => Change(ref m_fontStyle, value);
-        }
-
         public TextAlignmentOptions alignment
         {
             get => m_textAlignment;
             set => Change(ref m_textAlignment, value);
-        }
-
-        public bool enableWordWrapping
-        {
-            get => m_enableWordWrapping;
-            set => Change(ref m_enableWordWrapping, value);
         }
 
         public TextOverflowModes overflowMode
@@ -215,25 +173,6 @@ namespace TMPro
         {
             get => m_maxVisibleCharacters;
             set => Change(ref m_maxVisibleCharacters, value);
-        }
-
-        /// <summary>Insets from the rect: left, top, right, bottom.</summary>
-        public Vector4 margin
-        {
-            get => m_margin;
-            set => Change(ref m_margin, value);
-        }
-
-        public bool richText
-        {
-            get => m_isRichText;
-            set => Change(ref m_isRichText, value);
-        }
-
-        public bool havePropertiesChanged
-        {
-            get => m_changed;
-            set => m_changed = value;
         }
 
         /// <summary>The layout, redone first when something changed since the last one.</summary>
@@ -284,8 +223,6 @@ namespace TMPro
                 return lines * m_fontSize + m_margin.y + m_margin.w;
             }
         }
-
-        public Vector2 GetPreferredValues() => new Vector2(preferredWidth, preferredHeight);
 
         public override void SetVerticesDirty()
         {
@@ -496,12 +433,7 @@ namespace TMPro
             {
                 int from = glyphs.FindIndex(g => g.link == k);
                 int count = from < 0 ? 0 : glyphs.FindLastIndex(g => g.link == k) - from + 1;
-                var chars = new char[count];
-                for (int i = 0; i < count; i++)
-                {
-                    chars[i] = glyphs[from + i].c;
-                }
-                info.linkInfo[k] = new TMP_LinkInfo { id = links[k], linkText = new string(chars), linkTextfirstCharacterIndex = from, linkTextLength = count };
+                info.linkInfo[k] = new TMP_LinkInfo { id = links[k], linkTextfirstCharacterIndex = from, linkTextLength = count };
             }
             UpdateVertexData();
         }
@@ -534,7 +466,6 @@ namespace TMPro
     [RequireComponent(typeof(MeshRenderer))]
     public class TextMeshPro : TMP_Text
     {
-        public Renderer renderer => GetComponent<MeshRenderer>();
     }
 
     /// <summary>Hit tests against a text's laid-out characters.</summary>

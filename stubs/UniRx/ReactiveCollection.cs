@@ -27,10 +27,6 @@ namespace UniRx
     /// <summary>The observable side of a reactive collection.</summary>
     public interface IReadOnlyReactiveCollection<T> : IEnumerable<T>
     {
-        int Count { get; }
-
-        T this[int index] { get; }
-
         IObservable<int> ObserveCountChanged();
 
         IObservable<CollectionReplaceEvent<T>> ObserveReplace();
@@ -39,9 +35,6 @@ namespace UniRx
     /// <summary>A reactive collection that can be changed.</summary>
     public interface IReactiveCollection<T> : IList<T>, IReadOnlyReactiveCollection<T>
     {
-        new int Count { get; }
-
-        new T this[int index] { get; set; }
     }
 
     /// <summary>A list whose count changes and replacements are observable.</summary>

@@ -9,23 +9,7 @@ namespace MimeDex.Extensions
 
         public static bool IsAwake => instance != null;
 
-        public static T Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = FindObjectOfType<T>();
-                }
-                if (instance == null)
-                {
-                    var go = new GameObject(typeof(T).Name);
-                    DontDestroyOnLoad(go);
-                    instance = go.AddComponent<T>();
-                }
-                return instance;
-            }
-        }
+        public static T Instance => GlobalLookup.Find(ref instance, false);
 
         public virtual void Awake()
         {
@@ -44,28 +28,32 @@ namespace MimeDex.Extensions
 
         public static bool IsAwake => instance != null;
 
-        public static T Instance
+        public static T Instance => GlobalLookup.Find(ref instance, true);
+    }
+
+    /// <summary>The lookup of Global and GlobalBehaviour: the live instance, else one in the scene, else a new one kept across loads.</summary>
+    static class GlobalLookup
+    {
+        /// <summary>A new instance comes from the Resources prefab named by T's [Prefab] attribute when fromPrefab and there is one.</summary>
+        internal static T Find<T>(ref T instance, bool fromPrefab) where T : MonoBehaviour
         {
-            get
+            if (instance == null)
             {
-                if (instance == null)
-                {
-                    instance = FindObjectOfType<T>();
-                }
-                if (instance == null)
-                {
-                    var attribute = (PrefabAttribute)System.Attribute.GetCustomAttribute(typeof(T), typeof(PrefabAttribute));
-                    var prefab = attribute == null ? null : Resources.Load<GameObject>(attribute.Name ?? typeof(T).Name);
-                    var go = prefab != null ? Instantiate(prefab) : new GameObject(typeof(T).Name);
-                    DontDestroyOnLoad(go);
-                    instance = go.GetComponent<T>();
-                    if (instance == null)
-                    {
-                        instance = go.AddComponent<T>();
-                    }
-                }
-                return instance;
+                instance = Object.FindObjectOfType<T>();
             }
+            if (instance == null)
+            {
+                var attribute = fromPrefab ? (PrefabAttribute)System.Attribute.GetCustomAttribute(typeof(T), typeof(PrefabAttribute)) : null;
+                var prefab = attribute == null ? null : Resources.Load<GameObject>(attribute.Name ?? typeof(T).Name);
+                var go = prefab != null ? Object.Instantiate(prefab) : new GameObject(typeof(T).Name);
+                Object.DontDestroyOnLoad(go);
+                instance = go.GetComponent<T>();
+                if (instance == null)
+                {
+                    instance = go.AddComponent<T>();
+                }
+            }
+            return instance;
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's animation assets (engine, not rebuilt): a controller's clips, parameters and entry state, clips with a
-// length and their events, kept as plain data since no art is loaded (the host or a test fills them); UnityEngine.Animations' constraint.
+// length, kept as plain data since no art is loaded (the host or a test fills them); UnityEngine.Animations' constraint.
 namespace UnityEngine
 {
     /// <summary>An animator controller: its clips; parameters and defaultState are the stand-in's (the editor's asset holds them).</summary>
@@ -12,32 +12,12 @@ namespace UnityEngine
         public string defaultState { get; set; }
     }
 
-    /// <summary>An animation: its length in seconds and events.</summary>
+    /// <summary>An animation: its length in seconds.</summary>
     public class AnimationClip : Object
     {
         public float length { get; set; }
 
         public bool isLooping { get; set; }
-
-        public float frameRate { get; set; } = 60f;
-
-        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
-    }
-
-    /// <summary>A call an animation makes at a time.</summary>
-    public class AnimationEvent
-    {
-        public string functionName { get; set; }
-
-        public float time { get; set; }
-
-        public float floatParameter { get; set; }
-
-        public int intParameter { get; set; }
-
-        public string stringParameter { get; set; }
-
-        public Object objectReferenceParameter { get; set; }
     }
 }
 

@@ -19,7 +19,6 @@ namespace UnityEngine
         [NonSerialized] Dictionary<int, double> values = new Dictionary<int, double>();
         [NonSerialized] Dictionary<int, AnimatorControllerParameter> created = new Dictionary<int, AnimatorControllerParameter>();
         [NonSerialized] Dictionary<int, LayerState> layers = new Dictionary<int, LayerState>();
-        [NonSerialized] Dictionary<int, float> weights = new Dictionary<int, float>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
@@ -101,10 +100,6 @@ namespace UnityEngine
 
         public void ResetTrigger(int id) => Set(id, AnimatorControllerParameterType.Trigger, 0);
 
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-
-        public float GetFloat(int id) => (float)Get(id);
-
         public int GetInteger(string name) => GetInteger(StringToHash(name));
 
         public int GetInteger(int id) => (int)Get(id);
@@ -156,9 +151,6 @@ namespace UnityEngine
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
             => Play(stateName, layer, normalizedTimeOffset);
 
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
-            => Play(stateHashName, layer, normalizedTimeOffset);
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             var state = Layer(layerIndex);
@@ -171,10 +163,6 @@ namespace UnityEngine
         }
 
         public bool IsInTransition(int layerIndex) => false;
-
-        public float GetLayerWeight(int layerIndex) => weights.TryGetValue(layerIndex, out var w) ? w : layerIndex == 0 ? 1f : 0f;
-
-        public void SetLayerWeight(int layerIndex, float weight) => weights[layerIndex] = weight;
 
         /// <summary>Puts back the default state and the parameters' defaults.</summary>
         public void Rebind()

@@ -17,8 +17,6 @@ namespace UnityEngine.Audio
 
         /// <summary>The stored value; false when the parameter was never set.</summary>
         public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
-
-        public bool ClearFloat(string name) => values.Remove(name);
     }
 
     /// <summary>A group of a mixer that sources play into.</summary>

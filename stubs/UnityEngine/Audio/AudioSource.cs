@@ -12,10 +12,6 @@ namespace UnityEngine
         public float length { get; set; }
 
         public int frequency { get; set; } = 44100;
-
-        public int channels { get; set; } = 2;
-
-        public int samples => (int)(length * frequency);
     }
 
     public partial class AudioSource
@@ -40,13 +36,7 @@ namespace UnityEngine
 
         public bool loop { get; set; }
 
-        public bool mute { get; set; }
-
         public bool playOnAwake { get; set; } = true;
-
-        public int priority { get; set; } = 128;
-
-        public float spatialBlend { get; set; }
 
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
@@ -81,12 +71,6 @@ namespace UnityEngine
             playing = true;
             paused = false;
             delay = 0;
-        }
-
-        public void PlayDelayed(float delay)
-        {
-            Play();
-            this.delay = delay;
         }
 
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
@@ -166,8 +150,6 @@ namespace UnityEngine
     /// <summary>The ears of the scene: the global volume and pause.</summary>
     public class AudioListener : Behaviour
     {
-        public static float volume { get; set; } = 1f;
-
         public static bool pause { get; set; }
     }
 }

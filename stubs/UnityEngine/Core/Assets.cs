@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -23,8 +22,6 @@ namespace UnityEngine
         }
 
         public string text => m_Text;
-
-        public byte[] bytes => Encoding.UTF8.GetBytes(m_Text);
 
         public override string ToString() => m_Text;
     }
@@ -100,19 +97,6 @@ namespace UnityEngine
         }
 
         static int BigEndian(byte[] b, int at) => b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3];
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var dir = Path.Combine(Folder, path);
-            if (!Directory.Exists(dir))
-            {
-                return new T[0];
-            }
-            return Directory.GetFiles(dir)
-                .Select(f => Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f))))
-                .Where(a => a != null)
-                .ToArray();
-        }
     }
 
     /// <summary>Player settings kept between runs, in a file in the persistent data folder.</summary>
@@ -153,12 +137,6 @@ namespace UnityEngine
         public static void DeleteKey(string key)
         {
             Values.Remove(key);
-            Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
             Save();
         }
 

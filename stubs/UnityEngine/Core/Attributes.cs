@@ -8,7 +8,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public abstract class PropertyAttribute : Attribute
     {
-        public int order { get; set; }
     }
 
     /// <summary>Serializes a private field.</summary>
@@ -41,13 +40,6 @@ namespace UnityEngine
             m_Type0 = requiredComponent;
             m_Type1 = requiredComponent2;
         }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
-        }
     }
 
     /// <summary>A header above fields in the inspector.</summary>
@@ -65,10 +57,6 @@ namespace UnityEngine
     public class SpaceAttribute : PropertyAttribute
     {
         public SpaceAttribute()
-        {
-        }
-
-        public SpaceAttribute(float height)
         {
         }
     }
@@ -127,10 +115,6 @@ namespace UnityEngine
         public AddComponentMenu(string menuName)
         {
         }
-
-        public AddComponentMenu(string menuName, int order)
-        {
-        }
     }
 
     /// <summary>Places an asset type in the Create menu.</summary>
@@ -139,8 +123,6 @@ namespace UnityEngine
         public string menuName { get; set; }
 
         public string fileName { get; set; }
-
-        public int order { get; set; }
     }
 }
 

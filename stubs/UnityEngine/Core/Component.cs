@@ -45,55 +45,27 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => owner.GetComponent(type);
 
-        public Component GetComponent(string type) => owner.GetComponent(type);
-
         public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
 
         public T[] GetComponents<T>() => owner.GetComponents<T>();
 
-        public Component[] GetComponents(Type type) => owner.GetComponents(type);
-
-        public void GetComponents<T>(List<T> results) => owner.GetComponents(results);
-
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
-
-        public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
-
-        public Component GetComponentInChildren(Type type) => owner.GetComponentInChildren(type);
 
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => owner.GetComponentsInChildren(includeInactive, results);
-
         public void GetComponentsInChildren<T>(List<T> results) => owner.GetComponentsInChildren(false, results);
 
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
 
-        public T GetComponentInParent<T>(bool includeInactive) => owner.GetComponentInParent<T>(includeInactive);
-
-        public Component GetComponentInParent(Type type) => owner.GetComponentInParent(type);
-
         public T[] GetComponentsInParent<T>() => owner.GetComponentsInParent<T>();
-
-        public T[] GetComponentsInParent<T>(bool includeInactive) => owner.GetComponentsInParent<T>(includeInactive);
 
         public void SendMessage(string methodName) => owner.SendMessage(methodName);
 
         public void SendMessage(string methodName, object value) => owner.SendMessage(methodName, value);
 
-        public void SendMessage(string methodName, SendMessageOptions options) => owner.SendMessage(methodName, options);
-
         public void SendMessage(string methodName, object value, SendMessageOptions options) => owner.SendMessage(methodName, value, options);
-
-        public void BroadcastMessage(string methodName) => owner.BroadcastMessage(methodName);
-
-        public void BroadcastMessage(string methodName, object parameter) => owner.BroadcastMessage(methodName, parameter);
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => owner.BroadcastMessage(methodName, options);
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => owner.BroadcastMessage(methodName, parameter, options);
 
         public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
             => owner.SendMessageUpwards(methodName, value, options);
@@ -144,10 +116,6 @@ namespace UnityEngine
         [NonSerialized] internal bool started;
         [NonSerialized] internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; } = true;
-
-        public static void print(object message) => Debug.Log(message);
-
         #region Coroutines
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -173,12 +141,7 @@ namespace UnityEngine
         {
             var method = EngineLoop.FindMessage(GetType(), methodName, value);
             var routine = (IEnumerator)EngineLoop.Call(this, method, method.GetParameters().Length == 0 ? null : new[] { value });
-            var co = StartCoroutine(routine);
-            if (co != null)
-            {
-                co.methodName = methodName;
-            }
-            return co;
+            return StartCoroutine(routine);
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -189,14 +152,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (var co in coroutines.Where(c => c.Root == routine).ToArray())
-            {
-                co.Stop();
-            }
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            foreach (var co in coroutines.Where(c => c.methodName == methodName).ToArray())
             {
                 co.Stop();
             }
@@ -214,17 +169,9 @@ namespace UnityEngine
 
         #region Invoke
 
-        public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time, -1f);
-
         public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineLoop.AddInvoke(this, methodName, time, repeatRate);
 
-        public void CancelInvoke() => EngineLoop.CancelInvokes(this, null);
-
         public void CancelInvoke(string methodName) => EngineLoop.CancelInvokes(this, methodName);
-
-        public bool IsInvoking() => EngineLoop.IsInvoking(this, null);
-
-        public bool IsInvoking(string methodName) => EngineLoop.IsInvoking(this, methodName);
 
         #endregion
     }

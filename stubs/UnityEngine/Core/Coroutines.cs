@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal readonly MonoBehaviour owner;
-        internal string methodName;
         internal object waitingFor;
         internal int readyFrame;
         internal float readyTime;
@@ -145,36 +144,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Waits the given unscaled time.</summary>
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float until = -1f;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (until < 0)
-                {
-                    until = Time.realtimeSinceStartup + waitTime;
-                }
-                if (Time.realtimeSinceStartup < until)
-                {
-                    return true;
-                }
-                until = -1f;
-                return false;
-            }
-        }
-    }
-
     /// <summary>Waits until the predicate is true.</summary>
     public sealed class WaitUntil : CustomYieldInstruction
     {
@@ -211,8 +180,6 @@ namespace UnityEngine
         public float progress { get; internal set; }
 
         public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed
         {

@@ -444,9 +444,6 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.target == target && (method == null || i.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-            => invokes.Any(i => i.target == target && (method == null || i.method == method));
-
         static void RunInvokes()
         {
             foreach (var entry in invokes.ToArray())

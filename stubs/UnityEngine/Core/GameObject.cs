@@ -62,8 +62,6 @@ namespace UnityEngine
 
         public bool activeInHierarchy => active && !destroyed && !isAsset && (transform == null || transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
-        public bool isStatic { get; set; }
-
         public Scene scene => transform.root.gameObject.sceneOfRoot;
 
         internal void SetScene(Scene s)
@@ -161,8 +159,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
 
-        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed);
-
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
@@ -171,22 +167,9 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
 
-        public Component[] GetComponents(Type type) => components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-            => Hierarchy(includeInactive).SelectMany(g => g.GetComponents(type)).FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
@@ -201,8 +184,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 
         public T GetComponentInParent<T>(bool includeInactive) => GetComponentsInParent<T>(includeInactive).FirstOrDefault();
-
-        public Component GetComponentInParent(Type type) => Ancestors(false).SelectMany(g => g.GetComponents(type)).FirstOrDefault();
 
         public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
 
@@ -280,20 +261,6 @@ namespace UnityEngine
             if (!Deliver(new[] { this }, methodName, value) && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError($"SendMessage {methodName} has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            if (!Deliver(Hierarchy(false), methodName, parameter) && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError($"BroadcastMessage {methodName} has no receiver!");
             }
         }
 

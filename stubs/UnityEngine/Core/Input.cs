@@ -84,8 +84,6 @@ namespace UnityEngine
         internal static string KeyId(KeyCode key) => Key(key);
 
         internal static string MouseId(int button) => Mouse(button);
-
-        internal static string ButtonId(string name) => Button(name);
     }
 
     public static partial class EngineLoop
@@ -95,9 +93,6 @@ namespace UnityEngine
 
         /// <summary>Holds or releases a mouse button from the next frame on.</summary>
         public static void SetMouseButton(int button, bool held) => Input.Set(Input.MouseId(button), held);
-
-        /// <summary>Holds or releases a named input button from the next frame on.</summary>
-        public static void SetButton(string name, bool held) => Input.Set(Input.ButtonId(name), held);
 
         /// <summary>Moves the mouse, in screen pixels, from the next frame on.</summary>
         public static void SetMousePosition(Vector2 position) => Input.SetMouse(position);

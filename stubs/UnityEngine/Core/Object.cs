@@ -102,15 +102,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
             => (T)Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => (T)Cloner.Instantiate(original, null, false, position, rotation);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Cloner.Instantiate(original, parent, false, position, rotation);
-
         public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, null, null);
-
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, null, null);
 
         #endregion
 
@@ -118,16 +110,12 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => FindObjectsOfType<T>(includeInactive).FirstOrDefault();
-
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
 
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
             => FindAll(typeof(T), includeInactive).Cast<T>().ToArray();
 
         public static Object FindObjectOfType(Type type) => FindAll(type, false).FirstOrDefault();
-
-        public static Object[] FindObjectsOfType(Type type) => FindAll(type, false).ToArray();
 
         static IEnumerable<Object> FindAll(Type type, bool includeInactive)
         {
@@ -176,8 +164,5 @@ namespace UnityEngine
     /// <summary>Thrown when a destroyed object is used.</summary>
     public class MissingReferenceException : System.Exception
     {
-        public MissingReferenceException(string message) : base(message)
-        {
-        }
     }
 }

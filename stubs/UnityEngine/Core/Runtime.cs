@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup { get; private set; }
 
-        public static float timeSinceLevelLoad => time;
-
         public static float timeScale { get; set; } = 1f;
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -56,11 +54,7 @@ namespace UnityEngine
     /// <summary>Logging to the console; each message is also raised on Application.logMessageReceived.</summary>
     public static class Debug
     {
-        public static bool isDebugBuild => true;
-
         public static void Log(object message) => Write(LogType.Log, message);
-
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
 
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
 
@@ -99,16 +93,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The platform a build runs on.</summary>
-    public enum RuntimePlatform
-    {
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        LinuxPlayer = 13,
-        Android = 11,
-        IPhonePlayer = 8
-    }
-
     /// <summary>The running application: its paths, platform, links and log.</summary>
     public static class Application
     {
@@ -136,8 +120,6 @@ namespace UnityEngine
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
 
         public static bool isPlaying => true;
-
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 
         public static string version => "1.0";
 
@@ -192,12 +174,6 @@ namespace UnityEngine
         public static int height { get; private set; } = 1080;
 
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-
-        public static bool fullScreen
-        {
-            get => fullScreenMode != FullScreenMode.Windowed;
-            set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
-        }
 
         public static Resolution[] resolutions { get; } =
         {

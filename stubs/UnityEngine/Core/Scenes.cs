@@ -19,10 +19,6 @@ namespace UnityEngine.SceneManagement
 
         public int handle { get; }
 
-        public bool IsValid() => handle != 0;
-
-        public bool isLoaded => IsValid() && SceneManager.IsLoaded(this);
-
         public GameObject[] GetRootGameObjects()
         {
             var self = this;
@@ -65,8 +61,6 @@ namespace UnityEngine.SceneManagement
 
         public static event Action<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount => loaded.Count;
-
         static SceneManager()
         {
             ResetScenes();
@@ -80,23 +74,7 @@ namespace UnityEngine.SceneManagement
             loaded.Add(active);
         }
 
-        internal static bool IsLoaded(Scene scene) => loaded.Contains(scene) || scene == dontDestroyOnLoadScene;
-
         public static Scene GetActiveScene() => active;
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!loaded.Contains(scene))
-            {
-                return false;
-            }
-            var old = active;
-            active = scene;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
-
-        public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.EventSystems' event data and handler interfaces (engine, not rebuilt): what the UI events carry.
-using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
@@ -86,12 +85,6 @@ namespace UnityEngine.EventSystems
         void OnSubmit(BaseEventData eventData);
     }
 
-    /// <summary>Cancel pressed while the object is selected.</summary>
-    public interface ICancelHandler : IEventSystemHandler
-    {
-        void OnCancel(BaseEventData eventData);
-    }
-
     /// <summary>The data of a UI event.</summary>
     public class BaseEventData
     {
@@ -101,12 +94,6 @@ namespace UnityEngine.EventSystems
         {
             this.eventSystem = eventSystem;
         }
-
-        public bool used { get; private set; }
-
-        public void Use() => used = true;
-
-        public void Reset() => used = false;
 
         public GameObject selectedObject
         {
@@ -133,28 +120,6 @@ namespace UnityEngine.EventSystems
         public InputButton button { get; set; }
 
         public Vector2 position { get; set; }
-
-        public Vector2 delta { get; set; }
-
-        public Vector2 pressPosition { get; set; }
-
-        public Vector2 scrollDelta { get; set; }
-
-        public int clickCount { get; set; }
-
-        public int pointerId { get; set; }
-
-        public bool dragging { get; set; }
-
-        public GameObject pointerEnter { get; set; }
-
-        public GameObject pointerPress { get; set; }
-
-        public GameObject pointerDrag { get; set; }
-
-        public RaycastResult pointerCurrentRaycast { get; set; }
-
-        public List<GameObject> hovered { get; } = new List<GameObject>();
     }
 
     /// <summary>The data of a navigation move.</summary>
@@ -163,8 +128,6 @@ namespace UnityEngine.EventSystems
         public AxisEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }
-
-        public Vector2 moveVector { get; set; }
 
         public MoveDirection moveDir { get; set; }
     }
@@ -183,17 +146,7 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public BaseRaycaster module;
-        public float distance;
-        public float index;
         public int depth;
-        public int sortingLayer;
         public int sortingOrder;
-        public Vector3 worldPosition;
-        public Vector2 screenPosition;
-
-        public bool isValid => module != null && gameObject != null;
-
-        public void Clear() => this = default;
     }
 }

@@ -110,8 +110,6 @@ namespace UnityEngine.EventSystems
 
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
 
-        public abstract Camera eventCamera { get; }
-
         protected override void OnEnable()
         {
             base.OnEnable();
@@ -133,33 +131,19 @@ namespace UnityEngine.EventSystems
         public static T ValidateEventData<T>(BaseEventData data) where T : class
             => data as T ?? throw new ArgumentException($"Invalid type: {data?.GetType()} passed to event expecting {typeof(T)}");
 
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler => (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
-
-        public static EventFunction<IPointerExitHandler> pointerExitHandler => (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
-
         public static EventFunction<IPointerDownHandler> pointerDownHandler => (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
-
-        public static EventFunction<IPointerUpHandler> pointerUpHandler => (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
 
         public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
 
         public static EventFunction<IBeginDragHandler> beginDragHandler => (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
 
-        public static EventFunction<IDragHandler> dragHandler => (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
-
         public static EventFunction<IEndDragHandler> endDragHandler => (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
-
-        public static EventFunction<IScrollHandler> scrollHandler => (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
 
         public static EventFunction<ISelectHandler> selectHandler => (h, d) => h.OnSelect(d);
 
         public static EventFunction<IDeselectHandler> deselectHandler => (h, d) => h.OnDeselect(d);
 
-        public static EventFunction<IMoveHandler> moveHandler => (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
-
         public static EventFunction<ISubmitHandler> submitHandler => (h, d) => h.OnSubmit(d);
-
-        public static EventFunction<ICancelHandler> cancelHandler => (h, d) => h.OnCancel(d);
 
         /// <summary>Calls the function on each active handler of the target; an exception is logged. True when one handled it.</summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
@@ -177,31 +161,6 @@ namespace UnityEngine.EventSystems
                 }
             }
             return handlers.Count > 0;
-        }
-
-        /// <summary>Executes on the first object from the root upwards that handles the event; returns it.</summary>
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            var handler = GetEventHandler<T>(root);
-            if (handler != null)
-            {
-                Execute(handler, eventData, callbackFunction);
-            }
-            return handler;
-        }
-
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler => Handlers<T>(go).Count > 0;
-
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-        {
-            for (var t = root == null ? null : root.transform; t != null; t = t.parent)
-            {
-                if (CanHandleEvent<T>(t.gameObject))
-                {
-                    return t.gameObject;
-                }
-            }
-            return null;
         }
 
         static List<T> Handlers<T>(GameObject go)

@@ -87,23 +87,6 @@ namespace UnityEngine
             return new Quaternion(c.x / s, c.y / s, c.z / s, s / 2f);
         }
 
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-
-        /// <summary>Rotation whose forward axis is forward and whose up axis leans towards upwards.</summary>
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
-        {
-            Quaternion q = FromToRotation(Vector3.forward, forward);
-            Vector3 f = forward.normalized;
-            Vector3 wantedUp = upwards - Vector3.Dot(upwards, f) * f;
-            if (wantedUp.sqrMagnitude < 1e-10f)
-            {
-                return q;
-            }
-            Vector3 up = q * Vector3.up;
-            float angle = Mathf.Atan2(Vector3.Dot(Vector3.Cross(up, wantedUp), f), Vector3.Dot(up, wantedUp)) * Mathf.Rad2Deg;
-            return AngleAxis(angle, f) * q;
-        }
-
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 

@@ -8,8 +8,6 @@ namespace UnityEngine
     {
         private static System.Random generator = new System.Random();
 
-        public static void InitState(int seed) { generator = new System.Random(seed); }
-
         /// <summary>Float in [0, 1], both ends included.</summary>
         public static float value => (float)(generator.Next(0, 0x1000001) / (double)0x1000000);
 

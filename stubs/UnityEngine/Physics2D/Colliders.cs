@@ -16,12 +16,6 @@ namespace UnityEngine
             set => m_IsTrigger = value;
         }
 
-        public Vector2 offset
-        {
-            get => m_Offset;
-            set => m_Offset = value;
-        }
-
         /// <summary>The rigidbody the collider moves with: on its object or a parent.</summary>
         public Rigidbody2D attachedRigidbody => gameObject.GetComponentInParent<Rigidbody2D>();
 

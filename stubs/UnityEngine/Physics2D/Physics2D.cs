@@ -171,8 +171,6 @@ namespace UnityEngine
             set => m_Mask = value;
         }
 
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-
         public static implicit operator LayerMask(int mask) => new LayerMask { m_Mask = mask };
 
         public static int NameToLayer(string layerName)

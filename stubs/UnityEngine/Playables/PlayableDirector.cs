@@ -36,10 +36,6 @@ namespace UnityEngine.Playables
 
         public PlayState state => playState;
 
-        public PlayableGraph playableGraph => graph;
-
-        public void SetGenericBinding(Object key, Object value) => bindings[key] = value;
-
         public Object GetGenericBinding(Object key) => key != null && bindings.TryGetValue(key, out var value) ? value : null;
 
         /// <summary>Starts, or resumes from the current time.</summary>
@@ -58,8 +54,6 @@ namespace UnityEngine.Playables
             root.Behaviour?.OnBehaviourPlay(root, new FrameData(0, 1));
             played?.Invoke(this);
         }
-
-        public void Resume() => Play();
 
         public void Pause()
         {
@@ -91,16 +85,6 @@ namespace UnityEngine.Playables
             graph.Destroy();
             position = 0;
             stopped?.Invoke(this);
-        }
-
-        /// <summary>Runs the behaviours once at the current time.</summary>
-        public void Evaluate()
-        {
-            if (playableAsset != null)
-            {
-                Build();
-                Tick(0);
-            }
         }
 
         void Build()

@@ -64,10 +64,6 @@ namespace UnityEngine.Playables
 
         public bool IsValid() => node != null && !node.graph.destroyed;
 
-        public bool IsNull() => !IsValid();
-
-        public PlayableGraph GetGraph() => new PlayableGraph(node?.graph);
-
         public int GetInputCount() => node?.inputs.Count ?? 0;
 
         public Playable GetInput(int inputIndex) => inputIndex >= 0 && inputIndex < GetInputCount() ? node.inputs[inputIndex] : Null;

@@ -17,12 +17,6 @@ namespace UnityEngine
         /// <summary>The first enabled camera tagged MainCamera on an active object.</summary>
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
-        public bool orthographic
-        {
-            get => m_Orthographic;
-            set => m_Orthographic = value;
-        }
-
         public float orthographicSize
         {
             get => m_OrthographicSize;

@@ -272,20 +272,7 @@ namespace UnityEngine.Rendering
     /// <summary>Sorts a hierarchy of renderers as one.</summary>
     public class SortingGroup : Behaviour
     {
-        [SerializeField] int m_SortingLayerID;
         [SerializeField] int m_SortingOrder;
-
-        public int sortingLayerID
-        {
-            get => m_SortingLayerID;
-            set => m_SortingLayerID = value;
-        }
-
-        public string sortingLayerName
-        {
-            get => SortingLayer.IDToName(m_SortingLayerID);
-            set => m_SortingLayerID = SortingLayer.NameToID(value);
-        }
 
         public int sortingOrder
         {

@@ -202,8 +202,6 @@ namespace UnityEngine.Rendering
 
         public bool done => Time.frameCount > frame;
 
-        public bool hasError => false;
-
         public NativeArray<T> GetData<T>(int layer = 0) where T : struct => new NativeArray<T>(new T[count]);
     }
 }
@@ -219,10 +217,6 @@ namespace Unity.Collections
         {
             items = array;
         }
-
-        public int Length => items.Length;
-
-        public T this[int index] => items[index];
 
         public T[] ToArray() => (T[])items.Clone();
     }

@@ -57,8 +57,6 @@ namespace UnityEngine.Timeline
     {
         [SerializeField] List<TrackAsset> tracks = new List<TrackAsset>();
 
-        public IEnumerable<TrackAsset> GetOutputTracks() => tracks;
-
         public T CreateTrack<T>(string name = null) where T : TrackAsset
         {
             var track = CreateInstance<T>();

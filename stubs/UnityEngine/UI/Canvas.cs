@@ -18,30 +18,16 @@ namespace UnityEngine
     {
         [SerializeField] RenderMode m_RenderMode;
         [SerializeField] Camera m_Camera;
-        [SerializeField] float m_PlaneDistance = 100f;
         [SerializeField] bool m_OverrideSorting;
         [SerializeField] int m_SortingOrder;
         [SerializeField] int m_SortingLayerID;
         [SerializeField] string m_SortingLayerName = "Default";
         [SerializeField] float m_ScaleFactor = 1f;
-        [SerializeField] float m_ReferencePixelsPerUnit = 100f;
-
-        public RenderMode renderMode
-        {
-            get => m_RenderMode;
-            set => m_RenderMode = value;
-        }
 
         public Camera worldCamera
         {
             get => m_Camera;
             set => m_Camera = value;
-        }
-
-        public float planeDistance
-        {
-            get => m_PlaneDistance;
-            set => m_PlaneDistance = value;
         }
 
         public bool overrideSorting
@@ -72,12 +58,6 @@ namespace UnityEngine
         {
             get => m_ScaleFactor;
             set => m_ScaleFactor = value;
-        }
-
-        public float referencePixelsPerUnit
-        {
-            get => m_ReferencePixelsPerUnit;
-            set => m_ReferencePixelsPerUnit = value;
         }
 
         public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
@@ -140,12 +120,6 @@ namespace UnityEngine
             set => m_BlocksRaycasts = value;
         }
 
-        public bool ignoreParentGroups
-        {
-            get => m_IgnoreParentGroups;
-            set => m_IgnoreParentGroups = value;
-        }
-
         /// <summary>Whether the enabled groups over an object let it take the given part (interaction or raycasts).</summary>
         internal static bool Allows(Transform t, Func<CanvasGroup, bool> part)
         {
@@ -171,19 +145,8 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Holds what a UI graphic draws with: its alpha and colour tint.</summary>
+    /// <summary>What a UI graphic draws with (nothing is drawn).</summary>
     public class CanvasRenderer : Component
     {
-        [NonSerialized] Color color = Color.white;
-
-        public bool cull { get; set; }
-
-        public void SetColor(Color c) => color = c;
-
-        public Color GetColor() => color;
-
-        public void SetAlpha(float alpha) => color.a = alpha;
-
-        public float GetAlpha() => color.a;
     }
 }

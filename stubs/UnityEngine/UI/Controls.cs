@@ -1,15 +1,14 @@
-// Stand-in for UnityEngine.UI's Dropdown, InputField, ScrollRect and DefaultControls (engine, not rebuilt): options, values,
-// text and scroll positions with their events; a dropdown's list is an open flag (nothing is drawn).
+// Stand-in for UnityEngine.UI's Dropdown, InputField, ScrollRect and DefaultControls (engine, not rebuilt): a dropdown's options,
+// value and caption with its event, scroll positions; a dropdown's list is an open flag (nothing is drawn).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    /// <summary>A choice among options; a change of value shows the option's text and raises onValueChanged.</summary>
-    public class Dropdown : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler
+    /// <summary>The dropdown shared by Dropdown and TextMesh Pro's TMP_Dropdown: options, value and a caption of the given text type.</summary>
+    public abstract class DropdownBase<TText> : Selectable, IPointerClickHandler, ISubmitHandler where TText : Graphic
     {
         /// <summary>One option: a text and an image.</summary>
         [Serializable]
@@ -25,17 +24,6 @@ namespace UnityEngine.UI
             public OptionData(string text)
             {
                 m_Text = text;
-            }
-
-            public OptionData(Sprite image)
-            {
-                m_Image = image;
-            }
-
-            public OptionData(string text, Sprite image)
-            {
-                m_Text = text;
-                m_Image = image;
             }
 
             public string text
@@ -58,29 +46,17 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] RectTransform m_Template;
-        [SerializeField] Text m_CaptionText;
+        [SerializeField] TText m_CaptionText;
         [SerializeField] Image m_CaptionImage;
         [SerializeField] int m_Value;
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
         [NonSerialized] bool expanded;
 
-        public RectTransform template
-        {
-            get => m_Template;
-            set => m_Template = value;
-        }
-
-        public Text captionText
+        public TText captionText
         {
             get => m_CaptionText;
             set => m_CaptionText = value;
-        }
-
-        public Image captionImage
-        {
-            get => m_CaptionImage;
-            set => m_CaptionImage = value;
         }
 
         public List<OptionData> options
@@ -108,8 +84,6 @@ namespace UnityEngine.UI
         /// <summary>Whether the option list is open.</summary>
         public bool IsExpanded => expanded;
 
-        public void SetValueWithoutNotify(int input) => Set(input, false);
-
         void Set(int input, bool sendCallback)
         {
             // As Unity: the request (before clamping) is compared, so -1 always refreshes the caption.
@@ -131,7 +105,7 @@ namespace UnityEngine.UI
             var data = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value] : new OptionData();
             if (m_CaptionText != null)
             {
-                m_CaptionText.text = data.text ?? "";
+                SetText(m_CaptionText, data.text ?? "");
             }
             if (m_CaptionImage != null)
             {
@@ -140,22 +114,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public void AddOptions(List<OptionData> newOptions)
-        {
-            m_Options.AddRange(newOptions);
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<string> newOptions) => AddOptions(newOptions.Select(t => new OptionData(t)).ToList());
-
-        public void AddOptions(List<Sprite> newOptions) => AddOptions(newOptions.Select(s => new OptionData(s)).ToList());
-
-        public void ClearOptions()
-        {
-            m_Options.Clear();
-            m_Value = 0;
-            RefreshShownValue();
-        }
+        protected abstract void SetText(TText caption, string text);
 
         public void Show()
         {
@@ -185,150 +144,24 @@ namespace UnityEngine.UI
         public virtual void OnPointerClick(PointerEventData eventData) => Show();
 
         public virtual void OnSubmit(BaseEventData eventData) => Show();
-
-        public virtual void OnCancel(BaseEventData eventData) => Hide();
     }
 
-    /// <summary>An editable text field: a change raises onValueChanged, ending the edit raises onEndEdit.</summary>
-    public class InputField : Selectable, ISubmitHandler
+    /// <summary>A choice among options; a change of value shows the option's text and raises onValueChanged.</summary>
+    public class Dropdown : DropdownBase<Text>
     {
-        /// <summary>The end-of-edit event.</summary>
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
-        /// <summary>The text change event.</summary>
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
-        [SerializeField] Text m_TextComponent;
-        [SerializeField] Graphic m_Placeholder;
-        [SerializeField] protected string m_Text = "";
-        [SerializeField] int m_CharacterLimit;
-        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [NonSerialized] bool focused;
-
-        public string text
-        {
-            get => m_Text;
-            set => SetText(value, true);
-        }
-
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
-
-        public Text textComponent
-        {
-            get => m_TextComponent;
-            set => m_TextComponent = value;
-        }
-
-        public Graphic placeholder
-        {
-            get => m_Placeholder;
-            set => m_Placeholder = value;
-        }
-
-        public int characterLimit
-        {
-            get => m_CharacterLimit;
-            set => m_CharacterLimit = value;
-        }
-
-        public SubmitEvent onEndEdit
-        {
-            get => m_OnEndEdit;
-            set => m_OnEndEdit = value;
-        }
-
-        public OnChangeEvent onValueChanged
-        {
-            get => m_OnValueChanged;
-            set => m_OnValueChanged = value;
-        }
-
-        public bool isFocused => focused;
-
-        void SetText(string value, bool sendCallback)
-        {
-            value = value ?? "";
-            if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit)
-            {
-                value = value.Substring(0, m_CharacterLimit);
-            }
-            if (value == m_Text)
-            {
-                return;
-            }
-            m_Text = value;
-            if (m_TextComponent != null)
-            {
-                m_TextComponent.text = value;
-            }
-            if (m_Placeholder != null)
-            {
-                m_Placeholder.enabled = value.Length == 0;
-            }
-            if (sendCallback)
-            {
-                m_OnValueChanged.Invoke(value);
-            }
-        }
-
-        public void ActivateInputField() => focused = IsActive() && IsInteractable();
-
-        /// <summary>Ends the edit: onEndEdit gets the text.</summary>
-        public void DeactivateInputField()
-        {
-            if (focused)
-            {
-                focused = false;
-                m_OnEndEdit.Invoke(m_Text);
-            }
-        }
-
-        public override void OnSelect(BaseEventData eventData)
-        {
-            base.OnSelect(eventData);
-            ActivateInputField();
-        }
-
-        public override void OnDeselect(BaseEventData eventData)
-        {
-            DeactivateInputField();
-            base.OnDeselect(eventData);
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            if (focused)
-            {
-                DeactivateInputField();
-            }
-            else
-            {
-                ActivateInputField();
-            }
-        }
+        protected override void SetText(Text caption, string text) => caption.text = text;
     }
 
-    /// <summary>Scrolls a content rect inside a viewport; normalized positions move the content and raise onValueChanged.</summary>
+    /// <summary>An editable text field (looked up by type only).</summary>
+    public class InputField : Selectable
+    {
+    }
+
+    /// <summary>Scrolls a content rect inside a viewport; normalized positions move the content.</summary>
     public class ScrollRect : UIBehaviour
     {
-        /// <summary>The scroll position event.</summary>
-        [Serializable]
-        public class ScrollRectEvent : UnityEvent<Vector2>
-        {
-        }
-
         [SerializeField] RectTransform m_Content;
         [SerializeField] RectTransform m_Viewport;
-        [SerializeField] bool m_Horizontal = true;
-        [SerializeField] bool m_Vertical = true;
-        [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         public RectTransform content
         {
@@ -342,48 +175,10 @@ namespace UnityEngine.UI
             set => m_Viewport = value;
         }
 
-        public bool horizontal
-        {
-            get => m_Horizontal;
-            set => m_Horizontal = value;
-        }
-
-        public bool vertical
-        {
-            get => m_Vertical;
-            set => m_Vertical = value;
-        }
-
-        public ScrollRectEvent onValueChanged
-        {
-            get => m_OnValueChanged;
-            set => m_OnValueChanged = value;
-        }
-
-        public Vector2 velocity { get; set; }
-
-        public void StopMovement() => velocity = Vector2.zero;
-
-        public float horizontalNormalizedPosition
-        {
-            get => GetNormalized(0);
-            set => SetNormalized(value, 0);
-        }
-
         public float verticalNormalizedPosition
         {
             get => GetNormalized(1);
             set => SetNormalized(value, 1);
-        }
-
-        public Vector2 normalizedPosition
-        {
-            get => new Vector2(GetNormalized(0), GetNormalized(1));
-            set
-            {
-                SetNormalized(value.x, 0);
-                SetNormalized(value.y, 1);
-            }
         }
 
         RectTransform ViewRect => m_Viewport != null ? m_Viewport : transform as RectTransform;
@@ -422,7 +217,6 @@ namespace UnityEngine.UI
             var position = m_Content.anchoredPosition;
             position[axis] += shift;
             m_Content.anchoredPosition = position;
-            m_OnValueChanged.Invoke(normalizedPosition);
         }
     }
 
@@ -433,12 +227,6 @@ namespace UnityEngine.UI
         public struct Resources
         {
             public Sprite standard;
-            public Sprite background;
-            public Sprite inputField;
-            public Sprite knob;
-            public Sprite checkmark;
-            public Sprite dropdown;
-            public Sprite mask;
         }
 
         /// <summary>An unparented "Image" object, 100 by 100, with an Image.</summary>

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.UI's graphics (engine, not rebuilt): Graphic, MaskableGraphic, Image, RawImage, Text, VertexHelper;
-// they keep what they show (nothing is drawn), and colour cross-fades run over the frames.
+// they keep what they show (nothing is drawn).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.EventSystems;
@@ -42,7 +41,6 @@ namespace UnityEngine.UI
         [SerializeField] protected Material m_Material;
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] bool m_RaycastTarget = true;
-        [NonSerialized] Coroutine fade;
 
         public virtual Color color
         {
@@ -74,14 +72,10 @@ namespace UnityEngine.UI
 
         public virtual Material materialForRendering => material;
 
-        public virtual Texture mainTexture => null;
-
         public RectTransform rectTransform => transform as RectTransform;
 
         /// <summary>The nearest active canvas above the graphic.</summary>
         public Canvas canvas => GetComponentsInParent<Canvas>().FirstOrDefault(c => c.isActiveAndEnabled);
-
-        public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
 
         public virtual void SetAllDirty()
         {
@@ -102,10 +96,6 @@ namespace UnityEngine.UI
         {
         }
 
-        public virtual void SetNativeSize()
-        {
-        }
-
         /// <summary>Fills the mesh: one quad over the rect in the graphic's colour.</summary>
         protected virtual void OnPopulateMesh(VertexHelper vh)
         {
@@ -120,54 +110,11 @@ namespace UnityEngine.UI
         }
 
         public Rect GetPixelAdjustedRect() => rectTransform.rect;
-
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-            => CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);
-
-        /// <summary>Fades the renderer's tint to the colour over the duration (at once when zero or inactive).</summary>
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha, bool useRGB)
-        {
-            var from = canvasRenderer.GetColor();
-            var to = useRGB ? targetColor : from;
-            to.a = useAlpha ? targetColor.a : from.a;
-            if (fade != null)
-            {
-                StopCoroutine(fade);
-                fade = null;
-            }
-            if (duration <= 0 || !isActiveAndEnabled)
-            {
-                canvasRenderer.SetColor(to);
-                return;
-            }
-            fade = StartCoroutine(Fade(from, to, duration, ignoreTimeScale));
-        }
-
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-            => CrossFadeColor(new Color(1f, 1f, 1f, alpha), duration, ignoreTimeScale, true, false);
-
-        IEnumerator Fade(Color from, Color to, float duration, bool ignoreTimeScale)
-        {
-            for (float t = 0; t < duration;)
-            {
-                yield return null;
-                t += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-                canvasRenderer.SetColor(Color.Lerp(from, to, t / duration));
-            }
-            fade = null;
-        }
     }
 
     /// <summary>A graphic that masks can clip.</summary>
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get => m_Maskable;
-            set => m_Maskable = value;
-        }
     }
 
     /// <summary>Shows a sprite.</summary>
@@ -183,10 +130,8 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] Sprite m_Sprite;
-        [NonSerialized] Sprite m_OverrideSprite;
         [SerializeField] Type m_Type;
         [SerializeField] bool m_PreserveAspect;
-        [SerializeField] float m_FillAmount = 1f;
 
         public Sprite sprite
         {
@@ -196,12 +141,6 @@ namespace UnityEngine.UI
                 m_Sprite = value;
                 SetAllDirty();
             }
-        }
-
-        public Sprite overrideSprite
-        {
-            get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite;
-            set => m_OverrideSprite = value;
         }
 
         public Type type
@@ -214,12 +153,6 @@ namespace UnityEngine.UI
         {
             get => m_PreserveAspect;
             set => m_PreserveAspect = value;
-        }
-
-        public float fillAmount
-        {
-            get => m_FillAmount;
-            set => m_FillAmount = Mathf.Clamp01(value);
         }
     }
 
@@ -244,8 +177,6 @@ namespace UnityEngine.UI
             get => m_UVRect;
             set => m_UVRect = value;
         }
-
-        public override Texture mainTexture => m_Texture;
     }
 
     /// <summary>Shows a string; its preferred size is estimated as half the font size per character.</summary>
@@ -255,7 +186,6 @@ namespace UnityEngine.UI
         [SerializeField] int m_FontSize = 14;
         [SerializeField] TextAnchor m_Alignment;
         [SerializeField] float m_LineSpacing = 1f;
-        [SerializeField] bool m_RichText = true;
 
         public virtual string text
         {
@@ -268,28 +198,10 @@ namespace UnityEngine.UI
             }
         }
 
-        public int fontSize
-        {
-            get => m_FontSize;
-            set => m_FontSize = value;
-        }
-
         public TextAnchor alignment
         {
             get => m_Alignment;
             set => m_Alignment = value;
-        }
-
-        public float lineSpacing
-        {
-            get => m_LineSpacing;
-            set => m_LineSpacing = value;
-        }
-
-        public bool supportRichText
-        {
-            get => m_RichText;
-            set => m_RichText = value;
         }
 
         string[] Lines => m_Text.Split('\n');
@@ -325,15 +237,11 @@ namespace UnityEngine.UI
 
         public int currentVertCount => vertices.Count;
 
-        public int currentIndexCount => indices.Count;
-
         public void Clear()
         {
             vertices.Clear();
             indices.Clear();
         }
-
-        public void AddVert(UIVertex v) => vertices.Add(v);
 
         public void AddVert(Vector3 position, Color32 color, Vector4 uv0)
             => vertices.Add(new UIVertex { position = position, color = color, uv0 = uv0, normal = Vector3.back });

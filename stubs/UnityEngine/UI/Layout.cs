@@ -24,28 +24,10 @@ namespace UnityEngine.UI
         [SerializeField] Vector2 m_ReferenceResolution = new Vector2(800f, 600f);
         [SerializeField] float m_MatchWidthOrHeight;
 
-        public ScaleMode uiScaleMode
-        {
-            get => m_UiScaleMode;
-            set => m_UiScaleMode = value;
-        }
-
-        public float scaleFactor
-        {
-            get => m_ScaleFactor;
-            set => m_ScaleFactor = value;
-        }
-
         public Vector2 referenceResolution
         {
             get => m_ReferenceResolution;
             set => m_ReferenceResolution = value;
-        }
-
-        public float matchWidthOrHeight
-        {
-            get => m_MatchWidthOrHeight;
-            set => m_MatchWidthOrHeight = value;
         }
 
         protected override void OnEnable()
@@ -80,10 +62,6 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster
     {
-        public bool ignoreReversedGraphics { get; set; } = true;
-
-        public override Camera eventCamera => GetComponent<Canvas>()?.worldCamera;
-
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             var canvas = GetComponent<Canvas>();
@@ -104,12 +82,8 @@ namespace UnityEngine.UI
                 resultAppendList.Add(new RaycastResult
                 {
                     gameObject = g.gameObject,
-                    module = this,
                     depth = depth,
-                    sortingLayer = canvas.sortingLayerID,
-                    sortingOrder = order,
-                    screenPosition = eventData.position,
-                    worldPosition = eventData.position
+                    sortingOrder = order
                 });
             }
         }
@@ -137,47 +111,12 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Mask : UIBehaviour
     {
-        [SerializeField] bool m_ShowMaskGraphic = true;
-
-        public bool showMaskGraphic
-        {
-            get => m_ShowMaskGraphic;
-            set => m_ShowMaskGraphic = value;
-        }
     }
 
     /// <summary>Clips its children to its rect.</summary>
     [RequireComponent(typeof(RectTransform))]
     public class RectMask2D : UIBehaviour
     {
-    }
-
-    /// <summary>Resizes its rect to its content's minimum or preferred size (settings only here).</summary>
-    [RequireComponent(typeof(RectTransform))]
-    public class ContentSizeFitter : UIBehaviour
-    {
-        /// <summary>What size an axis takes.</summary>
-        public enum FitMode
-        {
-            Unconstrained = 0,
-            MinSize = 1,
-            PreferredSize = 2
-        }
-
-        [SerializeField] FitMode m_HorizontalFit;
-        [SerializeField] FitMode m_VerticalFit;
-
-        public FitMode horizontalFit
-        {
-            get => m_HorizontalFit;
-            set => m_HorizontalFit = value;
-        }
-
-        public FitMode verticalFit
-        {
-            get => m_VerticalFit;
-            set => m_VerticalFit = value;
-        }
     }
 
     /// <summary>Gives the layout system a minimum, preferred and flexible size per axis.</summary>
@@ -252,12 +191,6 @@ namespace UnityEngine.UI
         {
             get => m_Padding;
             set => m_Padding = value;
-        }
-
-        public TextAnchor childAlignment
-        {
-            get => m_ChildAlignment;
-            set => m_ChildAlignment = value;
         }
 
         protected RectTransform rectTransform => transform as RectTransform;
@@ -349,18 +282,6 @@ namespace UnityEngine.UI
             set => m_ChildForceExpandHeight = value;
         }
 
-        public bool childControlWidth
-        {
-            get => m_ChildControlWidth;
-            set => m_ChildControlWidth = value;
-        }
-
-        public bool childControlHeight
-        {
-            get => m_ChildControlHeight;
-            set => m_ChildControlHeight = value;
-        }
-
         /// <summary>Sums the children's sizes on the stacking axis (with spacing), takes the largest on the other.</summary>
         protected void CalcAlongAxis(int axis, bool isVertical)
         {
@@ -410,26 +331,6 @@ namespace UnityEngine.UI
         }
 
         public override void CalculateLayoutInputVertical() => CalcAlongAxis(1, true);
-
-        public override void SetLayoutHorizontal()
-        {
-        }
-
-        public override void SetLayoutVertical()
-        {
-        }
-    }
-
-    /// <summary>Lines its children up from the left (sizes are summed; children are not moved: nothing is drawn).</summary>
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-        public override void CalculateLayoutInputHorizontal()
-        {
-            base.CalculateLayoutInputHorizontal();
-            CalcAlongAxis(0, false);
-        }
-
-        public override void CalculateLayoutInputVertical() => CalcAlongAxis(1, false);
 
         public override void SetLayoutHorizontal()
         {

@@ -6,13 +6,6 @@ namespace UnityEngine
 {
     public partial class RectTransform
     {
-        /// <summary>A rectangle's horizontal or vertical axis.</summary>
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1
-        }
-
         /// <summary>An edge of the parent's rectangle.</summary>
         public enum Edge
         {
@@ -57,16 +50,6 @@ namespace UnityEngine
             {
                 var p = AnchorReference + value;
                 localPosition = new Vector3(p.x, p.y, localPosition.z);
-            }
-        }
-
-        public Vector3 anchoredPosition3D
-        {
-            get => new Vector3(anchoredPosition.x, anchoredPosition.y, localPosition.z);
-            set
-            {
-                var p = AnchorReference + (Vector2)value;
-                localPosition = new Vector3(p.x, p.y, value.z);
             }
         }
 
@@ -126,14 +109,6 @@ namespace UnityEngine
             var position = anchoredPosition;
             change();
             anchoredPosition = position;
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis;
-            var delta = m_SizeDelta;
-            delta[i] = size - ParentRect.size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-            sizeDelta = delta;
         }
 
         /// <summary>Anchors the rect to one parent edge, at the given inset and size along that axis.</summary>

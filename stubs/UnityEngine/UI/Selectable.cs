@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's Selectable, Navigation, Button, Toggle and Slider (engine, not rebuilt): interactable state,
+// Stand-in for UnityEngine.UI's Selectable, Navigation, Button and Slider (engine, not rebuilt): interactable state,
 // selection through the EventSystem, navigation by position or explicit links, values and their events.
 using System;
 using System.Collections.Generic;
@@ -292,63 +292,6 @@ namespace UnityEngine.UI
         public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
-    /// <summary>An on/off switch; a click or submit flips it and raises onValueChanged.</summary>
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
-    {
-        /// <summary>The value event.</summary>
-        [Serializable]
-        public class ToggleEvent : UnityEvent<bool>
-        {
-        }
-
-        [SerializeField] bool m_IsOn;
-        public Graphic graphic;
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn
-        {
-            get => m_IsOn;
-            set => Set(value, true);
-        }
-
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
-
-        void Set(bool value, bool notify)
-        {
-            if (m_IsOn == value)
-            {
-                return;
-            }
-            m_IsOn = value;
-            if (graphic != null)
-            {
-                graphic.CrossFadeAlpha(value ? 1f : 0f, 0f, true);
-            }
-            if (notify)
-            {
-                onValueChanged.Invoke(value);
-            }
-        }
-
-        void Flip()
-        {
-            if (IsActive() && IsInteractable())
-            {
-                isOn = !isOn;
-            }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left)
-            {
-                Flip();
-            }
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData) => Flip();
-    }
-
     /// <summary>A value between a minimum and a maximum; a change raises onValueChanged.</summary>
     public class Slider : Selectable
     {
@@ -370,49 +313,11 @@ namespace UnityEngine.UI
             set => m_OnValueChanged = value;
         }
 
-        public float minValue
-        {
-            get => m_MinValue;
-            set
-            {
-                m_MinValue = value;
-                Set(m_Value, true);
-            }
-        }
-
-        public float maxValue
-        {
-            get => m_MaxValue;
-            set
-            {
-                m_MaxValue = value;
-                Set(m_Value, true);
-            }
-        }
-
-        public bool wholeNumbers
-        {
-            get => m_WholeNumbers;
-            set
-            {
-                m_WholeNumbers = value;
-                Set(m_Value, true);
-            }
-        }
-
         public virtual float value
         {
             get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
             set => Set(value, true);
         }
-
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
-
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         protected virtual void Set(float input, bool sendCallback)
         {

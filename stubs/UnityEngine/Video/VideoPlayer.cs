@@ -11,33 +11,10 @@ namespace UnityEngine.Video
         Url
     }
 
-    /// <summary>Where a player sends its audio.</summary>
-    public enum VideoAudioOutputMode
-    {
-        None,
-        AudioSource,
-        Direct,
-        APIOnly
-    }
-
-    /// <summary>Where a player draws its frames.</summary>
-    public enum VideoRenderMode
-    {
-        CameraFarPlane,
-        CameraNearPlane,
-        RenderTexture,
-        MaterialOverride,
-        APIOnly
-    }
-
     /// <summary>A video asset: its length (set by the host or a test) and frame rate.</summary>
     public class VideoClip : Object
     {
         public double length { get; set; }
-
-        public double frameRate { get; set; } = 30;
-
-        public ulong frameCount => (ulong)Math.Round(length * frameRate);
     }
 
     /// <summary>Plays a video clip or URL.</summary>
@@ -82,17 +59,7 @@ namespace UnityEngine.Video
 
         public bool isLooping { get; set; }
 
-        public bool skipOnDrop { get; set; } = true;
-
-        public bool waitForFirstFrame { get; set; } = true;
-
         public float playbackSpeed { get; set; } = 1f;
-
-        public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.AudioSource;
-
-        public VideoRenderMode renderMode { get; set; } = VideoRenderMode.CameraFarPlane;
-
-        public RenderTexture targetTexture { get; set; }
 
         public bool isPrepared => prepared;
 
@@ -100,20 +67,10 @@ namespace UnityEngine.Video
 
         public double length => source == VideoSource.VideoClip && m_Clip != null ? m_Clip.length : 0;
 
-        public float frameRate => source == VideoSource.VideoClip && m_Clip != null ? (float)m_Clip.frameRate : 0f;
-
-        public ulong frameCount => source == VideoSource.VideoClip && m_Clip != null ? m_Clip.frameCount : 0;
-
         public double time
         {
             get => position;
             set => position = Math.Max(0, Math.Min(value, length));
-        }
-
-        public long frame
-        {
-            get => (long)(position * frameRate);
-            set => time = frameRate > 0 ? value / frameRate : 0;
         }
 
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source)
