@@ -37,7 +37,6 @@ public class Notifications : MonoBehaviour, ITranslatable
 	Image imageComponent;
 
 	public AchievementsBuilder.IconNames[] Icons;
-	Dictionary<string, Sprite> IconsDictionary;
 
 	Vector3 position;
 
@@ -47,11 +46,6 @@ public class Notifications : MonoBehaviour, ITranslatable
 		textRect = transform.GetChild(0).GetComponent<RectTransform>();
 		textComponent = GetComponentInChildren<Text>();
 		imageComponent = transform.GetChild(1).GetComponent<Image>();
-
-		IconsDictionary = new Dictionary<string, Sprite>();
-		foreach (var icon in Icons) {
-			IconsDictionary[icon.name] = icon.sprite;
-		}
 	}
 
 

@@ -104,14 +104,11 @@ namespace UnityEngine
             Time.ResetClock();
             Input.ResetState();
             SceneManager.ResetScenes();
-            OnReset();
         }
 
         static partial void OnFixedStep();
 
         static partial void OnInputEvents();
-
-        static partial void OnReset();
 
         /// <summary>Runs an action once, at the end of this frame.</summary>
         internal static void AtEndOfFrame(Action action) => endOfFrameActions.Add(action);

@@ -72,8 +72,6 @@ namespace Game.Songs.Children
 					if (!Data.Get<bool>("active")) break;
 					StartCoroutine(ReturnCardsFromBoard(index));
 					break;
-				case "animated":
-					break;
 			}
 		}
 
