@@ -49,7 +49,8 @@ static class Program
             if (!servicesShown)
             {
                 servicesShown = true;
-                Console.WriteLine($"[frame {frame}] services started: save service (file strategy), " + string.Join(", ", new[]
+                var steam = GlobalBehaviour<SaveSyncManager>.IsAwake ? SaveSyncManager.Instance.GetComponent<SteamStorageManager>() : null;
+                Console.WriteLine($"[frame {frame}] services started: save service (file strategy" + (steam ? ", Steam copy of " + string.Join(" ", steam.SaveKeys) : "") + "), " + string.Join(", ", new[]
                 {
                     Up<CursorHelper>(GlobalBehaviour<CursorHelper>.IsAwake), Up<BackgroundBlurEffect>(GlobalBehaviour<BackgroundBlurEffect>.IsAwake),
                     Up<AudioManager>(GlobalBehaviour<AudioManager>.IsAwake), $"VSync {QualitySettings.vSyncCount}",

@@ -11,14 +11,14 @@ public static class GameEventBus
     {
         Invalid = 0,
 
-        SONG_CURSOR_SHOW = 200,
-        SONG_CURSOR_HIDE,
-        OPEN_MISSIONS,
+        OPEN_MISSIONS = 202,
         FF_SONG,
         SongSelected,
+        SONG_CURSOR_SHOW = SongSelected,
         SongTransformed,
         ResultsView,
         ResetSongPlayer,
+        SONG_CURSOR_HIDE = ResetSongPlayer,
         UNLOCK_NOTE,
         NOTE_UNLOCKED_FLIP,
 

@@ -30,7 +30,8 @@ public class SaveSyncManager : GlobalBehaviour<SaveSyncManager>
         }
     }
 
-    /// <summary>Writes the game to SaveService.CurrentFile (nothing without one); the save events frame the frame it takes.</summary>
+    /// <summary>Writes the game to SaveService.CurrentFile (nothing without one) at once, so a scene loaded in the same frame
+    /// is not what it records; the save events frame the write and the frame after it.</summary>
     public static IEnumerator SaveRoutine()
     {
         var file = SaveService.CurrentFile;
@@ -39,9 +40,9 @@ public class SaveSyncManager : GlobalBehaviour<SaveSyncManager>
             yield break;
         }
         SaveService.RaiseSaveStart(file);
-        yield return null;
         SaveService.Save(file);
         Mirror(file);
+        yield return null;
         SaveService.RaiseSaveComplete(file);
     }
 

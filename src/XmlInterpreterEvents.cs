@@ -36,7 +36,9 @@ public class XmlInterpreterEvents : IStartupEvent
 		eventPrepareSubscription = GameEventBus.Subscribe(GameEventBus.EventNames.PrepareInterpreterEvent);
 		eventPrepareSubscription.On(OnEventPrepare);
 
-		eventStartSubscription = GameEventBus.Subscribe(GameEventBus.EventNames.EventNameStart);
+		// Subscribes to the prepare event, the same one as above, so OnEventStart runs on prepare
+		// too.
+		eventStartSubscription = GameEventBus.Subscribe(GameEventBus.EventNames.PrepareInterpreterEvent);
 		eventStartSubscription.On(OnEventStart);
 
 		eventAdjustOrientationSubscription = GameEventBus.Subscribe(GameEventBus.EventNames.AdjustInterpreterEventOrientation);

@@ -67,9 +67,9 @@ namespace Game.Tests
             subscription.On(p => unlocked.Add(p.Get<int>("ID")));
             Frames(2);
 
-            GameEventBus.DispatchEvent(GameEventBus.EventNames.Collectible, Params.Put("ID", 23));
-            GameEventBus.DispatchEvent(GameEventBus.EventNames.Collectible, Params.Put("ID", 23));
-            GameEventBus.DispatchEvent(GameEventBus.EventNames.Collectible, Params.Put("ID", 5));
+            ConditionParser.Parse("C[23]=1;C[5]=1").Evaluate();
+            Assert.True(Holds("A[3]==1"));
+            ConditionParser.Parse("C[23]=0;C[23]=1").Evaluate();
             subscription.Off();
             Assert.Equal(new[] { 3 }, unlocked);
             Assert.True(OnSteam("ENDING_3") && Holds("A[#ENDING_3#]==1"));

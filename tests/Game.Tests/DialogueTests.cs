@@ -264,13 +264,13 @@ namespace Game.Tests
             Get<UnityEventSequence>(popup, "OnHide").Steps = new[] { new UnityEventSequence.Step() };
             Get<UnityEventSequence>(popup, "OnHide").Steps[0].Event.AddListener(() => hidden++);
             var key = InventoryDatabase.Instance.Items[0];
-            key.Icon = Icon();
             var text = popup.GetComponentInChildren<TextMeshProUGUI>();
 
             Script("<box item='1'>  A rusty key </box><eval>V[33]=1</eval>").Run();
             Frames(2);
             Assert.Equal("A rusty key", text.text);
             Assert.Same(key.Icon, image.sprite);
+            Assert.NotNull(image.sprite);
             Assert.Equal(120, Get<VerticalLayoutGroup>(popup, "Layout").padding.top);
             Assert.True(Playing(obtain));
             Press();
@@ -304,8 +304,7 @@ namespace Game.Tests
             Sound(controller, "collectSound", collect);
             panel.SetActive(true);
 
-            GameEventBus.DispatchEvent(GameEventBus.EventNames.TAKE_ITEM, Params.Put("ID", 2));
-            GameEventBus.DispatchEvent(GameEventBus.EventNames.TAKE_ITEM, Params.Put("ID", 3));
+            ConditionParser.Parse("I[2]=1;I[3]=1;I[3]=0").Evaluate();
             Frames(40);
             Assert.Equal("Forest", panel.GetComponentInChildren<TextMeshProUGUI>().text);
             Assert.Equal(1f, group.alpha);

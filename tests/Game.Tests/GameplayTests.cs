@@ -468,13 +468,12 @@ namespace Game.Tests
             var camera = MainCamera();
             Global<JoypadStateManager>.Instance.Init();
             var item = InventoryDatabase.Instance.Items.First(i => i.ID == 2);
-            var sprite = item.Icon = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+            var sprite = item.Icon;
             var icon = New<SpriteRenderer>();
             var barn = Make<BarnCursorHelper>("barn cursor", "sprite", icon, "glow", New<SpriteRenderer>(), "offset", Vector3.up);
             EngineLoop.SetMousePosition(camera.WorldToScreenPoint(new Vector3(3, 2)));
             Eval("V[1]=2");
             Frames(2);
-            item.Icon = null;
             Assert.True(icon.enabled && icon.sprite == sprite);
             Near(new Vector3(3, 3, 0), barn.transform.position);
 

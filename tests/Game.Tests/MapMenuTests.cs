@@ -102,7 +102,7 @@ namespace Game.Tests
             var camera = MainCamera();
             Global<PlayerState>.Instance.SetItem(1, 1);
             Global<PlayerState>.Instance.SetItem(2, 1);
-            var icon = InventoryDatabase.Instance.Items[0].Icon = InventoryDatabase.Instance.Items[1].Icon = Icon();
+            var icon = InventoryDatabase.Instance.Items[0].Icon;
             var lucy = new GameObject("Lucy") { tag = "Player" };
             lucy.AddComponent<PolyNavAgent>();
             lucy.AddComponent<CharacterMovementController>();
@@ -123,7 +123,8 @@ namespace Game.Tests
             var held = GlobalBehaviour<CursorHelper>.Instance.GetCursorSprite(1);
             Assert.Equal(1, GameStateHandler.Instance.GetItem());
             Assert.Same(icon, held.sprite);
-            Assert.Equal(new Vector2(-4, 4), held.rectTransform.anchoredPosition);
+            Assert.True(held.enabled);
+            Assert.Equal(new Vector2(-32, 32), held.rectTransform.anchoredPosition);
             Assert.Equal(0f, key.Canvas.alpha);
             Assert.True(Playing(PickSound));
             Click(key, PointerEventData.InputButton.Right);
@@ -155,7 +156,6 @@ namespace Game.Tests
             foreach (var item in InventoryDatabase.Instance.Items)
             {
                 Global<PlayerState>.Instance.SetItem(item.ID, 1);
-                item.Icon = Icon();
             }
             var popup = Popup();
             var feedback = new GameObject("Combination");
@@ -198,6 +198,47 @@ namespace Game.Tests
             Frames(2);
             Assert.False(Row(menu, 1).gameObject.activeSelf);
             Assert.Equal("x2", Row(menu, 3).Amount.text);
+        }
+
+        [Fact]
+        public void WithAPadTwoItemsCombineAndTheMenuStateComesBack()
+        {
+            ConditionParser.Parse("I[1]=1;I[2]=1;S[3]=1").Evaluate();
+            Global<JoypadStateManager>.Instance.Init();
+            var menu = Inventory(out var toggle);
+            var joypad = menu.gameObject.AddComponent<ItemsMapMenuJoypad>();
+            var preview = Go("Preview", menu.transform).AddComponent<ItemsCombinationPreview>();
+            Set(preview, "left", Add<Image>("Left", preview.transform));
+            Set(preview, "right", Add<Image>("Right", preview.transform));
+            Set(joypad, "black", Add<Image>("Black", menu.transform));
+            Set(joypad, "itemsCombinationHint", Go("Hint", menu.transform).GetComponent<RectTransform>());
+            Set(joypad, "instructions", Go("Instructions", menu.transform).GetComponent<RectTransform>());
+            Set(joypad, "itemsCombinationPreview", preview);
+            var pad = new InControl.InputDevice("Pad");
+            InControl.InputManager.AttachDevice(pad);
+            void Tap(InControl.InputControl control)
+            {
+                control.SetPressed(true);
+                Frames(1);
+                control.SetPressed(false);
+                Frames(1);
+            }
+            Tap(pad.Action1);
+            Assert.Equal(IControl.Modes.joypad, IControl.Mode);
+            Click(toggle);
+            Frames(10);
+
+            new GameObject("EventSystem").AddComponent<EventSystem>().SetSelectedGameObject(Row(menu, 1).gameObject);
+            Tap(pad.Action3);
+            Assert.True(JoypadStateManager.Is(JoypadStates.TransformLeftStick));
+            Assert.Equal(1, GameStateHandler.Instance.GetItem());
+            Assert.Same(InventoryDatabase.Instance.Items[0].Icon, Get<Image>(preview, "left").sprite);
+            Click(Row(menu, 2));
+            Frames(2);
+
+            Assert.True(Holds("I[1]==0 && I[2]==0 && I[3]==1"));
+            Assert.True(JoypadStateManager.Is(JoypadStates.Menu));
+            Assert.False(preview.gameObject.activeSelf);
         }
 
         [Fact]
@@ -261,13 +302,16 @@ namespace Game.Tests
             var second = player.Buttons[1];
             Assert.Same(before, second.GetComponentsInChildren<Image>()[1].sprite);
 
+            var cursor = GlobalBehaviour<CursorHelper>.Instance;
             Click(second.GetComponent<Button>());
             Assert.True(Holds("V[2]==2"));
+            Assert.Equal("song", cursor.GetCursorSprite().sprite.name);
             Assert.True(second.transform.Find("Background").gameObject.activeSelf);
             Assert.Equal(0.2f, player.Buttons[0].GetComponent<Image>().color.a);
             Assert.True(Playing(PickSound));
             Click(second.GetComponent<Button>());
             Assert.True(Holds("V[2]==0"));
+            Assert.Equal("default", cursor.GetCursorSprite().sprite.name);
             Assert.False(second.transform.Find("Background").gameObject.activeSelf);
             Assert.Equal(1f, player.Buttons[0].GetComponent<Image>().color.a);
 

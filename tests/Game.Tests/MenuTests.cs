@@ -150,9 +150,12 @@ namespace Game.Tests
 
             Press(KeyCode.Escape);
             Frames(20);
+            var map = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+            SaveService.CurrentFile = "slot1.xml";
             menu.ToTitles();
             Frames(40);
             Assert.Equal("TitleScreen", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(map, SaveGame.Load("slot1.xml").sceneName);
             Assert.True(menu == null);
         }
 

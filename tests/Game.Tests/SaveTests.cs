@@ -186,28 +186,18 @@ namespace Game.Tests
             Assert.True(EndingSaveUtils.IsNewGamePlus);
         }
 
-        /// <summary>The save sync object as its prefab holds it: with a Steam storage listing the file.</summary>
-        static GameObject SteamSaves(string file)
-        {
-            var go = new GameObject("Saves");
-            go.SetActive(false);
-            go.AddComponent<SteamStorageManager>().SaveKeys = new[] { file };
-            go.SetActive(true);
-            return go;
-        }
-
         [Fact]
-        public void SteamKeepsACopyOfTheListedSaveFiles()
+        public void SteamKeepsACopyOfTheTitleScreensSaveFilesFromTheBoot()
         {
-            var saves = SteamSaves("slot1.xml");
+            SaveService.Init();
             SaveService.CurrentFile = "slot1.xml";
             SaveSyncManager.Save();
             Frames(2);
             Assert.True(SteamRemoteStorage.FileExists("slot1.xml"));
 
             System.IO.File.Delete(MimeDex.SaveStorage.FileSaveManager.PathOf("slot1.xml"));
-            UnityEngine.Object.DestroyImmediate(saves);
-            SteamSaves("slot1.xml");
+            UnityEngine.Object.DestroyImmediate(SaveSyncManager.Instance.gameObject);
+            SaveService.Init();
             Assert.True(SaveGame.Exists("slot1.xml"));
 
             SaveService.Delete("slot1.xml");

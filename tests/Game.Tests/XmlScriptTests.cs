@@ -107,6 +107,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AContactPageRunsWhileASongIsHeldDroppingTheSongAndHidingTheCursor()
+        {
+            var mapEvent = MapEvent("<page contact=''><eval>V[18]=1</eval></page>");
+            ConditionParser.Parse("CurrentSong=3").Evaluate();
+
+            mapEvent.Run();
+            Frames(2);
+
+            Assert.True(Holds("V[18]==1 && CurrentSong==0"));
+            Assert.Equal(0f, GlobalBehaviour<Game.UI.CursorHelper>.Instance.CanvasGroup.alpha);
+        }
+
+        [Fact]
         public void AnAutoPageStartsByItselfAndAParallelOneLeavesTheGameFree()
         {
             var box = new GameObject("box");

@@ -38,7 +38,14 @@ namespace MimeDex.EventSystem
                     entries = new Dictionary<string, DatabaseOptionEntry>();
                     RegisterMapEntry("V", "Variables", null, d => d.variables);
                     RegisterMapEntry("S", "Switches", null, d => d.switches);
-                    RegisterMapEntry("C", "Collectibles", () => InventoryDatabase.Instance.Collectibles, d => d.collectibles);
+                    RegisterEntry("C", new DatabaseOptionEntry
+                    {
+                        Key = "C",
+                        Name = "Collectibles",
+                        GetDatabase = () => InventoryDatabase.Instance.Collectibles,
+                        GetValue = id => Global<GameStateHandler>.Instance.GetCollectible(id),
+                        SetValue = (id, value) => Global<GameStateHandler>.Instance.SetCollectible(id, value)
+                    });
                     RegisterEntry("I", new DatabaseOptionEntry
                     {
                         Key = "I",

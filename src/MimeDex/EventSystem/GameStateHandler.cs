@@ -120,6 +120,17 @@ namespace MimeDex.EventSystem
 
         public int GetCollectible(int id) => Read(data.collectibles, id);
 
+        /// <summary>Sets a collectible; one got (from 0 to set) sends Collectible with its ID.</summary>
+        public void SetCollectible(int id, int value)
+        {
+            bool got = GetCollectible(id) == 0 && value != 0;
+            data.collectibles[id] = value;
+            if (got)
+            {
+                GameEventBus.DispatchEvent(GameEventBus.EventNames.Collectible, Params.Put("ID", id));
+            }
+        }
+
         public MapData GetData() => data;
 
         /// <summary>Takes the map data of a loaded game.</summary>

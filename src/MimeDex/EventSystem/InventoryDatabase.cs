@@ -26,7 +26,7 @@ namespace MimeDex.EventSystem
             Sprite Image { get; }
         }
 
-        /// <summary>The fields every entry has. Sprites are not shipped, so they stay null.</summary>
+        /// <summary>The fields every entry has.</summary>
         public abstract class Entry : ICollectible
         {
             public int ID;
@@ -96,7 +96,8 @@ namespace MimeDex.EventSystem
             return found == null ? -1 : found.Result;
         }
 
-        /// <summary>Each element fills the list named after it plus "s"; its attributes set the fields of the same names.</summary>
+        /// <summary>Each element fills the list named after it plus "s"; its attributes set the fields of the same names (a sprite
+        /// by its path in Resources).</summary>
         static InventoryDatabase Load()
         {
             var db = new InventoryDatabase();
@@ -109,7 +110,9 @@ namespace MimeDex.EventSystem
                 foreach (XmlAttribute attribute in element.Attributes)
                 {
                     var field = entry.GetType().GetField(attribute.Name);
-                    field.SetValue(entry, Convert.ChangeType(attribute.Value, field.FieldType, CultureInfo.InvariantCulture));
+                    field.SetValue(entry, field.FieldType == typeof(Sprite)
+                        ? Resources.Load<Sprite>(attribute.Value)
+                        : Convert.ChangeType(attribute.Value, field.FieldType, CultureInfo.InvariantCulture));
                 }
                 list.Add(entry);
             }

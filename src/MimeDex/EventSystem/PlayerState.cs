@@ -24,7 +24,16 @@ namespace MimeDex.EventSystem
 
         public int GetItem(int id) => GameStateHandler.Read(data.items, id);
 
-        public void SetItem(int id, int amount) => data.items[id] = amount;
+        /// <summary>Sets the count of an item; a rise sends TAKE_ITEM with its ID.</summary>
+        public void SetItem(int id, int amount)
+        {
+            bool taken = amount > GetItem(id);
+            data.items[id] = amount;
+            if (taken)
+            {
+                GameEventBus.DispatchEvent(GameEventBus.EventNames.TAKE_ITEM, Params.Put("ID", id));
+            }
+        }
 
         public PlayerData GetData() => data;
 

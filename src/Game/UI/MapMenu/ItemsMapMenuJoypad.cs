@@ -97,6 +97,12 @@ namespace Game.UI.MapMenu
             {
                 itemsMapMenu.CloseMenu();
             }
+            else if (name == GameEventBus.EventNames.ItemCombined
+                  && JoypadStateManager.Is(JoypadStates.TransformLeftStick))
+            {
+                // The combination dropped the held item, so the menu state comes back as Cancel brings it.
+                JoypadStateManager.Instance.State = JoypadStates.Menu;
+            }
         }
 
         void OnStateChanged(JoypadStates current, JoypadStates previous)
