@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Places the camera each frame at Position plus SubjectCurrentOffset (the offset that shakes
-/// move); Position follows the subject when one is set.
+/// move); Position follows the subject when one is set. A frame in which something else has moved
+/// the transform (a shake of its position) leaves it where that put it.
 /// </summary>
 public class CameraFollow : MonoBehaviour
 {
@@ -17,10 +18,12 @@ public class CameraFollow : MonoBehaviour
     public Vector3 Position { get; set; }
     public Vector3 SubjectCurrentOffset { get; set; }
 
+    Vector3 placed;
+
     void Awake()
     {
         Instance = this;
-        Position = transform.position;
+        placed = Position = transform.position;
     }
 
     void LateUpdate()
@@ -30,7 +33,11 @@ public class CameraFollow : MonoBehaviour
             var target = new Vector3(subject.position.x, subject.position.y, Position.z);
             Position = Vector3.Lerp(Position, target, Mathf.Clamp01(followSpeed * Time.deltaTime));
         }
-        transform.position = Position + SubjectCurrentOffset;
+        if (transform.position == placed)
+        {
+            transform.position = Position + SubjectCurrentOffset;
+        }
+        placed = transform.position;
     }
 
     /// <summary>Moves the camera to a point over moveTime, without a subject to follow.</summary>

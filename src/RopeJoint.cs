@@ -12,8 +12,8 @@ public class RopeJoint : MonoBehaviour
 
     void Start()
     {
-        // The link transforms are created at the origin and nothing here moves them, so any
-        // placement has to be done on the chain list from elsewhere.
+        // The link transforms are created at the origin; Update places them between this
+        // transform and the target.
         chain = new System.Collections.Generic.List<Transform>(count);
 
         for (int i = 0; i < count; i++)
@@ -31,6 +31,13 @@ public class RopeJoint : MonoBehaviour
 
     void Update()
     {
+        // Evenly spaced from this transform toward the target, at most maxDistance apart.
+        var step = Vector3.ClampMagnitude((target.position - transform.position) / Mathf.Max(chain.Count - 1, 1), maxDistance);
+        for (int i = 0; i < chain.Count; i++)
+        {
+            chain[i].position = transform.position + step * i;
+        }
+
         for (int i = 0; i < sprites.Count; i++)
         {
             var center = chain[i].transform.position;
@@ -38,7 +45,7 @@ public class RopeJoint : MonoBehaviour
 
             // An overlap of 0.5 makes each segment half again as long as the gap, hiding seams;
             // for a gap of 2 units the sprite covers 3.
-            ScaleUtils.AlignSpriteToVectors(sprites[i], center, other, sprites[i].transform.localScale, 0.5f);
+            ScaleUtils.AlignSpriteToVectors(sprites[i], center, other, chainSprite.transform.localScale, 0.5f);
         }
     }
 }

@@ -30,6 +30,7 @@ public class TapInteractionController : MonoBehaviour
         originalRateOverTime = ParticlesRing.emission.rateOverTime;
     }
 
+    [MimeDex.EventSystem.EventCallable]
     public IEnumerator PlaceIcon(GameObject subject)
     {
         // Kill any pending suggestion fade so an old delayed fade-in cannot run against the new
@@ -64,6 +65,7 @@ public class TapInteractionController : MonoBehaviour
 
     public void OnClick()
     {
+        isActive = false;
         if(textTween != null) textTween.Kill();
         textTween = Suggestion.DOFade(0, 1);
         Center.DOFade(0, 1);

@@ -172,6 +172,7 @@ namespace DG.Tweening
             if (active && fullPosition > 0)
             {
                 isBackwards = true;
+                isComplete = false;
                 isPlaying = true;
             }
         }
@@ -480,7 +481,7 @@ namespace DG.Tweening.Core
 
         internal static IEnumerator WaitForCompletion(Tween t)
         {
-            while (t.active && !t.isComplete)
+            while (t.active && !t.isComplete && !(t.isBackwards && t.fullPosition <= 0))
             {
                 yield return null;
             }

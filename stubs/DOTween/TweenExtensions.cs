@@ -93,7 +93,8 @@ namespace DG.Tweening
         /// <summary>Plays back toward the start; it stops there.</summary>
         public static void PlayBackwards(this Tween t) => t.PlayBackwards();
 
-        /// <summary>A wait, run on DOTween's own object, that ends when the tween completes or is killed.</summary>
+        /// <summary>A wait, run on DOTween's own object, that ends when the tween completes (back at its start when played
+        /// backwards) or is killed.</summary>
         public static YieldInstruction WaitForCompletion(this Tween t)
         {
             if (!t.active)

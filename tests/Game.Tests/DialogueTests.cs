@@ -346,7 +346,7 @@ namespace Game.Tests
             Action<GameEventBus.EventNames, Params> listener = (name, data) => answered += name == GameEventBus.EventNames.TapAnswered ? 1 : 0;
             GameEventBus.OnEvent += listener;
             Frames(1);
-            prompt.StartCoroutine(prompt.PlaceIcon(lucy));
+            Script("<call target='tap' method='PlaceIcon'>lucy</call>", ("tap", tap), ("lucy", lucy)).Run();
             lucy.transform.position = new Vector3(2, 0, 0);
             Frames(40);
             Assert.Equal(new Vector3(2, 1.5f, 0), tap.transform.position);
@@ -359,10 +359,12 @@ namespace Game.Tests
 
             EngineLoop.SetMousePosition(camera.WorldToScreenPoint(tap.transform.position));
             Press();
-            GameEventBus.OnEvent -= listener;
             Assert.Equal(1, answered);
             EngineLoop.StepFor(1f);
             Assert.Equal(0f, prompt.Center.color.a);
+            Press();
+            GameEventBus.OnEvent -= listener;
+            Assert.Equal(1, answered);
         }
 
     }

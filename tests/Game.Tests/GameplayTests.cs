@@ -368,6 +368,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARopeJointLaysItsLinksTowardItsTargetAtMostMaxDistanceApart()
+        {
+            var chain = New<SpriteRenderer>();
+            chain.sprite = Sprite.Create(new Texture2D(50, 10), new Rect(0, 0, 50, 10), Vector2.one * 0.5f);
+            chain.transform.localScale = new Vector3(2, 1, 1);
+            var target = New<Transform>();
+            target.position = new Vector3(3, 1);
+            var joint = Make<RopeJoint>("rope", "target", target, "count", 4, "maxDistance", 0.5f, "chainSprite", chain.gameObject);
+            joint.transform.position = new Vector3(0, 1);
+            Frames(3);
+
+            var sprites = joint.GetComponentsInChildren<SpriteRenderer>();
+            Assert.Equal(3, sprites.Length);
+            Near(new Vector3(1.25f, 1), sprites[2].transform.position);
+            Assert.Equal(3f, sprites[2].transform.localScale.x, 3);
+        }
+
+        [Fact]
         public void ALevelFadesInWhenItsConditionHoldsBesideIgnoredLayers()
         {
             var level = Inactive("upstairs");
@@ -561,6 +579,29 @@ namespace Game.Tests
             Global<JoypadStateManager>.Instance.State = JoypadStates.SongSelection;
             Assert.False(Guard.Can(GameAbilities.OpenGameMenu) || Guard.Can(GameAbilities.StartSongSelect));
             Assert.True(Guard.Can(GameAbilities.CancelSongSelect) && Guard.Can(GameAbilities.UnselectSong));
+        }
+
+        [Fact]
+        public void TheScreenShakesByItsOffsetOrItsPositionAndTheCameraStillFollows()
+        {
+            var camera = MainCamera();
+            var follow = camera.gameObject.AddComponent<CameraFollow>();
+            var shaker = Make<ScreenShakeCallable>("shaker", "configurations", new[] { Entry<ShakeConfiguration>("name", "hit", "time", 0.5f, "strength", new Vector3(1, 1, 0)) });
+            foreach (var method in new[] { "ShakeScreen", "ShakeScreenPosition" })
+            {
+                Run("<call target='s' method='" + method + "'>hit</call>", ("s", shaker.gameObject));
+                float largest = 0;
+                for (int i = 0; i < 40; i++)
+                {
+                    Frames(1);
+                    largest = Mathf.Max(largest, Vector3.Distance(camera.transform.position, new Vector3(0, 0, -10)));
+                }
+                Assert.True(largest > 0.1f, method);
+                Near(new Vector3(0, 0, -10), camera.transform.position);
+            }
+            follow.Position = new Vector3(2, 1, -10);
+            Frames(1);
+            Near(new Vector3(2, 1, -10), camera.transform.position);
         }
     }
 }

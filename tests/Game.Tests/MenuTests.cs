@@ -176,6 +176,13 @@ namespace Game.Tests
             Frames(1);
             Assert.False(go.activeSelf);
             Assert.True(GameStateHandler.Is(GAMESTATES.Normal));
+            go.SetActive(true);
+            Frames(1);
+            EngineLoop.SetButton("Start", true);
+            Frames(1);
+            EngineLoop.SetButton("Start", false);
+            Frames(1);
+            Assert.False(go.activeSelf);
 
             go.SetActive(true);
             menu.ToOptions();

@@ -235,17 +235,24 @@ namespace Game.Tests
             Assert.True(EngineLoop.StepUntil(() => Holds("V[31]==2"), 15));
         }
 
+        /// <summary>A tutorial of one box step with the payload, and the popup that shows it; a click dismisses it.</summary>
+        static TutorialAsset Tutorial(string payload, out TMPro.TextMeshProUGUI text)
+        {
+            var popup = new GameObject("popup").AddComponent<Game.UI.Dialog.DialogPopup>();
+            text = Child(popup.transform, "text").AddComponent<TMPro.TextMeshProUGUI>();
+            With(popup, "TextComponent", text, "Layout", popup.gameObject.AddComponent<UnityEngine.UI.VerticalLayoutGroup>(),
+                "ItemsGroup", Child(popup.transform, "items").AddComponent<RectTransform>());
+            var step = With(new TutorialStep(), "type", TutorialTypes.Box, "payload", payload,
+                "translation", new I2.Loc.LocalizedString { mTerm = "TownSquare/D1/Ball/Ball_tutorial_d002_b003" });
+            return So<TutorialAsset>("steps", new[] { step });
+        }
+
         [Fact]
         public void TheTutorialDemoPlacesAGearUntilDismissedAndAnExitEndsWithoutTheResult()
         {
-            var popup = new GameObject("popup").AddComponent<Game.UI.Dialog.DialogPopup>();
-            var text = Child(popup.transform, "text").AddComponent<TMPro.TextMeshProUGUI>();
-            With(popup, "TextComponent", text, "Layout", popup.gameObject.AddComponent<UnityEngine.UI.VerticalLayoutGroup>(),
-                "ItemsGroup", Child(popup.transform, "items").AddComponent<RectTransform>());
-            var step = With(new TutorialStep(), "type", TutorialTypes.Box, "payload", "UseGears",
-                "translation", new I2.Loc.LocalizedString { mTerm = "TownSquare/D1/Ball/Ball_tutorial_d002_b003" });
+            var tutorial = Tutorial("UseGears", out var text);
             var prefab = CarillonPrefab(out var carillon);
-            Launch("carillon", prefab, ("carillon", carillon), ("tutorial", So<TutorialAsset>("steps", new[] { step })));
+            Launch("carillon", prefab, ("carillon", carillon), ("tutorial", tutorial));
 
             Assert.True(EngineLoop.StepUntil(() => Carillon.Grid?.Horizontals[0, 1] != null, 10));
             Assert.Equal(MotherStatus.Tutorial, Carillon.Status.Value);
@@ -411,6 +418,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEyeTheTutorialOpensIsClosedAgainWhenPlayBegins()
+        {
+            var tutorial = Tutorial("Toggle(0, 0)", out _);
+            var prefab = EyesPrefab(out var grid);
+            Set(prefab.GetComponent<EyesMinigameController>(), "tutorialAnimator", Child(prefab.transform, "tutorial"));
+            prefab.transform.Find("tutorial").gameObject.AddComponent<EyesTutorialAnimator>();
+            new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            Launch("eyes", prefab, ("grid", grid), ("tutorial", tutorial));
+
+            Assert.True(EngineLoop.StepUntil(() => Eyes.Status.Value == ForestStatus.Tutorial && Eyes.Grid.ActiveEyes.Any(), 10));
+            EngineLoop.SetMouseButton(0, true);
+            Frames(1);
+            EngineLoop.SetMouseButton(0, false);
+            Assert.True(EngineLoop.StepUntil(() => Eyes.Status.Value == ForestStatus.Playing, 5));
+            Assert.Empty(Eyes.Grid.ActiveEyes);
+        }
+
+        [Fact]
         public void ThePadPointerMovesOverTheCellsAndOpensTheEyeUnderIt()
         {
             var pad = Pad();
@@ -495,6 +520,13 @@ namespace Game.Tests
             Frames(2);
             Assert.Equal(Game.Fantablitz.Statuses.Ended, service.Status.Value);
             Assert.Null(service.CurrentCard);
+
+            var second = new GameObject("second table");
+            second.SetActive(false);
+            With(second.AddComponent<Game.Fantablitz.Fantablitz>(), "Cards", new[] { Card(Game.Fantablitz.Colors.Red, Game.Fantablitz.Items.Mouse) });
+            second.SetActive(true);
+            Frames(2);
+            Assert.Equal(Game.Fantablitz.Statuses.Playing, StateManager.Put<Game.Fantablitz.FantaService>().Status.Value);
         }
 
         [Fact]

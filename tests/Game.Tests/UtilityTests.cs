@@ -158,10 +158,20 @@ namespace Game.Tests
         [Fact]
         public void ScriptCallsReplayAnObjectsTweenAndAskForAnItemPreview()
         {
-            var door = new GameObject("door", typeof(PolyNavAgent), typeof(TweenCallable), typeof(ItemPreviewCallable));
-            var agent = door.GetComponent<PolyNavAgent>();
-            door.transform.DOMoveX(2, 0.5f).SetId("open");
+            var door = new GameObject("door");
+            door.SetActive(false);
+            var tween = door.AddComponent<DOTweenAnimation>();
+            tween.animationType = DOTweenAnimation.AnimationType.Move;
+            tween.endValueV3 = new Vector3(2, 0, 0);
+            tween.duration = 0.5f;
+            tween.id = "open";
+            tween.autoPlay = tween.autoKill = false;
+            var agent = door.AddComponent<PolyNavAgent>();
+            door.AddComponent<TweenCallable>();
+            door.AddComponent<ItemPreviewCallable>();
+            door.SetActive(true);
             Frames(15);
+            Assert.Equal(0f, door.transform.position.x);
             string asked = null;
             System.Action<GameEventBus.EventNames, Params> listener = (name, data) => asked = name == GameEventBus.EventNames.ProcessItemPreview ? data.Get<string>("condition") : asked;
             GameEventBus.OnEvent += listener;
@@ -179,6 +189,14 @@ namespace Game.Tests
             }
             Assert.True(agent.enabled);
             Assert.Equal((2f, "V[1]==2"), (door.transform.position.x, asked));
+
+            Run("<call target='d' method='RewindTween'>open</call><eval>V[40]=1</eval>", ("d", door));
+            Seconds(0.25f);
+            Assert.InRange(door.transform.position.x, 0.1f, 1.9f);
+            Assert.True(ConditionParser.ParseExpression("V[40]==0"));
+            Seconds(0.5f);
+            Assert.Equal(0f, door.transform.position.x);
+            Assert.True(ConditionParser.ParseExpression("V[40]==1"));
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Game.Fantablitz
         }
 
         /// <summary>
-        /// Polls once per frame until the status leaves Playing, then disposes the service.
+        /// Polls once per frame until the status leaves Playing, then disposes and frees the service.
         /// </summary>
         public IEnumerator RunGame()
         {
@@ -31,6 +31,7 @@ namespace Game.Fantablitz
             }
 
             service.Dispose();
+            StateManager.Free<FantaService>();
         }
 
         /// <summary>

@@ -96,7 +96,7 @@ namespace Game.Gameplay
                 Vector3 from = chain[i].transform.position;
                 Vector3 to = chain[i + 1].transform.position;
          
-                ScaleUtils.AlignSpriteToVectors(sprites[i], from, to, sprites[i].transform.localScale);
+                ScaleUtils.AlignSpriteToVectors(sprites[i], from, to, chainSprite.transform.localScale);
             }
 
         }

@@ -62,8 +62,8 @@ namespace Game.Gameplay
                 Debug.LogErrorFormat("No such configuration {0}", configName);
                 yield break;
             }
-            // Shakes the camera transform directly; the camera's own follow logic may write this
-            // position too.
+            // Shakes the camera transform directly; the camera's follow logic leaves the position
+            // where the shake puts it while the shake runs.
             yield return DOTween.Shake(() => CameraFollow.Instance.transform.position,
                 to => CameraFollow.Instance.transform.position = to,
                 configuration.Time, configuration.Strength, configuration.Vibrato, configuration.Randomness).WaitForCompletion();

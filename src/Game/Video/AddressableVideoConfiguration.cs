@@ -71,7 +71,7 @@ namespace Game.Video
             [SerializeField]
             protected float duration;
 
-			[TermsEditor(filter: "$Cutscene")]
+			[TermsEditor(termPrefix: "$Cutscene")]
             [SerializeField]
             protected LocalizedString text;
 

@@ -12,7 +12,8 @@ namespace MimeDex.EventSystem
     }
 
     /// <summary>
-    /// Marks a method scripts may call by name: IEnumerator M() or IEnumerator M(string argument). The options list the
+    /// Marks a method scripts may call by name: IEnumerator M(), IEnumerator M(string argument) or IEnumerator M(GameObject
+    /// subject), whose argument names a binding of the script. The options list the
     /// argument values the inspector offers, or a static method of a provider type returns them.
     /// </summary>
     [AttributeUsage(AttributeTargets.Method)]
@@ -40,8 +41,9 @@ namespace MimeDex.EventSystem
         /// <summary>
         /// The routine of the named method on the first component of target that has it, given the argument when it takes one;
         /// null (and an error logged) when no component has it. anyMethod also takes methods without [EventCallable] (an inspector call).
+        /// A method that takes a game object is given the one binding names for the argument.
         /// </summary>
-        public static IEnumerator Call(GameObject target, string method, string argument, bool anyMethod = false)
+        public static IEnumerator Call(GameObject target, string method, string argument, bool anyMethod = false, Func<string, GameObject> binding = null)
         {
             foreach (var component in target.GetComponents<MonoBehaviour>())
             {
@@ -51,7 +53,8 @@ namespace MimeDex.EventSystem
                         .FirstOrDefault(m => m.Name == method && (anyMethod || m.IsDefined(typeof(EventCallableAttribute), true)));
                     if (found != null)
                     {
-                        var args = found.GetParameters().Length == 1 ? new object[] { argument } : null;
+                        var parameter = found.GetParameters().FirstOrDefault();
+                        var args = parameter == null ? null : new object[] { parameter.ParameterType == typeof(GameObject) ? binding?.Invoke(argument) : argument };
                         return (IEnumerator)found.Invoke(component, args);
                     }
                 }

@@ -196,7 +196,7 @@ namespace MimeDex.EventSystem
             if (node.Name == "call")
             {
                 var target = node.Attributes["target"] != null ? GetBinding<GameObject>(node.Attributes["target"].Value) : gameObject;
-                var routine = target != null ? EventCallableInvoker.Call(target, node.Attributes["method"].Value, node.InnerText) : null;
+                var routine = target != null ? EventCallableInvoker.Call(target, node.Attributes["method"].Value, node.InnerText, false, GetBinding<GameObject>) : null;
                 var running = routine != null ? StartCoroutine(routine) : null;
                 return node.Attributes["async"] != null ? null : running;
             }

@@ -84,12 +84,17 @@ namespace UnityEngine
         internal static string KeyId(KeyCode key) => Key(key);
 
         internal static string MouseId(int button) => Mouse(button);
+
+        internal static string ButtonId(string name) => Button(name);
     }
 
     public static partial class EngineLoop
     {
         /// <summary>Holds or releases a key from the next frame on.</summary>
         public static void SetKey(KeyCode key, bool held) => Input.Set(Input.KeyId(key), held);
+
+        /// <summary>Holds or releases a named button (such as "Start") from the next frame on.</summary>
+        public static void SetButton(string name, bool held) => Input.Set(Input.ButtonId(name), held);
 
         /// <summary>Holds or releases a mouse button from the next frame on.</summary>
         public static void SetMouseButton(int button, bool held) => Input.Set(Input.MouseId(button), held);

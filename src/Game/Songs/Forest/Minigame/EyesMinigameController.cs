@@ -60,6 +60,8 @@ namespace Game.Songs.Forest.Minigame
             // The tutorial is skipped in new game plus.
             if(parameters.ContainsKey("tutorial") && parameters["tutorial"] is TutorialAsset && !EndingSaveUtils.IsNewGamePlus)
                 yield return StartCoroutine(RunTutorial(parameters["tutorial"] as TutorialAsset));
+            // Play begins: the tutorial's animator clears what its steps toggled.
+            GameEventBus.DispatchEvent(GameEventBus.EventNames.MicrogameStart);
 
             // Not awaited, so play starts while the UI is still fading in.
             StartCoroutine(animator.PlayAndWait("Ready"));
