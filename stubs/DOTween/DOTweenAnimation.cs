@@ -63,6 +63,6 @@ namespace DG.Tweening
         }
 
         public List<Tween> GetTweens()
-            => DOTweenComponent.Tweens.Where(t => t.active && (ReferenceEquals(t.target, this) || ReferenceEquals(t.target, gameObject) || (t.target is Component c && c && c.gameObject == gameObject))).ToList();
+            => DOTweenComponent.Tweens.Where(t => t.active && (ReferenceEquals(t.target, gameObject) || (t.target is Component c && c && c.gameObject == gameObject))).ToList();
     }
 }

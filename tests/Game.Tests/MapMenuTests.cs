@@ -216,20 +216,13 @@ namespace Game.Tests
             Set(joypad, "itemsCombinationPreview", preview);
             var pad = new InControl.InputDevice("Pad");
             InControl.InputManager.AttachDevice(pad);
-            void Tap(InControl.InputControl control)
-            {
-                control.SetPressed(true);
-                Frames(1);
-                control.SetPressed(false);
-                Frames(1);
-            }
-            Tap(pad.Action1);
+            Press(pad.Action1);
             Assert.Equal(IControl.Modes.joypad, IControl.Mode);
             Click(toggle);
             Frames(10);
 
             new GameObject("EventSystem").AddComponent<EventSystem>().SetSelectedGameObject(Row(menu, 1).gameObject);
-            Tap(pad.Action3);
+            Press(pad.Action3);
             Assert.True(JoypadStateManager.Is(JoypadStates.TransformLeftStick));
             Assert.Equal(1, GameStateHandler.Instance.GetItem());
             Assert.Same(InventoryDatabase.Instance.Items[0].Icon, Get<Image>(preview, "left").sprite);

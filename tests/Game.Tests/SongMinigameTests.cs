@@ -59,14 +59,6 @@ namespace Game.Tests
 
         static bool Holds(string condition) => ConditionParser.ParseExpression(condition, false);
 
-        static void Press(InControl.OneAxisInputControl control)
-        {
-            control.SetPressed(true);
-            Frames(1);
-            control.SetPressed(false);
-            Frames(1);
-        }
-
         static InControl.InputDevice Pad()
         {
             var pad = new InControl.InputDevice("Pad");

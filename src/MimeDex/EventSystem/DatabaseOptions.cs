@@ -36,8 +36,8 @@ namespace MimeDex.EventSystem
                 if (entries == null)
                 {
                     entries = new Dictionary<string, DatabaseOptionEntry>();
-                    RegisterMapEntry("V", "Variables", null, d => d.variables);
-                    RegisterMapEntry("S", "Switches", null, d => d.switches);
+                    RegisterMapEntry("V", "Variables", d => d.variables);
+                    RegisterMapEntry("S", "Switches", d => d.switches);
                     RegisterEntry("C", new DatabaseOptionEntry
                     {
                         Key = "C",
@@ -70,13 +70,12 @@ namespace MimeDex.EventSystem
             (entries ?? Entries)[letter] = entry;
         }
 
-        static void RegisterMapEntry(string letter, string name, Func<IEnumerable<InventoryDatabase.ILiteral>> database, Func<GameStateHandler.MapData, Dictionary<int, int>> values)
+        static void RegisterMapEntry(string letter, string name, Func<GameStateHandler.MapData, Dictionary<int, int>> values)
         {
             RegisterEntry(letter, new DatabaseOptionEntry
             {
                 Key = letter,
                 Name = name,
-                GetDatabase = database,
                 GetValue = id => GameStateHandler.Read(values(Global<GameStateHandler>.Instance.GetData()), id),
                 SetValue = (id, value) => values(Global<GameStateHandler>.Instance.GetData())[id] = value
             });
