@@ -17,9 +17,9 @@ public class BlackCover : Cover
 		image = GetComponent<Image>();
 		image.enabled = true;
 		canvas = image.canvas;
-		// Starts transparent. The stayBlack teleport parameter, or FadeInOnEnter off, keeps the
-		// screen black instead.
-		image.color = new Color(0, 0, 0, 0);
+		// Starts black. The stayBlack teleport parameter, or FadeInOnEnter off, keeps the
+		// screen black instead of fading in.
+		image.color = Color.black;
 		initialSortingLayerName = canvas.sortingLayerName;
 
 		if (FadeInOnEnter && !TeleportManager.Param<bool>("stayBlack"))

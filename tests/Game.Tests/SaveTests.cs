@@ -132,6 +132,25 @@ namespace Game.Tests
             Assert.Equal(GAMESTATES.Normal, GameStateHandler.Instance.State);
         }
 
+        [Fact]
+        public void WithNoDelayTheCoverStillFadesInFromBlack()
+        {
+            Image image = null;
+            OnLoad("Forest_1", () =>
+            {
+                image = new GameObject("Cover").AddComponent<Image>();
+                image.transform.SetParent(new GameObject("Canvas").AddComponent<Canvas>().transform);
+                image.gameObject.AddComponent<BlackCover>();
+                new GameObject("Loaded").AddComponent<GameLoadedHelper>();
+            });
+            TeleportManager.Teleport("Forest_1", null);
+            Frames(3);
+            Assert.True(image.color.a > 0.5f);
+
+            EngineLoop.StepFor(1f);
+            Assert.Equal(0f, image.color.a);
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
