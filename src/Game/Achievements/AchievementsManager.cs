@@ -97,7 +97,7 @@ namespace Game.Achievements
 
         /// <summary>
         /// Re-dispatches every saved unlock with "forced" true so listeners such as Steam catch up.
-        /// A saved name with no database entry would give a null achievement here.
+        /// A saved name with no database entry is skipped.
         /// </summary>
         public void EnsureUnlocked()
         {
@@ -106,6 +106,7 @@ namespace Game.Achievements
             foreach (var achievementName in data)
             {
                 var achievement = achivements.FirstOrDefault((e) => e.Name == achievementName);
+                if (achievement == null) continue;
 
                 GameEventBus.DispatchEvent(GameEventBus.EventNames.Achievement,
                 Params.Put("ID", achievement.ID, "data", achievement, "forced", true));
