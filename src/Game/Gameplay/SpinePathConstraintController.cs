@@ -177,7 +177,7 @@ namespace Game.Gameplay
             position = Mathf.MoveTowards(position, targetPosition, pathSpeed * speed);
             foreach (var p in skeleton.PathConstraints)
             {
-                if (pathOverride != p)
+                if (pathOverride != p && previousPath != p)
                 {
                     p.TranslateMix = 0;
                     p.RotateMix = 0;
