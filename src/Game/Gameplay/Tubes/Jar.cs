@@ -72,6 +72,7 @@ namespace Game.Gameplay.Tubes
 					if (collisionCounter == 0) {
 						secondsCounter++;
 						if (secondsCounter >= OffAfterNoCollisionSeconds) {
+							ConditionParser.Parse("{0}={1}".FormatWith(SuccessCondition, 0)).Evaluate();
 							completed = false;
 							Debug.LogWarning("Giara Vuota di nuovo!", this);
 						}
