@@ -145,7 +145,7 @@ namespace Game.Minigames.JigsawPuzzle
 
             // The piece must be released within 1 degree of zero rotation, either sign, to end
             // this phase.
-            while (System.Math.Abs(Piece.Rotation) > 1f || Piece.IsDragging)
+            while (System.Math.Abs(UnityEngine.Mathf.DeltaAngle(Piece.Rotation, 0f)) > 1f || Piece.IsDragging)
                 yield return 0;
 
             service.TutorialState.Value = TutorialStates.Idle;
@@ -185,7 +185,7 @@ namespace Game.Minigames.JigsawPuzzle
         /// </summary>
         private void StopTutorial()
         {
-            StopCoroutine(routine);
+            StopAllCoroutines();
 
             JigsawCursor.HideCursor();
 
