@@ -79,7 +79,7 @@ namespace Game.Songs.Children
 		{
 			if (currentTweener != null)
             {
-				currentTweener.Kill();
+				currentTweener.Kill(true);
 			}
 			hover = false;
 		}
@@ -87,7 +87,7 @@ namespace Game.Songs.Children
 		public void Focus()
 		{
 			// initialPosition is captured only when no tween is held.
-			if (currentTweener != null) currentTweener.Kill();
+			if (currentTweener != null) currentTweener.Kill(true);
 			else initialPosition = rectTransform.anchoredPosition;
 			hover = true;
 		}
