@@ -88,7 +88,7 @@ namespace Game.Songs.Children {
     /// Equality ignores Direction, so steps on the same cell match whichever way they were entered.
     /// </summary>
     public override bool Equals(object obj) {
-      return (obj is GridStep) && (obj.GetHashCode() == GetHashCode());
+      return (obj is GridStep) && ((GridStep)obj).x == x && ((GridStep)obj).y == y;
     }
 
     public override int GetHashCode() {
