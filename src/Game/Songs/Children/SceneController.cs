@@ -64,7 +64,7 @@ namespace Game.Songs.Children
             {
                 // A layer number holds one image at a time: the old one fades out and is queued
                 // for deletion before the new one takes its key.
-                if (Layers.ContainsKey(addition.Layer))
+                if (Layers.ContainsKey(addition.Layer) && Layers[addition.Layer] != null)
                 {
                     var remove = Layers[addition.Layer];
                     toBeDeleted.Add(remove.gameObject);
