@@ -224,6 +224,7 @@ namespace Game.Songs.Children
                 }
 
                 toBeDeleted.Add(remove.gameObject);
+                Layers.Remove(removal);
 
                 remove.DOFade(0, 1);
             }
