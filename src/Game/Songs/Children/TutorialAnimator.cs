@@ -29,7 +29,9 @@ namespace Game.Songs.Children {
                 service.Clear();
             }
 
-            coroutine = StartCoroutine(PlayAndWait(animationName));
+            Coroutine started = StartCoroutine(PlayAndWait(animationName));
+            // Only the demo path keeps running; every other hint has already finished here.
+            coroutine = animationName == "MoveThroughButton" ? started : null;
         }
 
         public IEnumerator PlayAndWait(string animationName){
