@@ -36,7 +36,13 @@ namespace Game.Songs.Children {
 
         void YarnThreadController_OnClear()
         {
-            if (visible) StartCoroutine(FadeOut());
+            if (visible)
+            {
+                if (action != null) StopCoroutine(action);
+
+                action = FadeOut();
+                StartCoroutine(action);
+            }
         }
 
         /// <summary>
