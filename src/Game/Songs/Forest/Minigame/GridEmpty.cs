@@ -29,7 +29,7 @@ namespace Game.Songs.Forest.Minigame
         public bool IsBlocking()
         {
             Enlighted.Value = true;
-            return true;
+            return false;
         }
 
         public IDisposable Subscribe(IObserver<IGridItem> observer)
