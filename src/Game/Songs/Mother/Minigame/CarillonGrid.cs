@@ -90,9 +90,9 @@ namespace Game.Songs.Mother.Minigame
 			}
 
 			if (this.Diagonals.IsGlobalCoordsMatching(x, y)) {
-				// Diagonal slots are checked with the vertical bound, which uses the same Width -
-				// 1 row stride.
-				return this.IsVerticalPlaceable(this.Diagonals.ToLocalX(x), this.Diagonals.ToLocalY(y));
+				// Diagonal slots are checked with the diagonal bound, which uses a Width - 1 row
+				// stride.
+				return this.IsDiagonalPlaceable(this.Diagonals.ToLocalX(x), this.Diagonals.ToLocalY(y));
 			}
 
 			return false;
