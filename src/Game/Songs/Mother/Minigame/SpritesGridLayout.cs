@@ -77,8 +77,8 @@ namespace Game.Songs.Mother.Minigame
         }
 
         /// <summary>
-        /// Places every child in a grid centred on this transform; row count uses integer division,
-        /// so 7 children at 3 per row give 2 rows of height, not 3.
+        /// Places every child in a grid centred on this transform; row count rounds up,
+        /// so 7 children at 3 per row give 3 rows of height.
         /// </summary>
         private void Align()
         {
@@ -90,13 +90,13 @@ namespace Game.Songs.Mother.Minigame
             if (Placement == Placements.Horizontal)
             {
                 width += itemWidth * ItemsPerRow;
-                // Only the last full row is counted: ItemsPerRow 3 with 3 children gives 1 row,
-                // with 4 children still 1.
-                height += itemHeight * (ItemsPerRow < transform.childCount ? transform.childCount / ItemsPerRow : 1);
+                // A partial last row counts as a row: ItemsPerRow 3 with 3 children gives 1 row,
+                // with 4 children 2.
+                height += itemHeight * (ItemsPerRow < transform.childCount ? (transform.childCount + ItemsPerRow - 1) / ItemsPerRow : 1);
             }
             else
             {
-                width += itemWidth * (ItemsPerRow < transform.childCount ? transform.childCount / ItemsPerRow : 1);
+                width += itemWidth * (ItemsPerRow < transform.childCount ? (transform.childCount + ItemsPerRow - 1) / ItemsPerRow : 1);
                 height += itemHeight * ItemsPerRow;
             }
 
