@@ -66,7 +66,7 @@ namespace Game.UI.MapMenu
 		void UpdateSelected() {
 			bool active = Global<GameStateHandler>.Instance.GetItem() == ID;
 
-			Selector.SetActive(IsKeyItem);
+			Selector.SetActive(active);
 			GetComponent<Image>().enabled = !active;
 			Amount.enabled = !active;
 
