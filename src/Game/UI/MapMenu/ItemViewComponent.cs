@@ -259,7 +259,7 @@ namespace Game.UI.MapMenu
             // instead.
             var selected = Global<GameStateHandler>.Instance.GetItem() == ID;
 
-            Selector.SetActive(IsKeyItem);
+            Selector.SetActive(selected);
             button.image.enabled = !selected;
             Glow.enabled = !selected;
             Amount.enabled = !selected;
