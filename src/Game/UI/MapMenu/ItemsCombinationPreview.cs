@@ -51,7 +51,7 @@ namespace Game.UI.MapMenu
 				case GameEventBus.EventNames.COMBINE_FAIL:
 					// Kills the previous shake first, so rapid failures don't stack offsets or
 					// drift the anchor.
-					shakeTween?.Kill();
+					shakeTween?.Kill(true);
 					// Reacts only to COMBINE_FAIL, and only while enabled, since it subscribes in
 					// OnEnable.
 					shakeTween = rectTransform.DOShakeAnchorPos(duration, strength, vibrato);
