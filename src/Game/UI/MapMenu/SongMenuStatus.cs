@@ -7,7 +7,6 @@ namespace Game.UI.MapMenu
     {
         Base,
         Active,
-        Selected = Active,
         Inactive,
         Hover,
     }

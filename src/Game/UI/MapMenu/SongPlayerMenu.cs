@@ -145,7 +145,7 @@ namespace Game.UI.MapMenu
             for (int i = 0; i < Buttons.Length; i++)
             {
                 var selected = i == songID;
-                Buttons[i].Status = selected ? SongMenuStatus.Selected : SongMenuStatus.Inactive;
+                Buttons[i].Status = selected ? SongMenuStatus.Active : SongMenuStatus.Inactive;
             }
 
             // ResultsView is dispatched only after the Transform animation has finished, and the
