@@ -92,6 +92,12 @@ namespace Game.Tests
             pages.OnSongPlay(2);
             Frames(2);
             Assert.Equal("play 2", log.Last());
+
+            Cancel();
+            Frames(40);
+            inputs.Open();
+            Frames(2);
+            Assert.Equal(SongMenuStatus.Open, Service.Status.Value);
         }
 
         [Fact]

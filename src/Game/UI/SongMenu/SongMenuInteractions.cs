@@ -79,10 +79,11 @@ namespace Game.UI.SongMenu
 
         private void RunCloseMenu(SongMenuStatus status)
         {
-            // A second close while one is already running is ignored, since the first close
-            // already disabled interaction.
+            // A close while interaction is disabled plays no sequence; the service is still
+            // released from its transition so later status changes are accepted.
             if (!Interactible)
             {
+                service.Ready();
                 return;
             }
             Interactible = false;
