@@ -184,6 +184,12 @@ namespace Game.Tests
             Assert.True(save.HasCollectible(22));
             Assert.Equal(new[] { 31 }, save.mapData.notes.Keys);
             Assert.True(Shown(slots[0], "Chapter1"));
+
+            slots[0].OnDelete();
+            Frames(2);
+            dialog.OnConfirm();
+            Frames(2);
+            Assert.False(Get<GameObject>(select, "chapterSelectButton").activeSelf);
         }
     }
 }

@@ -163,6 +163,7 @@ namespace Game.UI.TitleScreen {
 
 		private void SetupNewGamePlus() {
 			if (saveGame == null) {
+				IsNewGamePlus = false;
 				OnNewGamePlus.Invoke(false);
 				return;
 			}
