@@ -50,10 +50,11 @@ namespace Game.UI {
 				if (!gameObjectName.IsNullOrEmpty()) {
 					if (!targetPosition.HasValue) {
 						GameObject target = GameObject.Find(gameObjectName);
-						// If the object is not found, only an error is logged and nothing is
-						// cached, so the next line throws because the nullable has no value.
+						// If the object is not found, an error is logged, nothing is cached and
+						// the serialized position is used.
 						if (target == null) {
 							Debug.LogErrorFormat("No such game object \"{0}\"", gameObjectName);
+							return position;
 						} else {
 							targetPosition = TutorialUtils.WorldToSpotlightPosition(target);
 						}
