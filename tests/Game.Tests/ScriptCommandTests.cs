@@ -229,6 +229,7 @@ namespace Game.Tests
             Frames(20);
             Assert.Equal(0f, volume.weight);
             Assert.Equal(GAMESTATES.Normal, GameStateHandler.Instance.State);
+            Assert.False(panel.activeSelf);
         }
 
         [Fact]

@@ -135,6 +135,7 @@ namespace Game.UI
             Global<GameStateHandler>.Instance.UnsetItem();
             CloseSound.Play();
             yield return StartCoroutine(FadeTo(subject, 0));
+            subject.SetActive(false);
             Global<GameStateHandler>.Instance.State = previousState;
             GameEventBus.DispatchEvent(GameEventBus.EventNames.UI_GAMBIARRA_HIDE);
         }
