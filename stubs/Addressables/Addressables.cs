@@ -130,6 +130,9 @@ namespace UnityEngine.AddressableAssets
             return result;
         }
 
+        /// <summary>Lets go of the loaded asset; the next load starts over.</summary>
+        public virtual void ReleaseAsset() => handle = default;
+
         public virtual AsyncOperationHandle<GameObject> InstantiateAsync(Transform parent = null, bool instantiateInWorldSpace = false)
             => Addressables.InstantiateAsync(this, parent, instantiateInWorldSpace);
 

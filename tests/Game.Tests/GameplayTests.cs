@@ -326,6 +326,23 @@ namespace Game.Tests
             Assert.True(shown == null);
         }
 
+        [Fact]
+        public void AKeptOverlayMadeFromThePreloadedPrefabIsRemovedWhenFreed()
+        {
+            var group = New<CanvasGroup>();
+            On<LettersCanvasController>(group.gameObject, "CanvasGroup", group, "Letters", new[] { Animated(New<Transform>(group).gameObject) }, "openSound", new AudioInfo());
+            var flows = new AddressableDictionary { ["letters"] = new AddressableFlow { Reference = new AssetReference(group.gameObject) } };
+            var addressables = Make<AddressableCallable>("addressables", "References", flows);
+            Seconds(6);
+            addressables.StartCoroutine(addressables.LoadAndRunAddressable("letters"));
+            Seconds(1.2f);
+            Assert.Equal(2, Object.FindObjectsOfType<LettersCanvasController>().Length);
+
+            addressables.StartCoroutine(addressables.FreeAddressable("letters"));
+            Frames(1);
+            Assert.Same(group.gameObject, Object.FindObjectsOfType<LettersCanvasController>().Single().gameObject);
+        }
+
         static GameObject Body(string name, System.Type joint)
         {
             var go = new GameObject(name, joint);

@@ -113,9 +113,8 @@ namespace Game.Utilities
             {
                 if (!loadedReferences.ContainsKey(addressable.Key)) continue;
 
-                GameObject go = loadedReferences[addressable.Key];
                 loadedReferences.Remove(addressable.Key);
-                Addressables.ReleaseInstance(go);
+                addressable.Value.Reference.ReleaseAsset();
             }
         }
 
@@ -130,6 +129,12 @@ namespace Game.Utilities
 
             AddressableFlow addressable = References[addressableName];
             GameObject go;
+
+            if (loadedReferences.ContainsKey(addressableName) && loadedReferences[addressableName] == null)
+            {
+                // Preload is still running; waits until the asset lands in the dictionary or the key is dropped.
+                yield return new WaitUntil(() => !loadedReferences.ContainsKey(addressableName) || loadedReferences[addressableName] != null);
+            }
 
             // Not preloaded, or its preload failed: instantiate straight from the reference and
             // remember it as manual.
@@ -148,12 +153,6 @@ namespace Game.Utilities
             }
             else
             {
-                if (loadedReferences[addressableName] == null)
-                {
-                    // Preload is still running; waits until the asset lands in the dictionary.
-                    yield return new WaitUntil(() => loadedReferences[addressableName] != null);
-                }
-
                 go = loadedReferences[addressableName];
                 // The preloaded prefab stays untouched; each call runs a fresh copy.
                 go = Instantiate(go);
@@ -198,7 +197,10 @@ namespace Game.Utilities
             activeCoroutines.Remove(addressableName);
 
             StopCoroutine(coroutine);
-            Addressables.ReleaseInstance(go);
+            if (!Addressables.ReleaseInstance(go))
+            {
+                Destroy(go);
+            }
         }
     }
 
