@@ -255,6 +255,7 @@ namespace Game.Utilities.Localization
                 switch (Type)
                 {
                     case TranslationTypes.Dialogue:
+                        if (string.IsNullOrEmpty(Speaker)) return "{0}-{1}".FormatWith(MapName, ObjectName);
                         return "{0}-{1}-{2}".FormatWith(MapName, ObjectName, Speaker);
                     default:
                         return "{0}-{1}".FormatWith(MapName, ObjectName);
@@ -315,6 +316,8 @@ namespace Game.Utilities.Localization
                 // same TextID and keeps this key's metadata. For example, an offset of 4000 gives
                 // 7000.
                 var midpoint = (Offset + 10000) / 2;
+                if (midpoint == Offset)
+                    throw new OutOfRange("Could not found value between {0} and {1}.".FormatWith(ToString(), key.ToString()));
                 return new TranslationKey(this) { Offset = midpoint };
             }
 
