@@ -83,8 +83,6 @@ namespace Game.Utilities.View
         public PropsData() : base(new Dictionary<string, object>())
         {
             computed = new Dictionary<string, ComputedFunc>();
-            PropsUpdater.OnUpdate += Update;
-            MimeDex.EventSystem.GameStateHandler.StateChanged += StateChanged;
         }
 
         /// <summary>
