@@ -113,7 +113,7 @@ public class LegacyMusicManager : GlobalBehaviour<LegacyMusicManager>
 
 		if (options.Get<bool>("fadeOutMusic"))
 		{
-			StartCoroutine(PlaySoundFading(clip, options.Get<float>("volumeDown")));
+			StartCoroutine(PlaySoundFading(clip, options.Get<float>("volumeDown"), options));
 		}
 		else
 		{
@@ -173,6 +173,7 @@ public class LegacyMusicManager : GlobalBehaviour<LegacyMusicManager>
 
 		// The same clip keeps playing from its position. With fade its volume still restarts from
 		// 0.
+		SafelyAvoidConflicts("fade_in_main_music");
 		PlayMusic(track.Clip, track.Volume);
 
 		if (fade)
@@ -242,11 +243,11 @@ public class LegacyMusicManager : GlobalBehaviour<LegacyMusicManager>
 	/// Dips the music, plays the sound, then restores currentVolume over 1 s after killing any
 	/// pending fade-in.
 	/// </summary>
-	IEnumerator PlaySoundFading(AudioClip soundToPlay, float volumeDown)
+	IEnumerator PlaySoundFading(AudioClip soundToPlay, float volumeDown, Params options = null)
 	{
 		FadeOut(0.5f, volumeDown);
 		yield return new WaitForSeconds(0.5f);
-		yield return StartCoroutine(PlaySoundRoutine(soundToPlay));
+		yield return StartCoroutine(PlaySoundRoutine(soundToPlay, options));
 		SafelyAvoidConflicts("fade_in_main_music");
 		player.DOFade(currentVolume, 1).SetEase(Ease.Linear).SetId("fade_in_main_music");
 	}
