@@ -55,12 +55,12 @@ public class BlackCover : Cover
 	/// </summary>
 	public override IEnumerator FadeTo(float time, Color color)
 	{
-		float count = 0;
+		float elapsed = 0;
 		Color startColor = image.color;
-		while (count < time)
+		while (elapsed < time)
 		{
-			image.color = Color.Lerp(startColor, color, count / time);
-			count += Time.deltaTime;
+			image.color = Color.Lerp(startColor, color, elapsed / time);
+			elapsed += Time.deltaTime;
 			yield return null;
 		}
 

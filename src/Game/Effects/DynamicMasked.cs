@@ -66,16 +66,16 @@ namespace Game.Effects
         /// </summary>
         private void Autoscale()
         {
-            Vector3 topRight        = Camera.main.ScreenToWorldPoint(new Vector3(-SAFETY_MARGIN, -SAFETY_MARGIN, 10f));
-            Vector3 bottomRight     = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width + SAFETY_MARGIN, Screen.height + SAFETY_MARGIN, 10f));
+            Vector3 bottomLeft        = Camera.main.ScreenToWorldPoint(new Vector3(-SAFETY_MARGIN, -SAFETY_MARGIN, 10f));
+            Vector3 topRight     = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width + SAFETY_MARGIN, Screen.height + SAFETY_MARGIN, 10f));
 
             Sprite sprite           = spriteRenderer.sprite; 
             
             // World span divided by the sprite's size in world units; a 100 px sprite at 100 PPU
             // spanning 20 world units gets scale 20.
             transform.localScale    = new Vector3(
-                (bottomRight.x - topRight.x) / sprite.rect.width  * sprite.pixelsPerUnit,
-                (bottomRight.y - topRight.y) / sprite.rect.height * sprite.pixelsPerUnit,
+                (topRight.x - bottomLeft.x) / sprite.rect.width  * sprite.pixelsPerUnit,
+                (topRight.y - bottomLeft.y) / sprite.rect.height * sprite.pixelsPerUnit,
                 1f
             );
         }

@@ -8,11 +8,11 @@ namespace Game.Effects
     {
         [SerializeField] protected Renderer Renderer;
 
-        SpriteMask meshMask;
+        SpriteMask spriteMask;
         
         void Awake()
         {
-            meshMask = GetComponent<SpriteMask>();
+            spriteMask = GetComponent<SpriteMask>();
         }
 
         /// <summary>
@@ -23,13 +23,13 @@ namespace Game.Effects
             if (Renderer == null) return;
 
             // The custom range must be on, or the back and front settings below are ignored.
-            meshMask.isCustomRangeActive = true;
+            spriteMask.isCustomRangeActive = true;
 
-            meshMask.backSortingLayerID = Renderer.sortingLayerID;
-            meshMask.backSortingOrder = Renderer.sortingOrder - 1;
+            spriteMask.backSortingLayerID = Renderer.sortingLayerID;
+            spriteMask.backSortingOrder = Renderer.sortingOrder - 1;
 
-            meshMask.frontSortingLayerID = Renderer.sortingLayerID;
-            meshMask.frontSortingOrder = Renderer.sortingOrder + 1;
+            spriteMask.frontSortingLayerID = Renderer.sortingLayerID;
+            spriteMask.frontSortingOrder = Renderer.sortingOrder + 1;
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Game.Effects
     {
         [SerializeField] protected MaterialDictionary ReplacementDictionary;
 
-        private Material[] cachedShaders;
+        private Material[] cachedMaterials;
         private Renderer _renderer;
 
         void Awake()
@@ -33,14 +33,14 @@ namespace Game.Effects
             if (_renderer.sharedMaterials.Length == 0) return;
 
             // Fill cache if needed
-            if (cachedShaders == null || cachedShaders.Length != _renderer.sharedMaterials.Length)
+            if (cachedMaterials == null || cachedMaterials.Length != _renderer.sharedMaterials.Length)
             {
                 // Materials not found in the dictionary are kept as they are.
-                cachedShaders = _renderer.sharedMaterials.Select(e => ReplacementDictionary.ContainsKey(e) ? ReplacementDictionary[e] : e).ToArray();
+                cachedMaterials = _renderer.sharedMaterials.Select(e => ReplacementDictionary.ContainsKey(e) ? ReplacementDictionary[e] : e).ToArray();
             }
 
             // Apply rendering cache
-            _renderer.sharedMaterials = cachedShaders;
+            _renderer.sharedMaterials = cachedMaterials;
         }
     }
 }

@@ -75,7 +75,7 @@ namespace Game.Gameplay
             for (int i = 0; i < randomPoints.Length; i++)
             {
                 // Subtracted from (0.5, 0.5), so each point lies within 0.05 of the centred pivot.
-                randomPoints[i] = Vector2.one * 0.5f - RandomPointOnUnitCircle(radiusOffset + i * (totalRadius / randomPoints.Length));
+                randomPoints[i] = Vector2.one * 0.5f - RandomPointOnCircle(radiusOffset + i * (totalRadius / randomPoints.Length));
             }
         }
 
@@ -147,24 +147,22 @@ namespace Game.Gameplay
             else {
                 // Indexes into the spiral, e.g. Shake 0.5 gives 99.5, which blends points 99 and
                 // 100 at 0.5.
-                int lerpCeiling = (int)(Shake * (randomPoints.Length - 1));
-                float scaledTime = Shake  * (randomPoints.Length - 1) - lerpCeiling;
+                int lowerIndex = (int)(Shake * (randomPoints.Length - 1));
+                float scaledTime = Shake  * (randomPoints.Length - 1) - lowerIndex;
                 
                 // Shake 1 lands on the last point, which has no next point to blend toward.
-                if (lerpCeiling + 1 < randomPoints.Length)
-                    graphics.pivot = Vector2.Lerp(randomPoints[lerpCeiling], randomPoints[lerpCeiling + 1], scaledTime);
+                if (lowerIndex + 1 < randomPoints.Length)
+                    graphics.pivot = Vector2.Lerp(randomPoints[lowerIndex], randomPoints[lowerIndex + 1], scaledTime);
                 else
-                    graphics.pivot = randomPoints[lerpCeiling];
+                    graphics.pivot = randomPoints[lowerIndex];
             }
         }
 
         /// <summary>
-        /// Generate random point on unit circle from radian
+        /// Generate random point on the circle of the given radius from radian
         /// </summary>
-        public static Vector2 RandomPointOnUnitCircle(float radius)
+        public static Vector2 RandomPointOnCircle(float radius)
         {
-            // Despite the name, this returns a point on a circle of the given radius, not the unit
-            // circle.
             float radian = Random.Range(0, Mathf.PI * 2f);
 
             // move to 0, 0 as center

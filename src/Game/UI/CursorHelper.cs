@@ -56,7 +56,7 @@ namespace Game.UI
 			GameEventBus.OnEvent -= GameEventBus_OnEvent;
 		}
 
-		private void OnSceneChanged(Scene newScene, Scene oldScene)
+		private void OnSceneChanged(Scene oldScene, Scene newScene)
 		{
 			Reset();
 		}

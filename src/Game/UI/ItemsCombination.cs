@@ -33,11 +33,11 @@ namespace Game.UI
 
             // Shakes cursor layer 1, which holds the item being combined; if that layer has no
             // image, only the sound plays.
-            var rectTransform = CursorHelper.Instance.GetCursorSprite(1);
-            if (rectTransform) { 
+            var cursorImage = CursorHelper.Instance.GetCursorSprite(1);
+            if (cursorImage) { 
                 // Kills the old shake first so the moves do not stack; the arguments keep it
                 // snapping to whole pixels and fading out over time.
-                this.tween = rectTransform.rectTransform.DOShakeAnchorPos(duration, strength, vibrato, 90, false, true);
+                this.tween = cursorImage.rectTransform.DOShakeAnchorPos(duration, strength, vibrato, 90, false, true);
             }
 
             AudioManager.Instance.PlaySound(failureSound);

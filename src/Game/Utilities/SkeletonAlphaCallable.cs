@@ -29,21 +29,21 @@ namespace Game.Utilities
         [EventCallable]
         IEnumerator FadeInSkeletonAlpha(string value)
         {
-            var ease_ = DOTween.To(() => mecanim.Skeleton.A, (v) =>
+            var tween = DOTween.To(() => mecanim.Skeleton.A, (v) =>
             {
                 mecanim.Skeleton.A = v;
             }, 1, value.ToFloat());
-            yield return ease_.WaitForCompletion();
+            yield return tween.WaitForCompletion();
         }
 
         [EventCallable]
         IEnumerator FadeOutSkeletonAlpha(string value)
         {
-            var ease_ = DOTween.To(() => mecanim.Skeleton.A, (v) =>
+            var tween = DOTween.To(() => mecanim.Skeleton.A, (v) =>
             {
                 mecanim.Skeleton.A = v;
             }, 0, value.ToFloat());
-            yield return ease_.WaitForCompletion();
+            yield return tween.WaitForCompletion();
         }
     }
 }

@@ -14,19 +14,19 @@ namespace UnityEngine.UI
         /// </summary>
         public static GameObject CreateTooltip(DefaultControls.Resources resources)
         {
-            var rootButton = DefaultControls.CreateImage(resources);
-            var rootImage = rootButton.GetComponent<Image>();
+            var root = DefaultControls.CreateImage(resources);
+            var rootImage = root.GetComponent<Image>();
             rootImage.sprite = resources.standard;
             rootImage.type = Image.Type.Sliced;
 
-            rootButton.name = "Tooltip";
+            root.name = "Tooltip";
 
             GameObject panel = new GameObject("Panel");
             GameObject labelGo = new GameObject("Text");
 
             // Parenting with worldPositionStays false keeps the local values set below. Each child
             // takes its parent's layer.
-            SetParentAndAlign(panel, rootButton);
+            SetParentAndAlign(panel, root);
             SetParentAndAlign(labelGo, panel);
 
             var tooltipImage = panel.AddComponent<Image>();
@@ -51,7 +51,7 @@ namespace UnityEngine.UI
             text.alignment = TextAnchor.MiddleCenter;
             text.color = Color.black;
 
-            var tooltip = rootButton.AddComponent<Tooltip>();
+            var tooltip = root.AddComponent<Tooltip>();
             tooltip.m_TooltipTarget = panel.GetComponent<RectTransform>();
 
             // The panel starts inactive, matching Tooltip.Awake, which also hides it.
@@ -63,7 +63,7 @@ namespace UnityEngine.UI
             canvas.overrideSorting = true;
             canvas.sortingOrder = 3000;
 
-            return rootButton;
+            return root;
         }
 
         

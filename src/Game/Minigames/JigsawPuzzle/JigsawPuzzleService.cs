@@ -49,11 +49,11 @@ namespace Game.Minigames.JigsawPuzzle
             Camera = null;
         }
 
-        public void Rotate(PiecesBucket piece, float amount)
+        public void Rotate(PiecesBucket bucket, float amount)
         {
-            HoverBucket.Value = piece;
+            HoverBucket.Value = bucket;
             // DivMod keeps the angle in the range 0 to 360, for example 270 + 90 gives 0.
-            piece.Rotation = (piece.Rotation + amount).DivMod(360f);
+            bucket.Rotation = (bucket.Rotation + amount).DivMod(360f);
         }
 
         public void HandleMerge(PuzzlePiece piece)

@@ -9,29 +9,29 @@ namespace Game.Minigames.JigsawPuzzle
     /// </summary>
     public class PiecesBuckets
     {
-        readonly List<PiecesBucket> pieces = new List<PiecesBucket>();
+        readonly List<PiecesBucket> buckets = new List<PiecesBucket>();
         readonly Dictionary<PuzzlePiece, PiecesBucket> piecesDictionary = new Dictionary<PuzzlePiece, PiecesBucket>();
 
         /// <summary>
         /// This is the number of separate groups on the board, which victory is checked against.
         /// </summary>
-        public int Count => pieces.Count;
+        public int Count => buckets.Count;
 
         public void Setup(IEnumerable<PuzzlePiece> puzzlePieces)
         {
             piecesDictionary.Clear();
-            pieces.Clear();
+            buckets.Clear();
 
             foreach (var item in puzzlePieces)
             {
                 var group = new PiecesBucket(item);
 
-                pieces.Add(group);
+                buckets.Add(group);
                 // A piece listed twice is mapped to its last group, but both groups stay counted.
                 piecesDictionary[item] = group;
             }
 
-            Debug.LogFormat("{0} items added", pieces.Count);
+            Debug.LogFormat("{0} items added", buckets.Count);
         }
 
         public PiecesBucket Get(PuzzlePiece piece)
@@ -45,7 +45,7 @@ namespace Game.Minigames.JigsawPuzzle
 
             // The absorbed bucket is dropped from the list, and each of its pieces is remapped to
             // bucket1.
-            pieces.Remove(bucket2);
+            buckets.Remove(bucket2);
             foreach (var item in bucket2)
             {
                 bucket1.Add(item);
@@ -64,7 +64,7 @@ namespace Game.Minigames.JigsawPuzzle
 
         public PiecesBucket FirstMergeCandidate(PiecesBucket bucket)
         {
-            foreach (var item in pieces)
+            foreach (var item in buckets)
             {
                 if (item == bucket) continue;
 

@@ -67,21 +67,21 @@ namespace Game.Songs.Children {
       return "GridStep(x = {0}, y = {1}, Direction = {2})".FormatWith(x, y, Direction);
     }
 
-    public static GridStep operator +(GridStep per1, GridStep per2) {
+    public static GridStep operator +(GridStep left, GridStep right) {
       // The direction of the left operand is kept, so the result is not a real move.
-      return new GridStep(per1.x + per2.x, per1.y + per2.y, per1.Direction);
+      return new GridStep(left.x + right.x, left.y + right.y, left.Direction);
     }
 
-    public static GridStep operator -(GridStep per1, GridStep per2) {
-      return new GridStep(per1.x - per2.x, per1.y - per2.y, per1.Direction);
+    public static GridStep operator -(GridStep left, GridStep right) {
+      return new GridStep(left.x - right.x, left.y - right.y, left.Direction);
     }
 
-    public static bool operator ==(GridStep per1, GridStep per2) {
-      return per1.Equals(per2);
+    public static bool operator ==(GridStep left, GridStep right) {
+      return left.Equals(right);
     }
 
-    public static bool operator !=(GridStep per1, GridStep per2) {
-      return !per1.Equals(per2);
+    public static bool operator !=(GridStep left, GridStep right) {
+      return !left.Equals(right);
     }
 
     /// <summary>

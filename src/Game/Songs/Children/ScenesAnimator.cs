@@ -40,7 +40,7 @@ namespace Game.Songs.Children
 
         private readonly Dictionary<int, Image> Layers = new Dictionary<int, Image>();
         private readonly List<GameObject> toBeDeleted = new List<GameObject>(10);
-        private InteractionStatus hasInteracted;
+        private InteractionStatus interactionStatus;
         
         public enum InteractionStatus
         {
@@ -59,12 +59,12 @@ namespace Game.Songs.Children
 
         public void OnClickSelected()
         {
-            hasInteracted = InteractionStatus.Select;
+            interactionStatus = InteractionStatus.Select;
         }
 
         public void OnClickClose()
         {
-            hasInteracted = InteractionStatus.Close;
+            interactionStatus = InteractionStatus.Close;
         }
         
         public IEnumerator Execute(IDictionary<string, Object> parameters = null)
@@ -153,15 +153,15 @@ namespace Game.Songs.Children
                 CursorHelper.Instance.Reset();
                 BDDRunner.Instance.IsInteractible = true;
                 // Reset just before waiting so a click from an earlier scene cannot end this one.
-                hasInteracted = InteractionStatus.None;
-                yield return new WaitWhile(() => hasInteracted == InteractionStatus.None);
+                interactionStatus = InteractionStatus.None;
+                yield return new WaitWhile(() => interactionStatus == InteractionStatus.None);
                 BDDRunner.Instance.IsInteractible = false;
 
                 CursorHelper.Instance.Hide();
                 
                 // Select hands control on through the InteractionBegin event and keeps the blur;
                 // Close removes the blur and ends the scene early.
-                if (hasInteracted == InteractionStatus.Select)
+                if (interactionStatus == InteractionStatus.Select)
                 {
                     GameEventBus.DispatchEvent(GameEventBus.EventNames.InteractionBegin);
                     yield return new WaitForSeconds(0.2f);

@@ -84,14 +84,14 @@ namespace Game.Songs.Children
             var newStepData = this[newStep.x, newStep.y];
             if (newStepData is YarnObstacle) return false;
 
-            if (newStepData is YarnButtonPosition butt)
+            if (newStepData is YarnButtonPosition newButton)
             {
-                if (!IsButtonCoherent(butt, newStep)) return false;
+                if (!IsButtonCoherent(newButton, newStep)) return false;
             }
 
-            if (this[oldStep.x, oldStep.y] is YarnButtonPosition butt1)
+            if (this[oldStep.x, oldStep.y] is YarnButtonPosition oldButton)
             {
-                if (!IsButtonCoherent(butt1, newStep)) return false;
+                if (!IsButtonCoherent(oldButton, newStep)) return false;
 
                 if (newStep.Direction.GetOrientation() != oldStep.Direction.GetOrientation()) return false;
             }

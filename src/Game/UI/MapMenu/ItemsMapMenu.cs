@@ -396,8 +396,8 @@ namespace Game.UI.MapMenu
 
             for (var i = 0; i < ItemList.Count; i++)
             {
-                var bg = ItemList[i];
-                if (bg.gameObject.activeInHierarchy && IsCursorOn(bg.GetComponent<RectTransform>()))
+                var row = ItemList[i];
+                if (row.gameObject.activeInHierarchy && IsCursorOn(row.GetComponent<RectTransform>()))
                 {
                     return true;
                 }

@@ -77,8 +77,8 @@ namespace Game.UI.Notifications
 		/// <summary>
 		/// Each notice takes about 5 s: 0.5 s fade in, 3 s hold, 0.5 s fade out, 1 s gap.
 		/// </summary>
-		private IEnumerator ShowNotification(string item) {
-			Text.text = Conditionals[item];
+		private IEnumerator ShowNotification(string key) {
+			Text.text = Conditionals[key];
 			collectSound.Play();
 			yield return Group.DOFade(1, 0.5f).WaitForCompletion();
 			yield return new WaitForSeconds(3f);

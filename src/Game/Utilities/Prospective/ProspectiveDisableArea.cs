@@ -16,27 +16,27 @@ namespace Game.Utilities.Prospective
 
         void OnTriggerEnter2D(Collider2D other)
         {
-            CharacterProspective last = other.GetComponent<CharacterProspective>();
-            if (last == null) return;
-            last.Paused = true;
+            CharacterProspective prospective = other.GetComponent<CharacterProspective>();
+            if (prospective == null) return;
+            prospective.Paused = true;
 
             if (SizeValue > 0f)
             {
                 // Scales the same transform that CharacterProspective would scale.
-                Transform item = last.Target != null ? last.Target : other.transform;
+                Transform item = prospective.Target != null ? prospective.Target : other.transform;
 
                 Vector3 prevScale = item.localScale;
-                float size = last.BaseSize * SizeValue;
+                float size = prospective.BaseSize * SizeValue;
                 item.localScale = new Vector3(prevScale.x > 0 ? size : -size, size, 1);
             }
         }
 
         void OnTriggerExit2D(Collider2D other)
         {
-            CharacterProspective last = other.GetComponent<CharacterProspective>();
-            if (last == null) return;
+            CharacterProspective prospective = other.GetComponent<CharacterProspective>();
+            if (prospective == null) return;
             // On exit, perspective scaling resumes on the next Update.
-            last.Paused = false;
+            prospective.Paused = false;
         }
     }
 }

@@ -174,11 +174,11 @@ namespace Zallelia.Dbtool.Client
             maxWidth += (wrapper.BannerCount> 0 ? wrapper.BannerCount- 1 : 0) * 10;
 
             // The container is the parent of the first slot, so at least one slot is required.
-            RectTransform banner = bannerSlots[0].transform.parent.GetComponent<RectTransform>();
-            if (banner == null)
+            RectTransform container = bannerSlots[0].transform.parent.GetComponent<RectTransform>();
+            if (container == null)
                 return;
 
-            banner.sizeDelta = new Vector2(maxWidth, height);
+            container.sizeDelta = new Vector2(maxWidth, height);
 
             float halfWidth = width / 2f;
             float halfHeight = height / 2f;

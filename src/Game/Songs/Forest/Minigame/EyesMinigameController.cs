@@ -158,18 +158,18 @@ namespace Game.Songs.Forest.Minigame
                 for (int x = 0; x < service.Grid.Width; x++)
                 {
                     var e = service.Grid[x, y];
-                    var transform = spawnedBackgrounds[new Vector2Int(x, y)];
+                    var backgroundCell = spawnedBackgrounds[new Vector2Int(x, y)];
 
                     if (e is GridEye)
                     {
                         var obj = Instantiate(EyePrefab, ForegroundParent);
-                        obj.transform.position = transform.transform.position;
+                        obj.transform.position = backgroundCell.transform.position;
                         obj.SendMessage("Setup", e as GridEye);
                     }
                     else if (e is GridWall)
                     {
                         var obj = Instantiate(WallPrefab, ForegroundParent);
-                        obj.transform.position = transform.transform.position;
+                        obj.transform.position = backgroundCell.transform.position;
                         obj.SendMessage("Setup", e as GridWall);
                     }
                 }

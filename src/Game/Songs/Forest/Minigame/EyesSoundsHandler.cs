@@ -14,7 +14,7 @@ namespace Game.Songs.Forest.Minigame
         [SerializeField] protected AudioInfo deactivateSound;
 
         [SerializeField] protected Animator sound;
-        private int gridCount;
+        private int activeEyesCount;
 
         void Start()
         {
@@ -43,16 +43,16 @@ namespace Game.Songs.Forest.Minigame
             sound.SetBool("IsActive",value>0);
             // Compared with the previous count to pick the activate or deactivate sound; an
             // unchanged count plays nothing.
-            if (gridCount < value)
+            if (activeEyesCount < value)
             {
                 activateSound.Play( null, 1);
             }
-            else if (gridCount > value)
+            else if (activeEyesCount > value)
             {
                 deactivateSound.Play(null, 1);
             }
 
-            gridCount = value;
+            activeEyesCount = value;
         }
 
     }
