@@ -700,8 +700,7 @@ public class BDDRunner : Global<BDDRunner>
 
             case "eval":
             {
-                var attribution = ConditionParser.ParseAssignment(element.InnerText);
-                attribution.Evaluate();
+                ConditionParser.ParseAssignment(element.InnerText).Evaluate();
             }
                 break;
 

@@ -64,8 +64,7 @@ namespace Game.Achievements
             if (!SteamManager.Initialized) return;
 
             var achivement = parameters.Get<InventoryDatabase.Achievement>("data");
-            var result = SteamUserStats.SetAchievement(achivement.Name);
-            if (result)
+            if (SteamUserStats.SetAchievement(achivement.Name))
             {
                 Debug.Log("Achievement set on steam!");
             }

@@ -44,7 +44,7 @@ namespace Game.Effects
 			Camera.targetTexture = renderTexture;
 			// Scales the sprite to fill the camera's view height; e.g. orthographicSize 5 and a
 			// 1080-pixel-high sprite at 100 ppu give 10 / 10.8, about 0.93.
-			transform.localScale = Vector3.one * (2f * Camera.orthographicSize / (float)(spriteRenderer.sprite.rect.height / spriteRenderer.sprite.pixelsPerUnit));
+			transform.localScale = Vector3.one * (2f * Camera.orthographicSize / (spriteRenderer.sprite.rect.height / spriteRenderer.sprite.pixelsPerUnit));
 		}
 
 		private IEnumerator LoadTexture()

@@ -50,8 +50,7 @@ namespace Game.Gameplay
 			{
 				// Sounds start silent and fade to the volume at the same index in SoundsVolume,
 				// which must be at least as long as Sounds.
-				var returns = GlobalBehaviour<AudioManager>.Instance.PlaySound(sound, Params.Put("volume", 0f));
-				return returns;
+				return GlobalBehaviour<AudioManager>.Instance.PlaySound(sound, Params.Put("volume", 0f));
 			}).ToArray();
 
 			for (int i = 0; i < sfxs.Length; i++)

@@ -28,7 +28,7 @@ namespace Game.Gameplay
             _renderer = GetComponent<MaskableGraphic>();
             // A per-instance material copy, so setting mask properties does not change other
             // graphics using the same material.
-            _renderer.material = Instantiate(_renderer.material) as Material;
+            _renderer.material = Instantiate(_renderer.material);
         }
 
         void OnEnable()

@@ -90,8 +90,7 @@ namespace Game.Utilities
 
                 if (operation.Status == AsyncOperationStatus.Succeeded)
                 {
-                    GameObject obj = operation.Result;
-                    loadedReferences[addressable.Key] = obj;
+                    loadedReferences[addressable.Key] = operation.Result;
                 }
                 else
                 {

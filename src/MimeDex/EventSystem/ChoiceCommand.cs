@@ -28,9 +28,9 @@ namespace MimeDex.EventSystem
             // with the same text collapse into one and the later option wins.
             foreach (XmlNode child in node.ChildNodes)
             {
-                if (child.Attributes["if"] == null || ConditionParser.ParseExpression(((XmlNode)child.Attributes["if"]).InnerText))
+                if (child.Attributes["if"] == null || ConditionParser.ParseExpression(child.Attributes["if"].InnerText))
                 {
-                    var choiceText = translatable.Translation(((XmlNode)child.Attributes["id"]).InnerText);
+                    var choiceText = translatable.Translation(child.Attributes["id"].InnerText);
                     dic[choiceText] = false;
                     pageDic[choiceText] = child;
                 }

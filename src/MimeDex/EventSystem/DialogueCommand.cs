@@ -20,7 +20,7 @@ namespace MimeDex.EventSystem
             // of that attribute.
             var options = Params.Put("keep", false, "autoclose", -1f, "thinking", node.Attributes["thinking"] != null);
 
-            var next = (XmlNode)node.NextSibling;
+            var next = node.NextSibling;
 
             // A following enabled choice or dialogue keeps the box open. Before a choice,
             // autoclose becomes 0.
@@ -40,20 +40,20 @@ namespace MimeDex.EventSystem
 
             if (node.Attributes["autoclose"] != null)
             {
-                options["autoclose"] = ((XmlNode)node.Attributes["autoclose"]).Value.ToFloat(false);
+                options["autoclose"] = node.Attributes["autoclose"].Value.ToFloat(false);
             }
 
             GameObject speaker = null;
 
             if (node.Attributes["speaker"] != null)
             {
-                speaker = evaluator.GetBinding<GameObject>(((XmlNode)node.Attributes["speaker"]).InnerText);
+                speaker = evaluator.GetBinding<GameObject>(node.Attributes["speaker"].InnerText);
             }
 
             // offset is read only when no speaker object was bound.
             if (speaker == null && node.Attributes["offset"] != null)
             {
-                options["offset"] = ((XmlNode)node.Attributes["offset"]).Value.AsVector2();
+                options["offset"] = node.Attributes["offset"].Value.AsVector2();
             }
 
             var text = translatable.Translation(node.InnerText);

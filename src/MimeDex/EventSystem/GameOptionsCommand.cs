@@ -17,7 +17,7 @@ namespace MimeDex.EventSystem
         {
             // The key attribute is required. active counts by presence, so any value, even
             // "false", stores true.
-            GameOptions.Options[((XmlNode)node.Attributes["key"]).Value] = node.Attributes["active"] != null;
+            GameOptions.Options[node.Attributes["key"].Value] = node.Attributes["active"] != null;
 
             return null;
         }

@@ -29,7 +29,7 @@ namespace MimeDex.EventSystem
             // fade_out="2" waits two seconds.
             if (node.Attributes["fade_out"] != null)
             {
-                var duration = ((XmlNode)node.Attributes["fade_out"]).Value.ToFloat(false);
+                var duration = node.Attributes["fade_out"].Value.ToFloat(false);
                 GlobalBehaviour<AudioManager>.Instance.FadeOutMusic(duration);
                 yield return new WaitForSeconds(duration);
             }

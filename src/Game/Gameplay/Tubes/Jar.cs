@@ -107,8 +107,7 @@ namespace Game.Gameplay.Tubes
 			if (!enabled || !IsRunning) {
 				return;
 			}
-			var evTot = ParticlePhysicsExtensions.GetCollisionEvents(collision.GetComponent<ParticleSystem>(), gameObject, collisionEvents);
-			collisionCounter += evTot;
+			collisionCounter += ParticlePhysicsExtensions.GetCollisionEvents(collision.GetComponent<ParticleSystem>(), gameObject, collisionEvents);
 		}
 	}
 }

@@ -16,9 +16,7 @@ namespace Game.Minigames.Race
             if (this.service.Status.Value != RaceStates.Race)
                 return;
 
-            var isAction = IControl.GetPrimaryButtonDown();
-
-            if (isAction)
+            if (IControl.GetPrimaryButtonDown())
                 this.actionEvent.Invoke();
         }
     }

@@ -44,7 +44,6 @@ namespace Game.Songs.Children
         {
             for (int i = 0; i < yarnGrid.ButtonsCount; i++)
             {
-                var barIndex = buttonsCount;
                 // Bars are driven from the last index down. Example with 3 buttons and
                 // buttonsCount 1: i=0 opens bar 2; bars 1 and 0 stay closed.
                 var barAnimationIndex = yarnGrid.ButtonsCount - i - 1;
@@ -55,7 +54,7 @@ namespace Game.Songs.Children
                     continue;
                 }
                 
-                GrateBars[barAnimationIndex].SetBool("open", i < barIndex);
+                GrateBars[barAnimationIndex].SetBool("open", i < buttonsCount);
             }
             if (lastButtonsCount != buttonsCount)
             {

@@ -343,9 +343,9 @@ namespace Game.Songs.Children {
         var steps = new List<GridStep>();
         while(distance.ManhattanDistance > 0) {
           if(distance.x == 0) {
-            candidate.y = head.y + (int)Math.Sign(distance.y);
+            candidate.y = head.y + Math.Sign(distance.y);
           } else if(distance.y == 0) {
-            candidate.x = head.x + (int)Math.Sign(distance.x);
+            candidate.x = head.x + Math.Sign(distance.x);
           } else {
             // Diagonal moves cannot be split into one straight line, so they are refused.
             return steps;

@@ -50,7 +50,7 @@ namespace Game.UI.TitleScreen {
 
 		public System.Action OnRefresh = () => { };
 		public bool IsNewGamePlus { get; private set; }
-		public bool IsSelected => EventSystem.current.currentSelectedGameObject == (FilledSlotPanel as UnityEngine.Component).gameObject;
+		public bool IsSelected => EventSystem.current.currentSelectedGameObject == FilledSlotPanel.gameObject;
 		public bool IsAnimating => this.GetProp<bool>("IsAnimating");
 		/// <summary>
 		/// A slot is empty whenever no save was loaded, including after a failed load or a delete.

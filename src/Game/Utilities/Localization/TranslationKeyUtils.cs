@@ -388,7 +388,7 @@ namespace Game.Utilities.Localization
             string map, string obj, string speaker = null)
         {
             var prefix = EncodePrefix(dayID, questID, sceneID);
-            var lastKey = availableKeys.Where(k => k.StartsWith(EncodePrefix(dayID, questID, sceneID))).OrderByDescending(e => e)
+            var lastKey = availableKeys.Where(k => k.StartsWith(prefix)).OrderByDescending(e => e)
                 .FirstOrDefault();
 
             // For an empty prefix, numbering starts at TextID 1, offset 0, which leaves TextID 0

@@ -110,12 +110,11 @@ namespace Game.Utilities.View
         internal static ViewComponentRef Create(GameObject prefab, Transform parent, string[] bindings)
         {
             GameObject g = UnityEngine.Object.Instantiate(prefab, parent);
-            ViewComponentRef viewComponentRef = new ViewComponentRef()
+            return new ViewComponentRef()
             {
                 Component = g.GetComponent<ViewComponent>(),
                 Bindings = bindings
             };
-            return viewComponentRef;
         }
 
         internal static void Destroy(ViewComponentRef viewComponentRef)

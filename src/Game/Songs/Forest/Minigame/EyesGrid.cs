@@ -8,10 +8,7 @@ namespace Game.Songs.Forest.Minigame
         public int Width { get { return width; } }
         public int Height { get { return height; } }
         public Vector2Int[] Eyes { get { return eyes; } }
-        /// <summary>
-        /// Copying to a local variable converts Wall[] to the IWall[] the interface needs.
-        /// </summary>
-        public IWall[] Walls { get { IWall[] e = walls; return e; } }
+        public IWall[] Walls { get { return walls; } }
 
         [SerializeField]
         protected int width = 5, height = 5;

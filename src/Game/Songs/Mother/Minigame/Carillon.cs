@@ -43,8 +43,7 @@ namespace Game.Songs.Mother.Minigame
         {
             get
             {
-                IGridGear[] result = m_Cells;
-                return result;
+                return m_Cells;
             }
         }
 
@@ -52,8 +51,7 @@ namespace Game.Songs.Mother.Minigame
         {
             get
             {
-                IJointGear[] result = m_Gears;
-                return result;
+                return m_Gears;
             }
         }
 
