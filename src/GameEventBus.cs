@@ -5,7 +5,6 @@ public static class GameEventBus
 {
     /// <summary>
     /// The events. One member per meaning; other spellings that senders and listeners use for the same event are aliases.
-    /// The numbers are fixed: SongEffects compares 204 (song selected), 207 (song player reset) and 400 (event prepared).
     /// </summary>
     public enum EventNames
     {

@@ -71,16 +71,16 @@ namespace Game.Gameplay
 
             // save whole game state
             SaveGame save = new SaveGame {
-                playerX = -999,
-                playerY = -999,
+                playerX = SaveGame.Unset,
+                playerY = SaveGame.Unset,
                 playerFlip = 0,
                 playerAnimation = 0,
                 playerData = state.GetData().Clone(),
                 mapData = emptyMapData,
                 time = System.DateTime.UtcNow,
                 sceneName = null,
-                cameraZ = -999,
-                cameraOffset = Vector3.one * -999
+                cameraZ = SaveGame.Unset,
+                cameraOffset = Vector3.one * SaveGame.Unset
             };
 
             EndingSaveAdapter adapter = new EndingSaveAdapter(save);

@@ -76,7 +76,7 @@ namespace Game.UI
 		{
 			if (name == GameEventBus.EventNames.ShowCutsceneImage) { 
 				// Cutscene images clear cursor layer 1, leaving the base layer.
-				UnsetCursor(1);
+				UnsetCursor(CURSORS.BUTTON);
 			}
 		}
 

@@ -33,7 +33,7 @@ namespace Game.UI
 
             // Shakes cursor layer 1, which holds the item being combined; if that layer has no
             // image, only the sound plays.
-            var cursorImage = CursorHelper.Instance.GetCursorSprite(1);
+            var cursorImage = CursorHelper.Instance.GetCursorSprite(CURSORS.BUTTON);
             if (cursorImage) { 
                 // Kills the old shake first so the moves do not stack; the arguments keep it
                 // snapping to whole pixels and fading out over time.

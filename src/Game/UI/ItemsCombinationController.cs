@@ -83,7 +83,7 @@ namespace Game.UI
 
 			tween?.Kill();
 
-			var cursor = GlobalBehaviour<CursorHelper>.Instance.GetCursorSprite(1);
+			var cursor = GlobalBehaviour<CursorHelper>.Instance.GetCursorSprite(CURSORS.BUTTON);
 			if (cursor) tween = cursor.rectTransform.DOShakeAnchorPos(duration, strength, vibrato);
 			failureSound.Play();
 		}

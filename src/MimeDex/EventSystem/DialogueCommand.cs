@@ -18,7 +18,7 @@ namespace MimeDex.EventSystem
 
             // Defaults: the box is not kept, autoclose is -1, and thinking is set by the presence
             // of that attribute.
-            var options = Params.Put("keep", false, "autoclose", -1f, "thinking", node.Attributes["thinking"] != null);
+            var options = Params.Put("keep", false, "autoclose", MessageFacade.WAIT_FOR_KEYS, "thinking", node.Attributes["thinking"] != null);
 
             var next = node.NextSibling;
 

@@ -16,7 +16,7 @@ namespace MimeDex.EventSystem
 	    {
 	        NarratorOptions options = new NarratorOptions
 	        {
-	            autoclose = -1
+	            autoclose = MessageFacade.WAIT_FOR_KEYS
 	        };
 	        // The element text is a translation key, not the displayed text.
 	        string translation = translatable.Translation(node.InnerText);

@@ -43,11 +43,11 @@ namespace Game.Songs.Mother
         }
 
         /// <summary>
-        /// Event 204 with id 2 starts the effect; events 207 and 400 stop it.
+        /// SongSelected with id 2 starts the effect; ResetSongPlayer and PrepareInterpreterEvent stop it.
         /// </summary>
         private void OnEvent(GameEventBus.EventNames name, Params param)
         {
-            if ((int)name == 204 && param.Get<int>("id") == 2)
+            if (name == GameEventBus.EventNames.SongSelected && param.Get<int>("id") == 2)
             {
                 particleSystem.Play();
                 glowSprite.DOFade(1, 0.1f);
@@ -56,7 +56,7 @@ namespace Game.Songs.Mother
                 return;
             }
 
-            if ((int)name == 207 || (int)name == 400)
+            if (name == GameEventBus.EventNames.ResetSongPlayer || name == GameEventBus.EventNames.PrepareInterpreterEvent)
             {
                 isActive = false;
                 glowSprite.DOFade(0, 0.1f);

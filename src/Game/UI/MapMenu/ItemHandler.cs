@@ -74,7 +74,7 @@ namespace Game.UI.MapMenu
 		}
 
 		public void OnSelect() {
-			if (Global<GameStateHandler>.Instance.GetVariable(1) == ID) {
+			if (Global<GameStateHandler>.Instance.GetVariable(StateVariables.ItemId) == ID) {
 				UnselectItem(false);
 			} else {
 				SelectItem(false);
@@ -116,7 +116,7 @@ namespace Game.UI.MapMenu
 			transform.SetSiblingIndex(item.Reference.IsKeyItem ? 0 : 1000);
 			Global<GameStateHandler>.Instance.SetItem(ID);
 			// Uses the item icon as cursor layer 1, with a (-18, 18) offset.
-			GlobalBehaviour<CursorHelper>.Instance.SetCursor(new OnScreenCursor(item.Reference.Icon, new Vector2(-18f, 18f)), 1);
+			GlobalBehaviour<CursorHelper>.Instance.SetCursor(new OnScreenCursor(item.Reference.Icon, new Vector2(-18f, 18f)), CURSORS.BUTTON);
 			if (updateGameState) {
 				// Switching to UI and back to InGame raises StateChanged, so listeners refresh for
 				// the new selection.
@@ -131,7 +131,7 @@ namespace Game.UI.MapMenu
 
 		public void UnselectItem(bool silent = false, bool updateGameState = true) {
 			Global<GameStateHandler>.Instance.UnsetItem();
-			GlobalBehaviour<CursorHelper>.Instance.UnsetCursor(1);
+			GlobalBehaviour<CursorHelper>.Instance.UnsetCursor(CURSORS.BUTTON);
 			if (updateGameState) {
 				Global<GameStateHandler>.Instance.State = GAMESTATES.UI;
 				Global<GameStateHandler>.Instance.State = GAMESTATES.InGame;
@@ -168,7 +168,7 @@ namespace Game.UI.MapMenu
 		public void OnBeginDrag(PointerEventData eventData)
 		{
 			// Dragging the item that is already selected keeps the current selection.
-			if (Global<GameStateHandler>.Instance.GetVariable(1) == ID) {
+			if (Global<GameStateHandler>.Instance.GetVariable(StateVariables.ItemId) == ID) {
 				return;
 			}
 

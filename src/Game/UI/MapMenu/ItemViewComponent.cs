@@ -333,7 +333,7 @@ namespace Game.UI.MapMenu
                 ConditionParser.Parse("V[2]=0").Evaluate();
             }
             // Cursor layer 1 shows the item icon; UnselectItem clears that same layer.
-            GlobalBehaviour<CursorHelper>.Instance.SetCursor(new OnScreenCursor(Item.Icon, new Vector2(0.5f, -0.5f), true), 1);
+            GlobalBehaviour<CursorHelper>.Instance.SetCursor(new OnScreenCursor(Item.Icon, new Vector2(0.5f, -0.5f), true), CURSORS.BUTTON);
             if (updateGameState)
             {
                 // Passing through SILENT_UNPAUSE before GAMEPLAY leaves the menu without the
@@ -350,7 +350,7 @@ namespace Game.UI.MapMenu
         public void UnselectItem(bool silent = false, bool updateGameState = true)
         {
             Global<GameStateHandler>.Instance.UnsetItem();
-            GlobalBehaviour<CursorHelper>.Instance.UnsetCursor(1);
+            GlobalBehaviour<CursorHelper>.Instance.UnsetCursor(CURSORS.BUTTON);
             if (updateGameState)
             {
                 Global<GameStateHandler>.Instance.State = GAMESTATES.SILENT_UNPAUSE;

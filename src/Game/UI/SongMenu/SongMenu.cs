@@ -19,7 +19,7 @@ namespace Game.UI.SongMenu
 
     public class SongMenu : MonoBehaviour
     {
-        public int SongVariableID = 2;
+        public int SongVariableID = StateVariables.SongId;
 
         public int BaseSongID = 1;
 

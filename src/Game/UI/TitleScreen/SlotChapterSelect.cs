@@ -74,16 +74,16 @@ namespace Game.UI.TitleScreen {
 				// Without a chapter asset, a blank save is built with -999 positions and a null
 				// scene name.
 				return new SaveGame {
-					playerX = -999,
-					playerY = -999,
+					playerX = SaveGame.Unset,
+					playerY = SaveGame.Unset,
 					playerFlip = 0,
 					playerAnimation = 0,
 					playerData = new PlayerState.PlayerData(),
 					mapData = new GameStateHandler.MapData(),
 					time = System.DateTime.UtcNow,
 					sceneName = null,
-					cameraZ = -999,
-					cameraOffset = Vector3.one * -999
+					cameraZ = SaveGame.Unset,
+					cameraOffset = Vector3.one * SaveGame.Unset
 				};
 			}
 
