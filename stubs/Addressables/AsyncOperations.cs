@@ -21,8 +21,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         internal object key;
 
-        internal bool released;
-
         internal AsyncOperationStatus Status { get; private set; }
 
         internal Exception Error { get; private set; }
@@ -109,7 +107,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             this.op = op;
         }
 
-        public bool IsValid() => op != null && !op.released;
+        public bool IsValid() => op != null;
 
         object IEnumerator.Current => null;
 
