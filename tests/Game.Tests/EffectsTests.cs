@@ -100,9 +100,12 @@ namespace Game.Tests
             var fog = new GameObject("Fog").AddComponent<SpriteRenderer>();
             fog.sprite = Blank(100);
             fog.gameObject.AddComponent<DynamicMasked>();
+            var debug = new GameObject("Mask debug").AddComponent<DynamicMaskDebug>().GetComponent<SpriteRenderer>();
             Frames(2);
 
             Assert.Equal((960, 540), (maskCamera.RenderTexture.width, maskCamera.RenderTexture.height));
+            Assert.Same(maskCamera.Texture, debug.sprite.texture);
+            Assert.Equal(540, debug.sprite.texture.height);
             Assert.Same(maskCamera.RenderTexture, Block(fog, b => b.GetTexture("_MaskTex")));
             Assert.Equal(-2f, Block(fog, b => b.GetVector("_Position")).x, 2);
             Assert.Equal(10f * 1084f / 1080f, fog.transform.localScale.y, 3);
@@ -110,6 +113,7 @@ namespace Game.Tests
             Screen.SetResolution(1280, 720, true);
             Frames(2);
             Assert.Equal(640, maskCamera.RenderTexture.width);
+            Assert.Equal(640, debug.sprite.texture.width);
             Assert.Same(maskCamera.RenderTexture, Block(fog, b => b.GetTexture("_MaskTex")));
         }
 

@@ -47,6 +47,7 @@ namespace Game.Effects
             // DontSave keeps the runtime texture out of the scene file when this runs in edit
             // mode.
             camera.targetTexture.hideFlags = HideFlags.DontSave;
+            Texture = new Texture2D(ScreenSize.x, ScreenSize.y);
         }
 
         private void Update()
@@ -56,6 +57,12 @@ namespace Game.Effects
             {
                 UpdateRenderTexture();
             }
+
+            // Texture is a readable copy of the mask, for DynamicMaskDebug.
+            RenderTexture.active = camera.targetTexture;
+            Texture.ReadPixels(new Rect(0, 0, Texture.width, Texture.height), 0, 0);
+            Texture.Apply();
+            RenderTexture.active = null;
         }
     }
 }
