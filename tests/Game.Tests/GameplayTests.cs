@@ -129,7 +129,7 @@ namespace Game.Tests
     public class GameplayTests : GameTest
     {
         /// <summary>A monster on a path from (0,0) to (6,0) at 2 units a second, its pattern started by a script.</summary>
-        static MonsterController Monster(string effect)
+        static MonsterController Monster(string effect, bool pathHolds = true)
         {
             var body = new GameObject("body");
             Animated(body, ("Watch_In", 1f), ("Cough", 0.3f));
@@ -145,7 +145,7 @@ namespace Game.Tests
                 "WatchHandler", Make<MonsterWatchHandler>("watch", "animatorWrapper", body, "Sounds", new AudioClip[0], "WatchInAnimation", "Watch_In"),
                 "CoughHandler", Make<MonsterCoughHandler>("cough", "animatorWrapper", body, "CoughAnimation", "Cough", "StartCondition", "S[22]=0", "EndCondition", "V[21]=1"));
             monster.SetActive(true);
-            Eval("S[20]=1");
+            Eval(pathHolds ? "S[20]=1" : "S[20]=0");
             Run("<call target='m' method='RunMonsterPattern'/>", ("m", monster));
             return controller;
         }
@@ -159,6 +159,18 @@ namespace Game.Tests
             Assert.True(Holds("V[20]==0"));
             Seconds(1.2f);
             Assert.True(Holds("V[20]==1") && monster.transform.position.x > 4f);
+        }
+
+        [Fact]
+        public void AMonsterStartedBeforeAnyPathHoldsWaitsThenEntersThePath()
+        {
+            var monster = Monster(null, pathHolds: false);
+            monster.transform.position = new Vector3(-3, 0);
+            Seconds(0.5f);
+            Assert.Equal(-3f, monster.transform.position.x);
+            Eval("S[20]=1");
+            Seconds(1.5f);
+            Assert.InRange(monster.transform.position.x, 1f, 3f);
         }
 
         [Fact]

@@ -66,8 +66,8 @@ namespace Game.Gameplay
 			var movement = GetComponent<CharacterMovementController>();
 			var path = CurrentPath;
 			// On the first run there is no previous path to exit, so the path is loaded directly
-			// instead of running a transition.
-			if (isFirstRun)
+			// instead of running a transition. With no path yet, the first one is entered later.
+			if (isFirstRun && path != null)
 			{
 				await ForceLoadPath(path);
 				isFirstRun = false;
@@ -213,7 +213,7 @@ namespace Game.Gameplay
 
 		private async UniTask RunPathTransition(Path path, Path previousPath)
 		{
-			if (!string.IsNullOrEmpty(previousPath.ExitAnimation))
+			if (!string.IsNullOrEmpty(previousPath?.ExitAnimation))
 			{
 				await Animator.PlayAndWait(previousPath.ExitAnimation).ToUniTask(this);
 			}
