@@ -489,6 +489,42 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASingleStateTubeStructureMovesEachPartToItsHoldingEntryAndStaysWhenNoneHolds()
+        {
+            var exceptions = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            Application.logMessageReceived += log;
+            try
+            {
+                var structure = new GameObject("structure");
+                structure.SetActive(false);
+                var left = Child(structure.transform, "left", 1);
+                var right = Child(structure.transform, "right", 3);
+                With(structure.AddComponent<Game.Gameplay.Tubes.TubeStructureSingleStateController>(), "Left", left.transform, "Right", right.transform,
+                    "CoordX", new[] { new Game.Gameplay.Tubes.TubeStructureSingleStateController.ConditionalPositionX { Position = new Vector2(2, 0), Condition = "S[52]==0", Time = 0.5f },
+                        new Game.Gameplay.Tubes.TubeStructureSingleStateController.ConditionalPositionX { Position = new Vector2(6, 0), Condition = "S[52]==1", Time = 0.5f } },
+                    "CoordY", new[] { new Game.Gameplay.Tubes.TubeStructureSingleStateController.ConditionalPositionY { Position = new Vector2(0, 1) } },
+                    "LeftRight", new[] { new Game.Gameplay.Tubes.TubeStructureSingleStateController.ConditionalLeftRight { Right = new Vector3(4, 0), Condition = "S[53]==1", Time = 0.5f } });
+                structure.SetActive(true);
+                Frames(2);
+                Assert.Equal((new Vector3(2, 1), 1f), (structure.transform.localPosition, left.transform.localPosition.x));
+
+                ConditionParser.Parse("S[52]=1").Evaluate();
+                Frames(40);
+                ConditionParser.Parse("S[52]=2").Evaluate();
+                ConditionParser.Parse("S[53]=1").Evaluate();
+                Frames(40);
+                Assert.Equal(new Vector3(6, 1), structure.transform.localPosition);
+                Assert.Equal((0f, 4f), (left.transform.localPosition.x, right.transform.localPosition.x));
+                Assert.Empty(exceptions);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+        }
+
+        [Fact]
         public void FantablitzDrawsACardForEachObjectAgreeingInBothOrNeitherOfColourAndItemTillTheDeckEnds()
         {
             Game.Fantablitz.Card Card(Game.Fantablitz.Colors color, Game.Fantablitz.Items item) => So<Game.Fantablitz.Card>("color", color, "item", item);

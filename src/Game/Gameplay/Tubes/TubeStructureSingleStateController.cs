@@ -87,11 +87,14 @@ namespace Game.Gameplay.Tubes
 			if ((previousX != null) && (previousY != null)) {
 				transform.localPosition = new Vector3(previousX.Position.x, previousY.Position.y, transform.localPosition.z);
 			}
-			// The end pair is optional; with either end unassigned it is never read or moved.
+			// The end pair is optional; with either end unassigned it is never read or moved, and
+			// with no matching entry the ends keep their places.
 			if ((Left != null) && (Right != null)) {
 				previousLR = CurrentLR;
-				Left.localPosition = previousLR.Left;
-				Right.localPosition = previousLR.Right;
+				if (previousLR != null) {
+					Left.localPosition = previousLR.Left;
+					Right.localPosition = previousLR.Right;
+				}
 			}
 		}
 
@@ -115,7 +118,8 @@ namespace Game.Gameplay.Tubes
 			// Kills only the tween on this axis, leaving a running move on the other axis alone.
 			tweenerX?.Kill();
 			previousX = CurrentPositionX;
-			// Throws when no X condition holds any longer, since previousX is then null.
+			// When no X condition holds any longer the structure stays where it stopped.
+			if (previousX == null) yield break;
 			tweenerX = transform.DOLocalMoveX(previousX.Position.x, previousX.Time).SetEase(Ease.InOutQuad);
 			yield return tweenerX.WaitForCompletion();
 		}
@@ -124,6 +128,7 @@ namespace Game.Gameplay.Tubes
 		{
 			tweenerY?.Kill();
 			previousY = CurrentPositionY;
+			if (previousY == null) yield break;
 			tweenerY = transform.DOLocalMoveY(previousY.Position.y, previousY.Time).SetEase(Ease.InOutQuad);
 			yield return tweenerY.WaitForCompletion();
 		}
@@ -134,6 +139,7 @@ namespace Game.Gameplay.Tubes
 			// Stops any earlier end tweens so both ends head for the new entry.
 			tweeners.ForEach(e => e.Kill());
 			tweeners.Clear();
+			if (previousLR == null) yield break;
 			var left = Left.DOLocalMove(previousLR.Left, previousLR.Time).SetEase(Ease.InOutQuad);
 			var right = Right.DOLocalMove(previousLR.Right, previousLR.Time).SetEase(Ease.InOutQuad);
 			tweeners.Add(left);
