@@ -88,14 +88,18 @@ namespace Game.Tests
             var joypad = new ComponentConfigurations();
             Set(joypad, "configurations", GameConfigurations.Joypad);
             Set(joypad, "component", padHint);
-            Set(variants, "configurations", new[] { mouse, joypad });
+            var touchHint = new GameObject("TouchHint").AddComponent<Image>();
+            var touch = new ComponentConfigurations();
+            Set(touch, "configurations", GameConfigurations.Touch);
+            Set(touch, "component", touchHint);
+            Set(variants, "configurations", new[] { mouse, joypad, touch });
             hints.SetActive(true);
             Assert.True(mouseHint.enabled);
-            Assert.False(padHint.enabled);
+            Assert.False(padHint.enabled || touchHint.enabled);
 
             PressPad();
             Assert.Equal(IControl.Modes.Joypad, IControl.Mode);
-            Assert.False(mouseHint.enabled);
+            Assert.False(mouseHint.enabled || touchHint.enabled);
             Assert.True(padHint.enabled);
 
             EngineLoop.SetMousePosition(new Vector2(200, 100));
