@@ -232,7 +232,7 @@ public class BDDRunner : Global<BDDRunner>
         while (currentElement != null)
         {
             // Elements with a noidle attribute skip the idle waits before and after them.
-            if (currentElement.Attributes["noidle"] == null)
+            if (currentElement.Attributes?["noidle"] == null)
             {
                 yield return StartCoroutine(HandleIdle());
             }
@@ -244,7 +244,7 @@ public class BDDRunner : Global<BDDRunner>
                 yield return StartCoroutine(Evaluate(statement));
             }
 
-            if (currentElement.Attributes["noidle"] == null)
+            if (currentElement.Attributes?["noidle"] == null)
             {
                 yield return StartCoroutine(HandleIdle());
             }
