@@ -233,6 +233,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ListChecksFollowTheirConditionsWhenTheGameStateChangesUnlessTheirParentIsHidden()
+        {
+            GameObject Check(bool parentActive)
+            {
+                var parent = new GameObject("Row");
+                parent.SetActive(parentActive);
+                var check = new GameObject("Check");
+                check.transform.SetParent(parent.transform);
+                check.SetActive(false);
+                return check;
+            }
+            var hidden = Check(false);
+            var shown = Check(true);
+            var list = new GameObject("UI list").AddComponent<UIListController>();
+            list.ConditionalUIs = new StringGameObjectDictionary();
+            list.ConditionalChecks = new StringGameObjectDictionary { ["S[6]==1"] = hidden, ["S[7]==1"] = shown };
+            ConditionParser.Parse("S[6]=1").Evaluate();
+            ConditionParser.Parse("S[7]=1").Evaluate();
+
+            GameStateHandler.Instance.State = GAMESTATES.UI;
+            GameStateHandler.Instance.State = GAMESTATES.Normal;
+            Assert.False(hidden.activeSelf);
+            Assert.True(shown.activeSelf);
+        }
+
+        [Fact]
         public void AScriptCallTakesTheGameBackToTheTitleScreenWithTheMusicStopped()
         {
             Audio.PlayMusic(Track("forest", 1f));

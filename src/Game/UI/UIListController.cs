@@ -80,9 +80,8 @@ namespace Game.UI
         {
             foreach (var pair in ConditionalChecks)
             {
-                // Stops at the first entry whose parent is inactive; entries after it are not
-                // updated.
-                if (!pair.Value.gameObject.transform.parent.gameObject.activeInHierarchy) break;
+                // An entry whose parent is inactive is skipped and keeps its state.
+                if (!pair.Value.gameObject.transform.parent.gameObject.activeInHierarchy) continue;
                 pair.Value.SetActive(ConditionParser.ParseExpression(pair.Key));
             }
         }
