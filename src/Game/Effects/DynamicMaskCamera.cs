@@ -20,6 +20,7 @@ namespace Game.Effects
         private Camera camera;
 
         public RenderTexture RenderTexture => camera.targetTexture;
+        /// <summary>A readable texture of the mask's size, which DynamicMaskDebug copies the mask into.</summary>
         public Texture2D Texture { get; private set; }
 
         public Vector2Int ScreenSize => new Vector2Int(
@@ -57,12 +58,6 @@ namespace Game.Effects
             {
                 UpdateRenderTexture();
             }
-
-            // Texture is a readable copy of the mask, for DynamicMaskDebug.
-            RenderTexture.active = camera.targetTexture;
-            Texture.ReadPixels(new Rect(0, 0, Texture.width, Texture.height), 0, 0);
-            Texture.Apply();
-            RenderTexture.active = null;
         }
     }
 }

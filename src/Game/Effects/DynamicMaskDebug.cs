@@ -24,6 +24,10 @@ namespace Game.Effects
             if (DynamicMaskCamera.Instance == null) return;
 
             var texture = DynamicMaskCamera.Instance.Texture;
+            RenderTexture.active = DynamicMaskCamera.Instance.RenderTexture;
+            texture.ReadPixels(new Rect(0, 0, texture.width, texture.height), 0, 0);
+            texture.Apply();
+            RenderTexture.active = null;
 
             // A new Sprite is built every frame, so the view always matches the current texture
             // size.
